@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using FastCSV;
+
+[Serializable]
+public class ISOCodeDataModel : ModelBase
+{
+	/// <summary>
+	/// JsonUtility needs the list wrapped in an object, because it cannot read a top-level JSON
+	/// array.
+	/// </summary>
+	public List<ISOCodeModel> ISOCodeDataList;
+
+	public ISOCodeDataModel()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// MasterServer is 0, so an unset field reads MasterServer.
+/// </summary>
+public enum ServerConnection
+{
+    MasterServer,
+    GameServer,
+    NameServer
+}

@@ -1,0 +1,29 @@
+/// <summary>
+/// NONE is 0, and the twenty-two perks follow, ending with PERK_HEAL_ALLY at 22.
+/// </summary>
+public enum SkillPerkType
+{
+    NONE,
+    PERK_HIDE,
+    PERK_INVINCIBLE,
+    PERK_STEALTH,
+    PERK_COMPENSATOR,
+    PERK_NON_ATTACKABLE,
+    PERK_EVADE,
+    PERK_REFLECT,
+    PERK_VAMPIRE,
+    PERK_AURA,
+    PERK_BERSERK,
+    PERK_SCAN,
+    PERK_COLLECTOR,
+    PERK_SHIELD_PARRYING,
+    PERK_PRECISION_SCOPE,
+    PERK_FIX_TURRET,
+    PERK_SELF_EXPLOSION_ON_DEATH,
+    PERK_KILLING_MACHINE,
+    PERK_FRENZY,
+    PERK_GENESIS,
+    PERK_PLATE,
+    PERK_BLS,
+    PERK_HEAL_ALLY
+}
