@@ -1,0 +1,28 @@
+// Stand-in for the Unity engine's inspector and component attributes: they carry no behaviour here,
+// except SerializeField, which JsonUtility, Instantiate and the scene's reference fill read.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public readonly Type[] Types;
+
+        public RequireComponent(Type type) { Types = new[] { type }; }
+        public RequireComponent(Type type, Type type2) { Types = new[] { type, type2 }; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute
+    {
+        public AddComponentMenu(string menuName) { }
+        public AddComponentMenu(string menuName, int order) { }
+    }
+}

@@ -1,0 +1,212 @@
+// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: the component model,
+// coroutines and Invoke. The engine loop (Engine.cs) calls the message methods.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        private GameObject owner;
+
+        internal void Attach(GameObject gameObject)
+        {
+            owner = gameObject;
+        }
+
+        public GameObject gameObject
+        {
+            get { return owner; }
+        }
+
+        public Transform transform
+        {
+            get { return owner == null ? null : owner.transform; }
+        }
+
+        public override string name
+        {
+            get { return owner == null ? base.name : owner.name; }
+            set { if (owner != null) owner.name = value; }
+        }
+
+        public string tag
+        {
+            get { return owner.tag; }
+            set { owner.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return owner.CompareTag(tag);
+        }
+
+        public T GetComponent<T>()
+        {
+            return owner.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return owner.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return owner.GetComponents<T>();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            owner.GetComponents(results);
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return owner.GetComponentInChildren<T>();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return owner.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return owner.GetComponentsInChildren<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return owner.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return owner.GetComponentInParent<T>();
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            return owner.GetComponentsInParent<T>(includeInactive);
+        }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            owner.SendMessage(methodName, value, options);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            owner.BroadcastMessage(methodName, parameter, options);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        private bool enabledValue = true;
+
+        public bool enabled
+        {
+            get { return enabledValue; }
+            set
+            {
+                if (value == enabledValue)
+                    return;
+                enabledValue = value;
+                Engine.EnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return enabledValue && gameObject != null && gameObject.activeInHierarchy; }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken;
+        internal bool started;
+        internal bool onEnableCalled;
+
+        public bool useGUILayout { get; set; }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+
+        #region Coroutines
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            return Engine.StartCoroutine(this, routine, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName)
+        {
+            return StartCoroutine(methodName, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            IEnumerator routine = Engine.InvokeMethod(this, methodName, value == null ? new object[0] : new[] { value }) as IEnumerator;
+            return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            Engine.StopCoroutines(this, c => c.Routine == routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            Engine.StopCoroutines(this, c => c == routine);
+        }
+
+        public void StopCoroutine(string methodName)
+        {
+            Engine.StopCoroutines(this, c => c.MethodName == methodName);
+        }
+
+        public void StopAllCoroutines()
+        {
+            Engine.StopCoroutines(this, c => true);
+        }
+        #endregion
+
+        #region Invoke
+        public void Invoke(string methodName, float time)
+        {
+            Engine.ScheduleInvoke(this, methodName, time, -1f);
+        }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            Engine.ScheduleInvoke(this, methodName, time, repeatRate);
+        }
+
+        public void CancelInvoke()
+        {
+            Engine.CancelInvoke(this, null);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            Engine.CancelInvoke(this, methodName);
+        }
+
+        public bool IsInvoking()
+        {
+            return Engine.IsInvoking(this, null);
+        }
+
+        public bool IsInvoking(string methodName)
+        {
+            return Engine.IsInvoking(this, methodName);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,396 @@
+// Stand-in for the Unity engine's runtime services: Time (a fixed step per frame, so runs repeat),
+// Application, Debug (to standard error), coroutine yield instructions, Input (keys the start feeds),
+// SystemInfo (a device id kept per data folder), Resources (prefabs from the start's builders, text
+// from data/, blank placeholders for art) and TextAsset.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static float timeScaleValue = 1f;
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static float timeSinceLevelLoad { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime { get { return time; } }
+        public static int frameCount { get; private set; }
+
+        public static float timeScale
+        {
+            get { return timeScaleValue; }
+            set { timeScaleValue = Mathf.Max(0f, value); }
+        }
+
+        internal static void Advance(float step)
+        {
+            frameCount++;
+            unscaledDeltaTime = step;
+            deltaTime = step * timeScaleValue;
+            time += deltaTime;
+            timeSinceLevelLoad += deltaTime;
+            unscaledTime += step;
+            realtimeSinceStartup += step;
+        }
+
+        internal static void LevelLoaded()
+        {
+            timeSinceLevelLoad = 0f;
+        }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            frameCount = 0;
+            timeScaleValue = 1f;
+            fixedDeltaTime = 0.02f;
+        }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23, Unknown = 42 }
+
+    public static class Application
+    {
+        public static string persistentDataPath { get { return Engine.DataPath; } }
+        public static string dataPath { get { return Engine.ContentPath; } }
+        public static string streamingAssetsPath { get { return Engine.ContentPath; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static string version { get { return Engine.Version; } }
+        public static string identifier { get { return "com.game.arena"; } }
+        public static bool isMobilePlatform { get { return true; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static bool QuitRequested { get; private set; }
+
+        public static void OpenURL(string url)
+        {
+            Debug.Log("OpenURL: " + url);
+        }
+
+        public static void Quit()
+        {
+            QuitRequested = true;
+        }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        /// <summary>Every message logged, for the start and the tests; the console gets them too.</summary>
+        public static event Action<LogType, string> Logged;
+        public static bool ToConsole = true;
+
+        private static void Write(LogType type, object message)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            if (Logged != null)
+                Logged(type, text);
+            if (ToConsole)
+                Console.Error.WriteLine("[" + type + "] " + text);
+        }
+
+        public static void Log(object message) { Write(LogType.Log, message); }
+        public static void Log(object message, Object context) { Write(LogType.Log, message); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+        public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+    }
+
+    #region Coroutines
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour Owner;
+        internal readonly IEnumerator Routine;
+        internal readonly string MethodName;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object wait;
+        internal float resumeAt;
+        internal int frame;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            Owner = owner;
+            Routine = routine;
+            MethodName = methodName;
+            stack.Push(routine);
+        }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private float until = -1f;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            waitTime = time;
+        }
+
+        public float waitTime { get; set; }
+
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (until < 0f)
+                    until = Time.realtimeSinceStartup + waitTime;
+                if (Time.realtimeSinceStartup < until - 1e-5f)
+                    return true;
+                until = -1f;
+                return false;
+            }
+        }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current
+        {
+            get { return null; }
+        }
+
+        public bool MoveNext()
+        {
+            return keepWaiting;
+        }
+
+        public void Reset()
+        {
+        }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return !predicate(); }
+        }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> predicate;
+
+        public WaitWhile(Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return predicate(); }
+        }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; protected internal set; } = true;
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public bool allowSceneActivation { get; set; } = true;
+    }
+    #endregion
+
+    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha1 = 49, A = 97, D = 100, S = 115, W = 119, Mouse0 = 323 }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> downThisFrame = new HashSet<KeyCode>();
+        private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        private static int frame = -1;
+
+        /// <summary>The start's "axis" command: a joystick or key axis held at this value until set again.</summary>
+        public static void SetAxis(string axisName, float value)
+        {
+            axes[axisName] = Mathf.Clamp(value, -1f, 1f);
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            float value;
+            return axes.TryGetValue(axisName, out value) ? value : 0f;
+        }
+
+        public static float GetAxisRaw(string axisName)
+        {
+            return GetAxis(axisName);
+        }
+
+        /// <summary>The start's "key" command: the key reads as pressed during the next frame.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            downThisFrame.Add(key);
+            frame = Time.frameCount + 1;
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return frame == Time.frameCount && downThisFrame.Contains(key);
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return GetKeyDown(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return false;
+        }
+
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return 0; } }
+    }
+
+    public static class SystemInfo
+    {
+        /// <summary>Stable for a data folder, as a device's id is: made once and kept in it.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                string path = Path.Combine(Engine.DataPath, "device_id");
+                if (!File.Exists(path))
+                {
+                    Directory.CreateDirectory(Engine.DataPath);
+                    File.WriteAllText(path, Guid.NewGuid().ToString("N"));
+                }
+                return File.ReadAllText(path).Trim();
+            }
+        }
+
+        public static string deviceModel { get { return "Stand-in Device"; } }
+        public static string operatingSystem { get { return "Android OS 10"; } }
+        public static int systemMemorySize { get { return 4096; } }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; private set; }
+
+        public byte[] bytes
+        {
+            get { return System.Text.Encoding.UTF8.GetBytes(text); }
+        }
+    }
+
+    public static class Resources
+    {
+        private static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+
+        public static Object Load(string path, Type type)
+        {
+            GameObject prefab = Engine.LoadPrefab(path);
+            if (prefab != null && (type == typeof(Object) || type == typeof(GameObject)))
+                return prefab;
+            if (prefab != null && typeof(Component).IsAssignableFrom(type))
+                return prefab.GetComponent(type);
+            if (type == typeof(Object) || type == typeof(TextAsset))
+            {
+                foreach (string candidate in new[] { path, path + ".json", path + ".txt", path + ".csv" })
+                {
+                    string file = Path.Combine(Engine.ContentPath, candidate);
+                    if (File.Exists(file))
+                        return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(path) };
+                }
+                return null;
+            }
+            if (type.IsAbstract || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
+                return null;
+            string key = type.FullName + ":" + path;
+            Object placeholder;
+            if (!placeholders.TryGetValue(key, out placeholder) || placeholder == null)
+            {
+                placeholder = (Object)Activator.CreateInstance(type, true);
+                placeholder.name = Path.GetFileName(path);
+                placeholders[key] = placeholder;
+            }
+            return placeholder;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            return new T[0];
+        }
+
+        public static void UnloadUnusedAssets()
+        {
+        }
+    }
+}

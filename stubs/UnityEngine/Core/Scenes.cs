@@ -1,0 +1,65 @@
+// Stand-in for the Unity engine's SceneManagement: the start registers a builder per scene name
+// (Engine.RegisterScene); LoadScene builds it at the end of the frame, as Unity loads it on the next.
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool isLoaded { get { return name != null; } }
+        public bool IsValid() { return name != null; }
+    }
+
+    public static class SceneManager
+    {
+        private static Scene active;
+        private static int loads;
+
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+        public static Scene GetActiveScene()
+        {
+            return active;
+        }
+
+        public static void LoadScene(string sceneName)
+        {
+            Engine.RequestScene(sceneName);
+        }
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            Engine.RequestScene(sceneName);
+        }
+
+        internal static Scene SetActive(string name)
+        {
+            active = new Scene { name = name, buildIndex = loads++ };
+            return active;
+        }
+
+        internal static void RaiseLoaded(Scene scene)
+        {
+            if (sceneLoaded != null)
+                sceneLoaded(scene, LoadSceneMode.Single);
+        }
+
+        internal static void Reset()
+        {
+            active = new Scene();
+            sceneLoaded = null;
+        }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+}
