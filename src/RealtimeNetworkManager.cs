@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using ExitGames.Client.Photon;
-using LoadBalancing;
 using Facebook.Unity;
 using SmartLocalization;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
-using SmartLocalization.Examples;
 using Sirenix.OdinInspector;
 using SmartLocalization;
 

@@ -6,14 +6,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using DG.Tweening;
 using Facebook.Unity;
 using Debug = UnityEngine.Debug;
 using SmartLocalization;
-using PlayFab;
-using PlayFab.ClientModels;
 using ExitGames.Client.Photon;
-using Photon.Realtime;
 
 /// <summary>
 /// Store popup: rebuilds the item lists for every tab on each refresh from the server catalogue and

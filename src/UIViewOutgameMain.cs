@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using Sirenix.OdinInspector;
-using Spine.Unity;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;

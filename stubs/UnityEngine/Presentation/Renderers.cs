@@ -1,0 +1,83 @@
+// Stand-in for the Unity engine's renderers (Renderer, MeshRenderer, SkinnedMeshRenderer,
+// TrailRenderer): they hold their materials and settings; nothing is drawn.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
+
+    public class Renderer : Component
+    {
+        [SerializeField] private Material[] m_Materials = new Material[0];
+        private Material[] owned;
+
+        public bool enabled { get; set; } = true;
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+        public int sortingOrder { get; set; }
+
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])m_Materials.Clone(); }
+            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
+        }
+
+        public Material sharedMaterial
+        {
+            get { return m_Materials.Length == 0 ? null : m_Materials[0]; }
+            set
+            {
+                if (m_Materials.Length == 0)
+                    m_Materials = new Material[1];
+                m_Materials[0] = value;
+            }
+        }
+
+        /// <summary>This renderer's own copies of its materials, made on first use, as in Unity.</summary>
+        public Material[] materials
+        {
+            get
+            {
+                if (owned == null || owned.Length != m_Materials.Length || !owned.SequenceEqual(m_Materials))
+                {
+                    owned = m_Materials.Select(m => m == null ? new Material() : new Material(m) { name = m.name + " (Instance)" }).ToArray();
+                    m_Materials = (Material[])owned.Clone();
+                }
+                return (Material[])owned.Clone();
+            }
+            set { sharedMaterials = value; owned = null; }
+        }
+
+        public Material material
+        {
+            get
+            {
+                if (m_Materials.Length == 0)
+                    m_Materials = new[] { new Material { name = "Default-Material" } };
+                return materials[0];
+            }
+            set { sharedMaterial = value; owned = null; }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public SkinQuality quality { get; set; }
+        public bool updateWhenOffscreen { get; set; }
+    }
+
+    public class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+        public bool emitting { get; set; } = true;
+        public int positionCount { get; private set; }
+
+        public void Clear()
+        {
+            positionCount = 0;
+        }
+    }
+}
