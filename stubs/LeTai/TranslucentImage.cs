@@ -1,0 +1,9 @@
+// Stand-in for the LeTai Translucent Image asset: a UI image that would blur what is behind it; here
+// a plain Image.
+namespace LeTai.Asset.TranslucentImage
+{
+    public class TranslucentImage : UnityEngine.UI.Image
+    {
+        public float spriteBlending { get; set; } = 0.65f;
+    }
+}
