@@ -49,16 +49,20 @@ namespace PlayNANOO
             Flush();
         }
 
-        /// <summary>Runs the callbacks that are waiting for the next frame.</summary>
+        /// <summary>Runs the callbacks waiting now; calls made by them are answered on the next frame.</summary>
         public void Flush()
         {
-            while (pending.Count > 0)
+            Action[] due = pending.ToArray();
+            pending.Clear();
+            foreach (Action answer in due)
             {
-                Action[] due = pending.ToArray();
-                pending.Clear();
-                foreach (Action answer in due)
+                try
                 {
                     answer();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
                 }
             }
         }
