@@ -1,0 +1,35 @@
+// Stand-in for Unity Analytics: custom events are kept in memory on this device (and logged), and
+// every call answers AnalyticsResult.Ok; nothing is sent anywhere.
+using System.Collections.Generic;
+
+namespace UnityEngine.Analytics
+{
+    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+
+    public static class Analytics
+    {
+        private static readonly List<KeyValuePair<string, Dictionary<string, object>>> recorded = new List<KeyValuePair<string, Dictionary<string, object>>>();
+
+        /// <summary>The events sent so far, oldest first: name and a copy of the event's data.</summary>
+        public static IList<KeyValuePair<string, Dictionary<string, object>>> RecordedEvents
+        {
+            get { return recorded.AsReadOnly(); }
+        }
+
+        public static AnalyticsResult CustomEvent(string customEventName)
+        {
+            return CustomEvent(customEventName, null);
+        }
+
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            Dictionary<string, object> copy = eventData == null ? new Dictionary<string, object>() : new Dictionary<string, object>(eventData);
+            recorded.Add(new KeyValuePair<string, Dictionary<string, object>>(customEventName, copy));
+            List<string> parts = new List<string>();
+            foreach (KeyValuePair<string, object> pair in copy)
+                parts.Add(pair.Key + "=" + pair.Value);
+            Debug.Log("Analytics: " + customEventName + " {" + string.Join(", ", parts.ToArray()) + "}");
+            return AnalyticsResult.Ok;
+        }
+    }
+}
