@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.OdinInspector;
 using Facebook.Unity;
-using Tapjoy;
 
 /// <summary>
 /// Aims the character at a point, adding recoil that decays over time. The local player's character

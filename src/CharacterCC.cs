@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 
 using ExitGames.Client.Photon;
 using Facebook.Unity;
-using Tapjoy;
 
 /// <summary>
 /// Timed status effects (CC), indexed by CCType; the 7 slots must cover every CCType value. Only

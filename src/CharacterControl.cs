@@ -5,7 +5,6 @@ using UnityStandardAssets.CrossPlatformInput;
 using ExitGames.Client.Photon;
 using Sirenix.OdinInspector;
 using Facebook.Unity;
-using Tapjoy;
 
 /// <summary>
 /// Reads input for the local player's own character (index 0) only and passes it to movement and
