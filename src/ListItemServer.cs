@@ -1,5 +1,3 @@
-using Photon.Pun;
-using Photon.Realtime;
 
 using UnityEngine;
 using UnityEngine.UI;

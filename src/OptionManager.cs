@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Photon;
 using Sirenix.OdinInspector;
 using TapjoyUnity;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using ExitGames.Client.Photon;
-using LoadBalancing;
 using Facebook.Unity;
 using SmartLocalization;
 
@@ -317,10 +316,10 @@ public class RealtimeNetworkManager : Photon.PunBehaviour {
         // With a room name set, the room goes into a default lobby of that name instead of the
         // shared SQL lobby.
         if (currentRoomName == null) {
-            var sqlLobby = new TypedLobby("mainLobby", Photon.LoadBalancing.LobbyType.SqlLobby);
+            var sqlLobby = new TypedLobby("mainLobby", LobbyType.SqlLobby);
             PhotonNetwork.CreateRoom (null, roomOptions, sqlLobby);
         } else {
-            var defaultLobby = new TypedLobby(currentRoomName, Photon.LoadBalancing.LobbyType.Default);
+            var defaultLobby = new TypedLobby(currentRoomName, LobbyType.Default);
             PhotonNetwork.CreateRoom (null, roomOptions, defaultLobby);
         }
 	}
@@ -356,11 +355,11 @@ public class RealtimeNetworkManager : Photon.PunBehaviour {
                 // When a room name is set in join mode, nothing is requested here.
                 if (currentRoomName == null) {
                     Debug.Log ("RealtimeNetworkManager.JoinRoomWithQuery: " + string.Format ("C0 = {0} AND C1 = {1}", LevelToTier (), (int)gameplayMode));
-                    var sqlLobby = new TypedLobby("mainLobby", Photon.LoadBalancing.LobbyType.SqlLobby);
+                    var sqlLobby = new TypedLobby("mainLobby", LobbyType.SqlLobby);
 
                     // With FillRoom, the fullest matching room is joined first. For example, tier
                     // 1 in mode 2 gives the filter "C0 = 1 AND C1 = 2".
-                    PhotonNetwork.JoinRandomRoom (null, (byte)RealPlayerCount (), Photon.LoadBalancing.MatchmakingMode.FillRoom, sqlLobby,  
+                    PhotonNetwork.JoinRandomRoom (null, (byte)RealPlayerCount (), MatchmakingMode.FillRoom, sqlLobby,  
 						string.Format ("C0 = {0} AND C1 = {1}", LevelToTier (), (int)gameplayMode));
                 }
 			} else {

@@ -13,7 +13,6 @@ using SmartLocalization;
 using PlayFab;
 using PlayFab.ClientModels;
 using ExitGames.Client.Photon;
-using Photon.Realtime;
 
 /// <summary>
 /// Store popup: rebuilds the item lists for every tab on each refresh from the server catalogue and

@@ -1,0 +1,42 @@
+// Stand-in for Photon's ExitGames.Client.Photon.Hashtable: a dictionary whose indexer answers null for a missing key.
+using System.Collections.Generic;
+
+namespace ExitGames.Client.Photon
+{
+    public class Hashtable : Dictionary<object, object>
+    {
+        public Hashtable()
+        {
+        }
+
+        public Hashtable(int capacity) : base(capacity)
+        {
+        }
+
+        public new object this[object key]
+        {
+            get
+            {
+                object value;
+                return TryGetValue(key, out value) ? value : null;
+            }
+            set { base[key] = value; }
+        }
+
+        public object Clone()
+        {
+            Hashtable copy = new Hashtable(Count);
+            foreach (KeyValuePair<object, object> pair in this)
+                copy.Add(pair.Key, pair.Value);
+            return copy;
+        }
+
+        public override string ToString()
+        {
+            List<string> parts = new List<string>();
+            foreach (KeyValuePair<object, object> pair in this)
+                parts.Add(pair.Key + "=" + pair.Value);
+            return "{" + string.Join(", ", parts) + "}";
+        }
+    }
+}

@@ -1,0 +1,294 @@
+// Stand-in for Photon PUN Classic: the enums, options and small value types of its API.
+using System;
+using System.Collections.Generic;
+using ExitGames.Client.Photon;
+
+public enum ClientState
+{
+    Uninitialized,
+    PeerCreated,
+    Queued,
+    Authenticated,
+    JoinedLobby,
+    DisconnectingFromMasterserver,
+    ConnectingToGameserver,
+    ConnectedToGameserver,
+    Joining,
+    Joined,
+    Leaving,
+    DisconnectingFromGameserver,
+    ConnectingToMasterserver,
+    QueuedComingFromGameserver,
+    Disconnecting,
+    Disconnected,
+    ConnectedToMaster,
+    ConnectingToNameServer,
+    ConnectedToNameServer,
+    DisconnectingFromNameServer,
+    Authenticating
+}
+
+public enum DisconnectCause
+{
+    DisconnectByServerUserLimit = 1042,
+    ExceptionOnConnect = 1023,
+    DisconnectByServerTimeout = 1041,
+    DisconnectByServerLogic = 1043,
+    DisconnectByServerReasonUnknown = 1044,
+    InvalidAuthentication = 32767,
+    CustomAuthenticationFailed = 32755,
+    AuthenticationTicketExpired = 32753,
+    MaxCcuReached = 32757,
+    InvalidRegion = 32756,
+    SecurityExceptionOnConnect = 1022,
+    DisconnectByClientTimeout = 1040,
+    InternalReceiveException = 1039,
+    Exception = 1026
+}
+
+public enum CloudRegionCode
+{
+    eu = 0,
+    us = 1,
+    asia = 2,
+    jp = 3,
+    au = 5,
+    usw = 6,
+    sa = 7,
+    cae = 8,
+    kr = 9,
+    @in = 10,
+    ru = 11,
+    rue = 12,
+    none = 4
+}
+
+public enum CustomAuthenticationType : byte
+{
+    Custom = 0,
+    Steam = 1,
+    Facebook = 2,
+    Oculus = 3,
+    PlayStation = 4,
+    Xbox = 5,
+    None = byte.MaxValue
+}
+
+public enum PhotonTargets
+{
+    All,
+    Others,
+    MasterClient,
+    AllBuffered,
+    OthersBuffered,
+    AllViaServer,
+    AllBufferedViaServer
+}
+
+public enum PhotonNetworkingMessage
+{
+    OnConnectedToPhoton,
+    OnLeftRoom,
+    OnMasterClientSwitched,
+    OnPhotonCreateRoomFailed,
+    OnPhotonJoinRoomFailed,
+    OnCreatedRoom,
+    OnJoinedLobby,
+    OnLeftLobby,
+    OnDisconnectedFromPhoton,
+    OnConnectionFail,
+    OnFailedToConnectToPhoton,
+    OnReceivedRoomListUpdate,
+    OnJoinedRoom,
+    OnPhotonPlayerConnected,
+    OnPhotonPlayerDisconnected,
+    OnPhotonRandomJoinFailed,
+    OnConnectedToMaster,
+    OnPhotonSerializeView,
+    OnPhotonInstantiate,
+    OnPhotonMaxCccuReached,
+    OnPhotonCustomRoomPropertiesChanged,
+    OnPhotonPlayerPropertiesChanged,
+    OnUpdatedFriendList,
+    OnCustomAuthenticationFailed,
+    OnCustomAuthenticationResponse,
+    OnWebRpcResponse,
+    OnOwnershipRequest,
+    OnLobbyStatisticsUpdate,
+    OnPhotonPlayerActivityChanged,
+    OnOwnershipTransfered
+}
+
+[AttributeUsage(AttributeTargets.Method)]
+public class PunRPC : Attribute
+{
+}
+
+public class AuthenticationValues
+{
+    public CustomAuthenticationType AuthType = CustomAuthenticationType.None;
+    public string AuthGetParameters = "";
+    public object AuthPostData;
+    public string Token;
+    public string UserId;
+
+    public AuthenticationValues()
+    {
+    }
+
+    public AuthenticationValues(string userId)
+    {
+        UserId = userId;
+    }
+
+    public void AddAuthParameter(string key, string value)
+    {
+        string ampersand = string.IsNullOrEmpty(AuthGetParameters) ? "" : "&";
+        AuthGetParameters = string.Format("{0}{1}{2}={3}", AuthGetParameters, ampersand, Uri.EscapeDataString(key), Uri.EscapeDataString(value));
+    }
+
+    public override string ToString()
+    {
+        return string.Format("AuthenticationValues UserId: {0}, GetParameters: {1} Token available: {2}", UserId, AuthGetParameters, Token != null);
+    }
+}
+
+public class TypedLobby
+{
+    public static readonly TypedLobby Default = new TypedLobby();
+    public string Name;
+    public LobbyType Type;
+
+    public TypedLobby()
+    {
+        Name = string.Empty;
+        Type = LobbyType.Default;
+    }
+
+    public TypedLobby(string name, LobbyType type)
+    {
+        Name = name;
+        Type = type;
+    }
+
+    public bool IsDefault
+    {
+        get { return Type == LobbyType.Default && string.IsNullOrEmpty(Name); }
+    }
+
+    public override string ToString()
+    {
+        return string.Format("lobby '{0}'[{1}]", Name, Type);
+    }
+}
+
+public class RoomOptions
+{
+    public bool IsVisible = true;
+    public bool IsOpen = true;
+    public byte MaxPlayers;
+    public int PlayerTtl;
+    public int EmptyRoomTtl;
+    public bool CleanupCacheOnLeave = true;
+    public Hashtable CustomRoomProperties;
+    public string[] CustomRoomPropertiesForLobby = new string[0];
+    public string[] Plugins;
+    public bool SuppressRoomEvents;
+    public bool PublishUserId;
+}
+
+public struct PhotonMessageInfo
+{
+    private readonly int timeInt;
+    public readonly PhotonPlayer sender;
+    public readonly PhotonView photonView;
+
+    public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
+    {
+        sender = player;
+        timeInt = timestamp;
+        photonView = view;
+    }
+
+    public double timestamp
+    {
+        get { return (uint)timeInt / 1000.0; }
+    }
+
+    public override string ToString()
+    {
+        return string.Format("[PhotonMessageInfo: Sender='{1}' Senttime={0}]", timestamp, sender);
+    }
+}
+
+/// <summary>The values one observed component writes in one update, read back in the same order.</summary>
+public class PhotonStream
+{
+    private readonly bool write;
+    private readonly List<object> data;
+    private int readIndex;
+
+    public PhotonStream(bool write, object[] incomingData)
+    {
+        this.write = write;
+        data = incomingData == null ? new List<object>() : new List<object>(incomingData);
+    }
+
+    public bool isWriting
+    {
+        get { return write; }
+    }
+
+    public bool isReading
+    {
+        get { return !write; }
+    }
+
+    public int Count
+    {
+        get { return data.Count; }
+    }
+
+    public object ReceiveNext()
+    {
+        if (write)
+        {
+            UnityEngine.Debug.LogError("Error: you cannot read this stream that you are writing!");
+            return null;
+        }
+        return data[readIndex++];
+    }
+
+    public object PeekNext()
+    {
+        if (write)
+        {
+            UnityEngine.Debug.LogError("Error: you cannot read this stream that you are writing!");
+            return null;
+        }
+        return data[readIndex];
+    }
+
+    public void SendNext(object obj)
+    {
+        if (!write)
+        {
+            UnityEngine.Debug.LogError("Error: you cannot write/send to this stream that you are reading!");
+            return;
+        }
+        data.Add(obj);
+    }
+
+    public void Serialize<T>(ref T obj)
+    {
+        if (write)
+            data.Add(obj);
+        else if (data.Count > readIndex)
+            obj = (T)data[readIndex++];
+    }
+
+    public object[] ToArray()
+    {
+        return data.ToArray();
+    }
+}
