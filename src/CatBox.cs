@@ -156,7 +156,7 @@ public class CatBox : Photon.PunBehaviour
     {
         List<CatBox> catBoxes = new List<CatBox>();
 
-        GameObject[] gameObjects = PhotonNetwork.SendMonoMessageTargets;
+        GameObject[] gameObjects = new List<GameObject>(PhotonNetwork.SendMonoMessageTargets).ToArray();
 
         foreach (GameObject gameObject in gameObjects)
         {

@@ -588,6 +588,11 @@ public static class PhotonNetwork
         if (views.TryGetValue(view.viewID, out known) && ReferenceEquals(known, view))
             views.Remove(view.viewID);
         view.Registered = false;
+    }
+
+    internal static void ViewDestroyed(PhotonView view)
+    {
+        UnregisterView(view);
         if (view.instantiationId == view.viewID)
             instantiationData.Remove(view.instantiationId);
     }

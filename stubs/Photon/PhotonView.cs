@@ -22,6 +22,8 @@ public class PhotonView : Photon.MonoBehaviour
         get { return viewIdField; }
         set
         {
+            if (value == viewIdField && (registered || !didAwake))
+                return;
             if (registered)
                 PhotonNetwork.UnregisterView(this);
             viewIdField = value;
@@ -91,8 +93,7 @@ public class PhotonView : Photon.MonoBehaviour
 
     private void OnDestroy()
     {
-        if (registered)
-            PhotonNetwork.UnregisterView(this);
+        PhotonNetwork.ViewDestroyed(this);
     }
 
     public void TransferOwnership(PhotonPlayer newOwner)
