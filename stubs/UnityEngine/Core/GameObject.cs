@@ -99,6 +99,7 @@ namespace UnityEngine
 
         internal void ReplaceTransform(Transform replacement)
         {
+            replacement.Attach(this);
             replacement.CopyFrom(transformValue);
             components[components.IndexOf(transformValue)] = replacement;
             transformValue.destroyed = true;
