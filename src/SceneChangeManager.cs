@@ -26,6 +26,8 @@ public class SceneChangeManager : MonoBehaviour {
 	}
 
 	void Awake() {
+		// This sits on the root of the managers, so they all outlive the scene changes.
+		DontDestroyOnLoad(gameObject);
 		SceneManager.sceneLoaded += OnSceneLoaded;
 	}
 
