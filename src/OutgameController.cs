@@ -171,7 +171,7 @@ public class OutgameController : MonoBehaviour
     private void OnSignInFailed()
     {
         UIManager.Instance.HideCanvas("Loading Initial Canvas");
-        UIManager.Instance.ShowAlertLocalized("UI.Message.login_fail", ShowSelectAuthMethod, null);
+        UIManager.Instance.ShowAlertLocalized("UI.Message.login_fail", ShowSelectAuthMethod, ShowSelectAuthMethod);
     }
 
     private void Login()
@@ -192,7 +192,7 @@ public class OutgameController : MonoBehaviour
 
         if (reason == "below_min_version")
         {
-            UIManager.Instance.ShowAlertLocalized("UI.Message.below_min_version", Application.Quit, null);
+            UIManager.Instance.ShowAlertLocalized("UI.Message.below_min_version", Application.Quit, Application.Quit);
             return;
         }
 
@@ -695,7 +695,7 @@ public class OutgameController : MonoBehaviour
     {
         if (ServerNetworkManager.Instance.RankingInfo == null)
         {
-            UIManager.Instance.ShowAlertLocalized("UI.Ranking.no_ranking_error", () => outgameMain.ShowMainMenu(), null);
+            UIManager.Instance.ShowAlertLocalized("UI.Ranking.no_ranking_error", outgameMain.ShowMainMenu, outgameMain.ShowMainMenu);
             return;
         }
 
