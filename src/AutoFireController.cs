@@ -112,7 +112,7 @@ public class AutoFireController : MonoBehaviour
         {
             // Team.NONE never counts as allied, even against another NONE. Allies stay targetable
             // only when the weapon heals them (HealAllyPower not zero).
-            if (targetTeam.Team != Team.NONE && targetTeam.Team == aimingTargetTeam.Team)
+            if (targetTeam.Team != CharacterTeamType.NONE && targetTeam.Team == aimingTargetTeam.Team)
             {
                 if (targetInventory.CurrentWeapon.HealAllyPower == 0f)
                 {
@@ -136,7 +136,7 @@ public class AutoFireController : MonoBehaviour
             // still target their own turret.
             if (targetTeam != turretOwnerTeam)
             {
-                if (targetTeam.Team != Team.NONE && targetTeam.Team == turretOwnerTeam.Team)
+                if (targetTeam.Team != CharacterTeamType.NONE && targetTeam.Team == turretOwnerTeam.Team)
                 {
                     isTargeting = false;
                     isInRange = false;

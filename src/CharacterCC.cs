@@ -89,7 +89,7 @@ public class CharacterCC : Photon.PunBehaviour
                 {
                     // Apply Damage Over Time
 
-                    if (i == (int)CCType.BURN || i == (int)CCType.FREEZE || i == (int)CCType.POISON)
+                    if (i == (int)CCType.CC_DOT_FIRE || i == (int)CCType.CC_DOT_BLEED || i == (int)CCType.CC_DOT_POISON)
                     {
                         if (this.recentAttackMethod == AttackMethod.SKILL_POISON_ZONE)
                         {
@@ -165,16 +165,16 @@ public class CharacterCC : Photon.PunBehaviour
     {
         switch ((CCType)typeToShow)
         {
-            case CCType.FAINT:
+            case CCType.CC_FAINT:
                 this.faintEffect.gameObject.SetActive(isOn);
                 break;
-            case CCType.BURN:
+            case CCType.CC_DOT_FIRE:
                 this.fireEffect.gameObject.SetActive(isOn);
                 break;
-            case CCType.FREEZE:
+            case CCType.CC_DOT_BLEED:
                 this.iceEffect.gameObject.SetActive(isOn);
                 break;
-            case CCType.POISON:
+            case CCType.CC_DOT_POISON:
                 this.poisonEffect.gameObject.SetActive(isOn);
                 break;
             default:

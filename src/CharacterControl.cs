@@ -167,14 +167,14 @@ public class CharacterControl : MonoBehaviour
             this.verticalRotationAngle = Mathf.Clamp(this.verticalRotationAngle, -30f, 55f);
         }
 
-        if (this.characterState.CurrentState == CharacterStateType.PRE_READY)
+        if (this.characterState.CurrentState == CharacterStateType.RESPAWNING)
         {
             // Before the round is ready, the character is forced to face the world origin, which
             // overrides any look input.
             this.horizontalRotationAngle = Quaternion.LookRotation(Vector3.zero - this.transform.position).eulerAngles.y;
         }
 
-        if (this.characterState.CurrentState == CharacterStateType.PRE_READY || this.characterState.CurrentState == CharacterStateType.RESPAWNED || this.characterState.CurrentState == CharacterStateType.ALIVE)
+        if (this.characterState.CurrentState == CharacterStateType.RESPAWNING || this.characterState.CurrentState == CharacterStateType.RESPAWNED || this.characterState.CurrentState == CharacterStateType.ALIVE)
         {
             // Dead or other states don't apply rotation, but the angle still builds up from input
             // and is used once rotation is allowed again.

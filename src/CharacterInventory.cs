@@ -537,7 +537,7 @@ public class CharacterInventory : Photon.PunBehaviour
         }
         else
         {
-            CurrentWeapon.LoadAmmo();
+            CurrentWeapon.LoadAmmo(true);
             isReloading = false;
         }
 
@@ -566,7 +566,7 @@ public class CharacterInventory : Photon.PunBehaviour
             yield return new WaitForSeconds(2f);
         }
 
-        weaponList[targetID].LoadAmmo();
+        weaponList[targetID].LoadAmmo(true);
 
         isReloading = false;
     }

@@ -83,7 +83,7 @@ public class FloatingHUDDamage : MonoBehaviour
 
         float yOffsetInc = this.yOffsetIncrease;
 
-        if (type == FloatingHUDDamageType.ATTACK)
+        if (type == FloatingHUDDamageType.NUMBER)
         {
             this.numberText.enabled = true;
             this.missText.enabled = false;

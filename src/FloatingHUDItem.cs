@@ -116,9 +116,9 @@ public class FloatingHUDItem : MonoBehaviour
 
         if (RealtimeNetworkManager.Instance.GameplayMode == GameplayModeType.TEAM_DEATHMATCH)
         {
-            if (this.targetTeam != null && this.targetTeam.Team != TeamType.NONE)
+            if (this.targetTeam != null && this.targetTeam.Team != CharacterTeamType.NONE)
             {
-                if (this.local0thCharacterTeam != null && this.local0thCharacterTeam.Team != TeamType.NONE)
+                if (this.local0thCharacterTeam != null && this.local0thCharacterTeam.Team != CharacterTeamType.NONE)
                 {
                     if (this.local0thCharacterTeam.Team == this.targetTeam.Team)
                     {

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-public enum GoldAcquireReasonType { FROM_BEAD, FROM_KILL, FROM_MULTI_KILL, FROM_RANK }
-
 public class IngameController : MonoBehaviour
 {
     public static IngameController Instance;
@@ -234,6 +232,7 @@ public class IngameController : MonoBehaviour
             return;
 
         isGameStarted = true;
+        pingRecord = FindObjectOfType<PingRecord>();
         currentStatModel = new StatModel();
         PlayerInfoManager.Instance.lastBattleGameplayMode = RealtimeNetworkManager.Instance.GameplayMode;
         SoundManager.Instance.PlayBGM();
@@ -636,7 +635,7 @@ public class IngameController : MonoBehaviour
         switch (type)
         {
             // Ad prices are never paid here; they always report failure.
-            case GoodsPriceType.AD:
+            case GoodsPriceType.CASH:
                 {
                     onFailure();
                     break;

@@ -34,7 +34,7 @@ public class ListItemBooster : MonoBehaviour
     public void UpdateEntity(string id, int givingAmount, GoodsPriceType priceType, string price)
     {
         this.goodsId = id;
-        if (priceType == GoodsPriceType.MONEY)
+        if (priceType == GoodsPriceType.CASH)
         {
             this.isCashItem = true;
         }

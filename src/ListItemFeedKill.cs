@@ -159,7 +159,7 @@ public class ListItemFeedKill : ListItemFeed
                 false, false,
                 false);
         }
-        else if ((killFeedItem.attackMethod == AttackMethod.DEFAULT_RIFLE) || 
+        else if ((killFeedItem.attackMethod == AttackMethod.DEFAULT) || 
                  (killFeedItem.attackMethod == AttackMethod.DEFAULT_CC))
         {
             SetUIElement(weaponIconList.FirstOrDefault(n => n.name == killFeedItem.weaponName), false, true, false,

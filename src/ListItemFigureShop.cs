@@ -311,7 +311,7 @@ public class ListItemFigureShop : MonoBehaviour
                 UIManager.Instance.ShowAlertLocalized("UI.HeroInfo.not_enough_gold");
                 return;
             }
-            FindObjectOfType<UIPopupShop>().OnPurchaseFigure(myFigureShopId);
+            FindObjectOfType<UIPopupShop>().OnPurchaseFigure(myFigureShopId, false);
         }
         else if (currentPurchasePaymentMethod == PaymentMethodType.GEM)
         {
@@ -320,12 +320,12 @@ public class ListItemFigureShop : MonoBehaviour
                 UIManager.Instance.ShowAlertLocalized("UI.Shop.Gacha.not_enough_gem");
                 return;
             }
-            FindObjectOfType<UIPopupShop>().OnPurchaseFigure(myFigureShopId);
+            FindObjectOfType<UIPopupShop>().OnPurchaseFigure(myFigureShopId, false);
         }
         else
         {
             // Any other payment method goes to the shop popup with no balance check.
-            FindObjectOfType<UIPopupShop>().OnPurchaseFigure(myFigureShopId);
+            FindObjectOfType<UIPopupShop>().OnPurchaseFigure(myFigureShopId, false);
         }
     }
 

@@ -20,7 +20,7 @@ public class PlayerInfoManager : MonoBehaviour
 	}
 
 	// Last Battle Results
-    public BattleResult lastBattleResult = BattleResult.UNSET;
+    public BattleResult lastBattleResult = null;
     public GameplayModeType lastBattleGameplayMode = GameplayModeType.UNSET;
     public int lastTeamBattleTrophyIncrement = 0;
     public int lastAllyTeamResultScore = 0;

@@ -122,7 +122,7 @@ public class PoisonZone : Photon.PunBehaviour
 			return;
 		}
 		// Team None means no teams, so everyone but the owner is hit.
-		if (this.ownerTeam.Team != CharacterTeamType.None && this.ownerTeam.Team == component2.Team)
+		if (this.ownerTeam.Team != CharacterTeamType.NONE && this.ownerTeam.Team == component2.Team)
 		{
 			return;
 		}
@@ -131,7 +131,7 @@ public class PoisonZone : Photon.PunBehaviour
 			// Damage is applied only by the victim's own client, so each hit is sent once.
 			if (component4.isMine)
 			{
-				component3.ReceiveAttack(this.ownerPlayer, this.ownerCharacterIndex, 0, (float)this.damageToGive, 0f, 0f, Vector3.zero, Vector3.zero, CCType.CC_DOT_POISON, 3f, AttackMethod.SKILL_POISON_ZONE);
+				component3.ReceiveAttack(this.ownerPlayer, this.ownerCharacterIndex, 0, this.damageToGive, 0f, 0f, Vector3.zero, Vector3.zero, CCType.CC_DOT_POISON, 3f, AttackMethod.SKILL_POISON_ZONE);
 			}
 		}
 	}

@@ -63,7 +63,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
             
             // Only cash goods are real-money products, and this free-tier id is excluded by name.
             // Goods bought with other currencies never reach the store.
-            if (goods.PriceType == PriceTypes.Cash && goods.Id != "fps_gem_free_tier1")
+            if (goods.PriceType == GoodsPriceType.CASH && goods.Id != "fps_gem_free_tier1")
             {
                 builder.AddProduct(goods.Id, UnityEngine.Purchasing.ProductType.Consumable);
             }

@@ -187,7 +187,7 @@ public class RealtimeNetworkManager : Photon.PunBehaviour {
 		} else {
 			// Falls back to best-region selection when the option is Auto or no best region is
 			// remembered.
-			if (OptionManager.Instance.Server == OptionManager.ServerMode.Auto || PhotonHandler.BestRegionCodeInPreferences == CloudRegionCode.none)
+			if (OptionManager.Instance.Server == OptionManager.ServerModeType.AUTO || PhotonHandler.BestRegionCodeInPreferences == CloudRegionCode.none)
 				PhotonNetwork.ConnectUsingSettings (version.ToString());
 			else
 				PhotonNetwork.ConnectToRegion (GetRegionCodeFromServerModeType (OptionManager.Instance.Server.ToString()), version.ToString());

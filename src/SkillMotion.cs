@@ -206,7 +206,7 @@ public class SkillMotion : Skill
                 var team = v.GetComponent<CharacterTeam>();
 
                 // AllTeam이거나, 본인이 아닌 팀원은 타겟에서 제외.
-                if ((ownerTeam.Team == TeamType.ALL_TEAM) || ownerTeam.Team != team.Team)
+                if ((ownerTeam.Team == CharacterTeamType.NONE) || ownerTeam.Team != team.Team)
                 {
                     var newFrom = Vector3.Normalize(v.transform.position - ownerInventory.transform.position);
 
@@ -223,7 +223,7 @@ public class SkillMotion : Skill
                     var team = turret.OwnerTeam;
 
                     // AllTeam이거나, 본인이 아닌 팀원은 타겟에서 제외.
-                    if (ownerTeam.Team == TeamType.ALL_TEAM || ownerTeam.Team != team.Team || ownerTeam == team)
+                    if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != team.Team || ownerTeam == team)
                     {
                         turret.ReceiveAttack(ownerInventory.OwnerPlayer, ownerState.characterIndex, weaponIndexToUse, (int)power, 0, attackMethodToShow);
                     }

@@ -83,7 +83,7 @@ public class Trap : Photon.PunBehaviour {
                 return;
 
             // On the DEFAULT team everyone is an enemy; otherwise teammates pass through.
-            if (ownerTeam.Team != CharacterTeam.CharacterTeamEnum.DEFAULT
+            if (ownerTeam.Team != CharacterTeamType.NONE
                 && ownerTeam.Team == otherTeam.Team)
                 return;
 

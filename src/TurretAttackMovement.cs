@@ -119,7 +119,7 @@ public class TurretAttackMovement : Photon.PunBehaviour {
                 continue;
 
             // DEFAULT team owners treat every other character as a target.
-            if (ownerTeam.Team != CharacterTeam.CharacterTeamEnum.DEFAULT
+            if (ownerTeam.Team != CharacterTeamType.NONE
                 && ownerTeam.Team == target.GetComponent<CharacterTeam>().Team)
                 continue;
 

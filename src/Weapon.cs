@@ -250,7 +250,7 @@ public class Weapon : MonoBehaviour
     [SerializeField]
     protected bool cancelZoomWhenFire = false;
     [SerializeField]
-    protected CCType ccToGive = CCType.None;
+    protected CCType ccToGive = CCType.NONE;
     [SerializeField]
     protected float ccDuration = 0.0f;
     [SerializeField,ReadOnly]
@@ -451,6 +451,9 @@ public class Weapon : MonoBehaviour
 
     public void UseAmmo()
     {
+        if (ammoPerMag == -1)
+            return;
+        loadedAmmo = Mathf.Max(0, loadedAmmo - ammoUsePerAttack);
     }
 
     public void LoadAmmo(bool isReload)

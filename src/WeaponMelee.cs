@@ -57,7 +57,7 @@ public class WeaponMelee : Weapon
                         var otherTeam = eachCollider.GetComponent<CharacterTeam>();
                         // With Team.None everyone counts as an enemy. Allies are only healed or
                         // armoured and never damaged.
-                        if (ownerTeam.Team != Team.None && ownerTeam.Team == otherTeam.Team)
+                        if (ownerTeam.Team != CharacterTeamType.NONE && ownerTeam.Team == otherTeam.Team)
                         {
                             //Ally
                             if (healAllyPower != 0)
@@ -104,7 +104,7 @@ public class WeaponMelee : Weapon
                             var otherTeam = targetTurretHealth.OwnerTeam;
                             // The owner's own turret passes this check even on a team, so it can
                             // be repaired. Team-mates' turrets are skipped.
-                            if (ownerTeam.Team == Team.None || ownerTeam.Team != otherTeam.Team || ownerTeam == otherTeam)
+                            if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != otherTeam.Team || ownerTeam == otherTeam)
                             {
                                 // With the fix perk the owner's turret receives the perk power
                                 // through the attack call. Without the perk the owner damages

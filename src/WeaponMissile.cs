@@ -85,7 +85,7 @@ public class WeaponMissile : Weapon
                         {
                             // Teammates are only targeted when this weapon heals allies. A team of
                             // NONE treats everyone as an enemy.
-                            if (ownerTeam.Team == Team.NONE || ownerTeam.Team != cs.GetComponent<CharacterTeam>().Team || healAllyPower != 0)
+                            if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != cs.GetComponent<CharacterTeam>().Team || healAllyPower != 0)
                             {
                                 target = cs.transform;
                                 maxDegree = degree;
@@ -98,7 +98,7 @@ public class WeaponMissile : Weapon
                         if (degree < cosineOfMaxTargetDegree || degree < maxDegree) continue;
 
                         // Turrets are never picked as allies, even for a healing weapon.
-                        if (ownerTeam.Team == Team.NONE || ownerTeam.Team != th.OwnerTeam.Team)
+                        if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != th.OwnerTeam.Team)
                         {
                             target = th.transform;
                             maxDegree = degree;
@@ -158,7 +158,7 @@ public class WeaponMissile : Weapon
             if (ch != null) //캐릭터에게 데미지
             {
                 var otherTeam = col.GetComponent<CharacterTeam>();
-                if (ownerTeam.Team != Team.NONE && ownerTeam.Team == otherTeam.Team) //팀 동료에게 한정
+                if (ownerTeam.Team != CharacterTeamType.NONE && ownerTeam.Team == otherTeam.Team) //팀 동료에게 한정
                 {
                     if (healAllyPower != 0) //회복 기작 있을 시
                     {
@@ -168,7 +168,7 @@ public class WeaponMissile : Weapon
                         else ch.ReceiveArmor(healAllyPower);
                     }
                 }
-                else if (ownerTeam.Team == Team.NONE || ownerTeam.Team != otherTeam.Team) //상대에게
+                else if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != otherTeam.Team) //상대에게
                 {
                     var directionToShoot = Vector3.Normalize(col.transform.position - positionOfExplosion);
                     if (isKnockbackWeapon)
@@ -207,7 +207,7 @@ public class WeaponMissile : Weapon
                     // Turrets on the shooter's own team object are also hit. Hitting the shooter's
                     // own turret with a nonzero fixTurretPower passes that value instead of
                     // damage.
-                    if (ownerTeam.Team == Team.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
+                    if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
                     {
                         if(th.OwnerState == ownerState && fixTurretPower != 0)
                         {

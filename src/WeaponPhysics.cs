@@ -84,7 +84,7 @@ public class WeaponPhysics : Weapon
             if (ch != null) //캐릭터에게 데미지
             {
                 var otherTeam = col.GetComponent<CharacterTeam>();
-                if (ownerTeam.Team != Team.NONE && ownerTeam.Team == otherTeam.Team) //팀 동료에게 한정
+                if (ownerTeam.Team != CharacterTeamType.NONE && ownerTeam.Team == otherTeam.Team) //팀 동료에게 한정
                 {
                     if (healAllyPower != 0) //회복 기작 있을 시
                     {
@@ -94,7 +94,7 @@ public class WeaponPhysics : Weapon
                         else ch.ReceiveHeal(healAllyPower);
                     }
                 }
-                else if(ownerTeam.Team == Team.NONE || ownerTeam.Team != otherTeam.Team) //상대에게
+                else if(ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != otherTeam.Team) //상대에게
                 {
                     var directionToShoot = Vector3.Normalize(col.transform.position - positionOfExplosion);
                     if (isKnockbackWeapon)
@@ -127,7 +127,7 @@ public class WeaponPhysics : Weapon
                 if (th != null)
                 {
                     var ot = th.OwnerTeam;
-                    if (ownerTeam.Team == Team.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
+                    if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
                     {
                         if (th.OwnerState == ownerState && fixTurretPower != 0)
                         {

@@ -81,7 +81,7 @@ public class WeaponRay : Weapon
                     if (ch != null) //캐릭터에게 데미지
                     {
                         var otherTeam = target.GetComponent<CharacterTeam>();
-                        if (ownerTeam.Team != Team.NONE && ownerTeam.Team == otherTeam.Team) //팀 동료에게 한정
+                        if (ownerTeam.Team != CharacterTeamType.NONE && ownerTeam.Team == otherTeam.Team) //팀 동료에게 한정
                         {
                             if (healAllyPower != 0) //회복 기작 있을 시
                             {
@@ -89,7 +89,7 @@ public class WeaponRay : Weapon
                                 else ch.ReceiveHeal(healAllyPower);
                             }
                         }
-                        else if (ownerTeam.Team == Team.NONE || ownerTeam.Team != otherTeam.Team) //상대에게
+                        else if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != otherTeam.Team) //상대에게
                         {
                             var directionToShoot = Vector3.Normalize(target.transform.position - sourcePosition);
                             if (isKnockbackWeapon)
@@ -130,7 +130,7 @@ public class WeaponRay : Weapon
                         if (th != null)
                         {
                             var ot = th.OwnerTeam;
-                            if (ownerTeam.Team == Team.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
+                            if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
                             {
                                 if (th.OwnerState == ownerState && fixTurretPower != 0)
                                 {
