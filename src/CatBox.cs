@@ -122,7 +122,7 @@ public class CatBox : Photon.PunBehaviour
             return;
         }
 
-        if (ownerTeam.Team != CharacterTeamType.NONE && ownerTeam.Team == team.Team)
+        if (ownerTeam.Team != CharacterTeam.TeamAlignment.FFA && ownerTeam.Team == team.Team)
         {
             return;
         }
@@ -156,7 +156,7 @@ public class CatBox : Photon.PunBehaviour
     {
         List<CatBox> catBoxes = new List<CatBox>();
 
-        HashSet<GameObject> gameObjects = PhotonNetwork.SendMonoMessageTargets;
+        GameObject[] gameObjects = new List<GameObject>(PhotonNetwork.SendMonoMessageTargets).ToArray();
 
         foreach (GameObject gameObject in gameObjects)
         {
