@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 using UnityStandardAssets.CrossPlatformInput;
 using ExitGames.Client.Photon;

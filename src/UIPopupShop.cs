@@ -6,12 +6,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using DG.Tweening;
 using Facebook.Unity;
 using Debug = UnityEngine.Debug;
 using SmartLocalization;
-using PlayFab;
-using PlayFab.ClientModels;
 using ExitGames.Client.Photon;
 
 /// <summary>
