@@ -1,8 +1,9 @@
 // Stand-in for the Unity player loop, for the start (player/) and the tests: it keeps the scene's
 // objects, calls the message methods (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate,
 // OnDisable, OnDestroy) by name, runs coroutines and Invoke, destroys at the end of the frame, loads
-// scenes and prefabs from the builders that the start registers, and fills the serialized reference
-// fields that a scene or prefab leaves empty, as a loaded scene would.
+// scenes and prefabs from the builders that the start registers, and fills the serialized fields that
+// a scene or prefab leaves empty, as a loaded scene would: lists, strings and serializable classes with
+// empty values, references with the scene's object of that type or a new child carrying it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -548,6 +549,12 @@ namespace UnityEngine
                 foreach (FieldInfo f in SerializedFields(b.GetType()))
                 {
                     Type type = f.FieldType;
+                    if (f.GetValue(b) == null && (type == typeof(string) || type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                        || (type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)))
+                    {
+                        f.SetValue(b, type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+                        continue;
+                    }
                     if (!(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) || type.IsAbstract || f.Name.StartsWith("<", StringComparison.Ordinal))
                         continue;
                     Object current = f.GetValue(b) as Object;
