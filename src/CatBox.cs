@@ -122,7 +122,7 @@ public class CatBox : Photon.PunBehaviour
             return;
         }
 
-        if (ownerTeam.Team != CharacterTeam.TeamAlignment.FFA && ownerTeam.Team == team.Team)
+        if (ownerTeam.Team != CharacterTeamType.NONE && ownerTeam.Team == team.Team)
         {
             return;
         }
