@@ -21,6 +21,9 @@ namespace UnityEngine
         public static string ContentPath = Path.Combine(AppContext.BaseDirectory, "data");
         public static string Version = "1.0.0";
         public static event Action FixedStepDone;
+        /// <summary>Called for each blank object the fill makes, with the field's type, so that the start
+        /// can give it the parts such an object has when made in the editor (a button's label).</summary>
+        public static Action<GameObject, Type> PlaceholderMade;
 
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -549,10 +552,10 @@ namespace UnityEngine
                 foreach (FieldInfo f in SerializedFields(b.GetType()))
                 {
                     Type type = f.FieldType;
-                    if (f.GetValue(b) == null && (type == typeof(string) || type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-                        || (type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)))
+                    object empty = f.GetValue(b) == null ? EmptyValue(type, 0) : null;
+                    if (empty != null)
                     {
-                        f.SetValue(b, type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+                        f.SetValue(b, empty);
                         continue;
                     }
                     if (!(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) || type.IsAbstract || f.Name.StartsWith("<", StringComparison.Ordinal))
@@ -563,6 +566,26 @@ namespace UnityEngine
                     f.SetValue(b, FindOrMake(b, f.Name, type, list));
                 }
             }
+        }
+
+        /// <summary>What a loaded scene holds for a serialized field it has no value for: "", an empty
+        /// list, or a serializable class whose own fields are so; null for references.</summary>
+        private static object EmptyValue(Type type, int depth)
+        {
+            if (type == typeof(string))
+                return "";
+            if (type.IsArray)
+                return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return Activator.CreateInstance(type);
+            if (depth > 5 || !type.IsClass || typeof(Object).IsAssignableFrom(type) || !type.IsDefined(typeof(SerializableAttribute), false)
+                || type.GetConstructor(Type.EmptyTypes) == null)
+                return null;
+            object made = Activator.CreateInstance(type);
+            foreach (FieldInfo f in SerializedFields(type))
+                if (f.GetValue(made) == null)
+                    f.SetValue(made, EmptyValue(f.FieldType, depth + 1));
+            return made;
         }
 
         private static int Depth(Transform t)
@@ -593,6 +616,8 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type))
                 return child.transform;
             Component made = child.AddComponent(type);
+            if (PlaceholderMade != null)
+                PlaceholderMade(child, type);
             if (made is MonoBehaviour && owner.gameObject.isPrefab)
                 list.Add((MonoBehaviour)made);
             return made;
