@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Player;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>A device for a test: a fresh data folder, the game started on it through the start,
+    /// and the start's commands to drive it as a player does.</summary>
+    public sealed class Device : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        private readonly StringWriter output = new StringWriter();
+        private readonly Commands commands;
+
+        public Device()
+        {
+            commands = new Commands(output);
+            Debug.ToConsole = false;
+            Start();
+        }
+
+        /// <summary>Starts the game again on the same folder, as a player reopening the app.</summary>
+        public void Start()
+        {
+            Player.Game.Start(Folder);
+        }
+
+        /// <summary>Runs the command lines and answers what they printed.</summary>
+        public string Run(params string[] lines)
+        {
+            output.GetStringBuilder().Clear();
+            foreach (string line in lines)
+                commands.Run(line);
+            return output.ToString();
+        }
+
+        public List<string> Screen()
+        {
+            return Commands.Screen();
+        }
+
+        /// <summary>Signs a new player in as a guest and accepts the privacy notice.</summary>
+        public void SignInAsGuest()
+        {
+            Run("wait 1", "tap UIPopupSelectAuthMethod.OnGuestButton", "wait 3");
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
