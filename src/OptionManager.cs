@@ -439,6 +439,7 @@ public class OptionManager : MonoBehaviour
 			// Language and post-effect mode are stored by enum name. Renaming a member makes
 			// Enum.Parse throw on stored values.
 			language = (LanguageModeType)Enum.Parse( typeof( LanguageModeType ), translationTarget );
+			SmartLocalization.LanguageManager.Instance.ChangeLanguage( translationTarget.Replace( "zh_cht", "zh-CHT" ).Replace( "zh_chs", "zh-CHS" ) );
 		}
 
 		if( PlayerPrefs.HasKey( "option_region_mode" ) )
