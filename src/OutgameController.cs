@@ -51,6 +51,10 @@ public class OutgameController : MonoBehaviour
     [SerializeField]
     private UIPopupGachaResult uiPopupGachaResult;
     [SerializeField]
+    private RectTransform gachaListParentTransform;
+    [SerializeField]
+    private Transform listItemGachaPrefab;
+    [SerializeField]
     private UIPopupRanking uiPopupRanking;
     [SerializeField]
     private UIPopupRankingResultPopup uiPopupRankingResult;
@@ -689,6 +693,23 @@ public class OutgameController : MonoBehaviour
     public void ShowShopPopup(int tabId)
     {
         uiPopupShop.OpenWithValues(tabId);
+        RefreshGachaList();
+    }
+
+    // The shop's own refresh leaves the gacha boxes out; they are listed from the catalog here.
+    private void RefreshGachaList()
+    {
+        foreach (ListItemGacha oldGacha in gachaListParentTransform.GetComponentsInChildren<ListItemGacha>(true))
+        {
+            Destroy(oldGacha.gameObject);
+        }
+
+        foreach (GachaModel gacha in ServerNetworkManager.Instance.CatalogInfo.GachaList)
+        {
+            Transform item = Instantiate(listItemGachaPrefab);
+            item.GetComponent<ListItemGacha>().UpdateEntity(gacha.Id, gacha.PaymentMethod, gacha.Price, gacha.OpenPeriod);
+            item.SetParent(gachaListParentTransform, false);
+        }
     }
 
     public void ShowRanking()

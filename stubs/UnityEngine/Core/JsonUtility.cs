@@ -168,7 +168,7 @@ namespace UnityEngine
 
         static bool FieldTypeOk(Meta m)
         {
-            return m.Kind != Kind.None && (m.Kind != Kind.Object || m.Serializable);
+            return m.Kind != Kind.None && (m.Kind != Kind.Object || m.Serializable || m.UnityObject);
         }
 
         static bool IsEngineBase(Type t)
@@ -280,7 +280,10 @@ namespace UnityEngine
                     WriteString(sb, (string)v ?? "");
                     break;
                 case Kind.Object:
-                    WriteObject(sb, m, v ?? New(m), pretty, indent, depth);
+                    if (m.UnityObject)
+                        sb.Append("{\"instanceID\":").Append(v == null ? 0 : ((Object)v).GetInstanceID()).Append('}');
+                    else
+                        WriteObject(sb, m, v ?? New(m), pretty, indent, depth);
                     break;
                 case Kind.List:
                 case Kind.Array:
@@ -395,7 +398,7 @@ namespace UnityEngine
                         default: return false;
                     }
                 case Kind.Object:
-                    if (e.ValueKind != JsonValueKind.Object) return false;
+                    if (e.ValueKind != JsonValueKind.Object || m.UnityObject) return false;
                     v = current ?? New(m);
                     ReadObject(e, m, v);
                     return true;
@@ -412,7 +415,7 @@ namespace UnityEngine
                         {
                             object x;
                             if (!TryRead(item, em, null, out x))
-                                x = em.Kind == Kind.String ? "" : em.Kind == Kind.Object && !em.Type.IsValueType ? New(em) : em.ValueDefault;
+                                x = em.Kind == Kind.String ? "" : em.Kind == Kind.Object && !em.Type.IsValueType && !em.UnityObject ? New(em) : em.ValueDefault;
                             if (m.Kind == Kind.Array) list[i++] = x;
                             else list.Add(x);
                         }

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>The shop popup's tabs and lists, and the shop's list item prefabs.</summary>
+    public static partial class Scenes
+    {
+        private static readonly string[] ShopTabs = { "Package", "Figure", "Item", "Gem", "Gold" };
+
+        /// <summary>Five tabs (package, figure, item, gem, gold), each a content object that holds its lists.</summary>
+        private static void BuildShop(UIPopupShop shop, OutgameController controller)
+        {
+            Transform group = Ui("~tapButtonGroup", shop.transform, typeof(GridLayoutGroup)).transform;
+            UITab tab = Ui("~uiTab", shop.transform, typeof(UITab)).GetComponent<UITab>();
+            List<UITab.TabButton> buttons = new List<UITab.TabButton>();
+            List<Transform> contents = new List<Transform>();
+            List<Text> titles = new List<Text>();
+            foreach (string name in ShopTabs)
+            {
+                GameObject button = Ui(name + " Tab", group, typeof(Image), typeof(Button));
+                Text title = Ui("~tapTitleText", button.transform, typeof(Text)).GetComponent<Text>();
+                buttons.Add(new UITab.TabButton { background = button.GetComponent<Image>(), text = title });
+                titles.Add(title);
+                contents.Add(Ui(name + " Content", shop.transform).transform);
+            }
+            Wire(tab, "tabButtons", buttons);
+            Wire(tab, "tabContents", contents);
+            Wire(shop, "uiTab", tab);
+            Wire(shop, "tapButtonGroup", group);
+            Wire(shop, "tapTitleText", titles);
+
+            ShopPart(shop, "packageListParentTransform", contents[0]);
+            ShopPart(shop, "packageSandboxListParentTransform", contents[0]);
+            ShopPart(shop, "figureListParentTransform", contents[1]);
+            ShopPart(shop, "remainFigureRefreshTimeText", contents[1], typeof(Text));
+            Transform gachaList = Ui("~gachaListParentTransform", contents[1]).transform;
+            Wire(controller, "gachaListParentTransform", gachaList);
+            Wire(controller, "listItemGachaPrefab", Prefab("ListItemGacha"));
+            ShopPart(shop, "boosterListParentTransform", contents[2]);
+            foreach (string field in new[] { "adsLeftTimeText", "unlimitedRespawnText", "respawnTicketText", "figure2xText", "gold2xText" })
+                ShopPart(shop, field, contents[2], typeof(Text));
+            Transform overlay = ShopPart(shop, "vipOverlay", contents[2]);
+            ShopPart(shop, "vipOverlayText", overlay, typeof(Text));
+            ShopPart(shop, "gemListParentTransform", contents[3]);
+            ShopPart(shop, "goldListParentTransform", contents[4]);
+            List<Text> noItemTexts = new List<Text>
+            {
+                Ui("~noItemText", contents[0], typeof(Text)).GetComponent<Text>(),
+                Ui("~noItemText", contents[3], typeof(Text)).GetComponent<Text>(),
+                Ui("~noItemText", contents[0], typeof(Text)).GetComponent<Text>(),
+            };
+            Wire(shop, "noItemTextList", noItemTexts);
+        }
+
+        /// <summary>A part of the shop named after its field, under its tab's content.</summary>
+        private static Transform ShopPart(UIPopupShop shop, string field, Transform parent, System.Type component = null)
+        {
+            GameObject go = component == null ? Ui("~" + field, parent) : Ui("~" + field, parent, component);
+            Wire(shop, field, component == null ? (object)go.transform : go.GetComponent(component));
+            return go.transform;
+        }
+
+        /// <summary>The shop's list items that need more than the fill gives: a titled ad button, the grade and price icons.</summary>
+        private static void RegisterShopPrefabs()
+        {
+            Engine.RegisterPrefab("ListItemGem", () =>
+            {
+                GameObject item = Ui("ListItemGem", null, typeof(ListItemGem));
+                Transform adButton = Ui("~adButton", item.transform, typeof(Button)).transform;
+                Ui("Text", adButton, typeof(Text));
+                Wire(item.GetComponent<ListItemGem>(), "adButton", adButton);
+                return item;
+            });
+            Engine.RegisterPrefab("ListItemFigureShop", () =>
+            {
+                GameObject item = Ui("ListItemFigureShop", null, typeof(ListItemFigureShop));
+                ListItemFigureShop figure = item.GetComponent<ListItemFigureShop>();
+                Wire(figure, "gradeImageList", Sprites("grade_normal", "grade_rare", "grade_elite", "grade_heroic"));
+                Wire(figure, "buttonIconImageList", Sprites("icon_gem", "icon_gold"));
+                return item;
+            });
+            ItemPrefab<ListItemGacha>();
+            Engine.RegisterPrefab("ListItemPlusIcon", () => Ui("ListItemPlusIcon", null, typeof(Image)));
+            Engine.RegisterPrefab("ListItemNormalPackage", () =>
+            {
+                GameObject item = Ui("ListItemNormalPackage", null, typeof(ListItemNormalPackage));
+                ListItemNormalPackage package = item.GetComponent<ListItemNormalPackage>();
+                Wire(package, "listItemNormalPackageRewardPrefab", Prefab("ListItemNormalPackageReward"));
+                Wire(package, "listItemPlusIconPrefab", Prefab("ListItemPlusIcon"));
+                Wire(package, "itemIconList", Sprites("icon_gem", "icon_gold", "icon_figure"));
+                return item;
+            });
+            Engine.RegisterPrefab("ListItemSubscriptionPackage", () =>
+            {
+                GameObject item = Ui("ListItemSubscriptionPackage", null, typeof(ListItemSubscriptionPackage));
+                List<GameObject> rewards = new List<GameObject>();
+                List<Text> rewardTexts = new List<Text>();
+                for (int i = 0; i < 6; i++)
+                {
+                    GameObject reward = Ui("~rewardList", item.transform);
+                    rewards.Add(reward);
+                    rewardTexts.Add(Ui("~rewardTextList", reward.transform, typeof(Text)).GetComponent<Text>());
+                }
+                Wire(item.GetComponent<ListItemSubscriptionPackage>(), "rewardList", rewards);
+                Wire(item.GetComponent<ListItemSubscriptionPackage>(), "rewardTextList", rewardTexts);
+                return item;
+            });
+        }
+
+        private static List<Sprite> Sprites(params string[] names)
+        {
+            List<Sprite> sprites = new List<Sprite>();
+            foreach (string name in names)
+                sprites.Add(Resources.Load<Sprite>(name));
+            return sprites;
+        }
+    }
+}
