@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -47,6 +48,32 @@ namespace Game.Tests
                 Assert.Equal(40, Inventory.GemCount);
                 Assert.True(Inventory.GoldBoosterEndTime > 0);
                 Assert.NotEqual("~gold2xText: 00:00", device.Screen().Find(line => line.StartsWith("~gold2xText")));
+            }
+        }
+
+        [Fact]
+        public void GachaBoxesOpenWithGemsAndFreeAfterAnAdAndTheFiguresGoToTheInventory()
+        {
+            using (Device device = new Device())
+            {
+                EnterLobby(device);
+                RedeemWelcomeCoupon(device);
+                device.Run("tap UIViewOutgameMain.OnShopButtonClick 1", "wait 1", "tap ListItemGacha#3.OnGachaButton", "wait 1");
+                Assert.Contains("~contentText: Not enough gems.", device.Screen());
+
+                device.Run("tap UIPopupAlert.OnAcceptButton", "wait 1", "tap ListItemGacha#2.OnGachaButton", "wait 6");
+                Assert.Equal(0, Inventory.GemCount);
+                Assert.Equal(30, Inventory.OwnedDebrisList.Sum(n => n.Count));
+                List<string> screen = device.Screen();
+                Assert.Contains("~titleText: You got", screen);
+                Assert.Contains(screen, line => line.StartsWith("~characterCountText: x") && line != "~characterCountText: x0");
+
+                device.Run("tap UIPopupGachaResult.OnConfirmButton", "wait 2", "tap ListItemGacha#1.OnGachaButton", "wait 6");
+                Assert.Equal(40, Inventory.OwnedDebrisList.Sum(n => n.Count));
+                Assert.True(Inventory.LastOpenTime > 0);
+                Assert.Contains("~titleText: You got", device.Screen());
+                device.Run("tap UIPopupGachaResult.OnConfirmButton", "wait 2");
+                Assert.Contains(device.Screen(), line => line.StartsWith("~silderText: 03:59:"));
             }
         }
     }
