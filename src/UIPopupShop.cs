@@ -778,7 +778,7 @@ public class UIPopupShop : UIPopup
 
     public void OnFigureShopRefresh()
     {
-        FindObjectOfType<UIPopupFigureShopRefresh>().Open();
+        FindObjectOfType<UIPopupFigureShopRefresh>(true).Open();
     }
     
     public void OnPurchasePackage(string id, string packageName)

@@ -15,10 +15,10 @@ namespace Game.Tests
                 "tap UIPopupNotice.Close", "wait 1");
         }
 
-        /// <summary>The coupon WELCOME's 100 gems, redeemed as the coupon popup does.</summary>
-        private static void RedeemWelcomeCoupon(Device device)
+        /// <summary>A coupon (WELCOME: 100 gems, GOLDRUSH: 5000 gold), redeemed as the coupon popup does.</summary>
+        private static void RedeemCoupon(Device device, string code = "WELCOME")
         {
-            UnityEngine.Object.FindObjectOfType<OutgameController>().RedeemCoupon("WELCOME", null);
+            UnityEngine.Object.FindObjectOfType<OutgameController>().RedeemCoupon(code, null);
             device.Run("wait 1", "tap UIPopupAlert.OnAcceptButton", "wait 1");
         }
 
@@ -37,7 +37,7 @@ namespace Game.Tests
                 Assert.Contains("~contentText: Not enough gems.", device.Screen());
                 device.Run("tap UIPopupAlert.OnAcceptButton", "wait 1");
 
-                RedeemWelcomeCoupon(device);
+                RedeemCoupon(device);
                 device.Run("tap UIPopupShop.OnTapButtonClicked 4", "wait 1", "tap ListItemGold#1.OnPurchaseButton", "wait 1");
                 List<string> screen = device.Screen();
                 Assert.Contains("~contentText: Thank you!", screen);
@@ -57,7 +57,7 @@ namespace Game.Tests
             using (Device device = new Device())
             {
                 EnterLobby(device);
-                RedeemWelcomeCoupon(device);
+                RedeemCoupon(device);
                 device.Run("tap UIViewOutgameMain.OnShopButtonClick 1", "wait 1", "tap ListItemGacha#3.OnGachaButton", "wait 1");
                 Assert.Contains("~contentText: Not enough gems.", device.Screen());
 
@@ -74,6 +74,47 @@ namespace Game.Tests
                 Assert.Contains("~titleText: You got", device.Screen());
                 device.Run("tap UIPopupGachaResult.OnConfirmButton", "wait 2");
                 Assert.Contains(device.Screen(), line => line.StartsWith("~silderText: 03:59:"));
+            }
+        }
+
+        [Fact]
+        public void FiguresAreBoughtFreeAfterAnAdWithGoldAndGemsAndTheFigureShopRefreshes()
+        {
+            using (Device device = new Device())
+            {
+                EnterLobby(device);
+                RedeemCoupon(device);
+                RedeemCoupon(device, "GOLDRUSH");
+                device.Run("tap UIViewOutgameMain.OnShopButtonClick 1", "wait 1");
+                List<MyFigureShopModel> offers = Inventory.MyFigureShopList.OrderBy(n => n.PaymentType).ThenBy(n => n.Price).ToList();
+                Assert.Equal(new[] { PaymentMethodType.FREE, PaymentMethodType.GOLD, PaymentMethodType.GEM }, offers.Select(n => n.PaymentType));
+
+                for (int i = 1; i <= 3; i++)
+                {
+                    device.Run("tap ListItemFigureShop#" + i + ".OnPurchaseButton", "wait 4");
+                    Assert.Contains("~titleText: You got", device.Screen());
+                    Assert.Contains("~characterCountText: x" + offers[i - 1].Count, device.Screen());
+                    device.Run("tap UIPopupGachaResult.OnConfirmButton", "wait 2");
+                }
+                Assert.True(offers.All(n => n.IsSoldOut));
+                Assert.Equal(5000 - offers[1].Price, Inventory.GoldCount);
+                Assert.Equal(100 - offers[2].Price, Inventory.GemCount);
+                Assert.Equal(offers.Sum(n => n.Count), Inventory.OwnedDebrisList.Sum(n => n.Count));
+
+                device.Run("tap UIPopupShop.OnFigureShopRefresh", "wait 1", "tap UIPopupFigureShopRefresh.OnAdButtonClicked", "wait 1");
+                Assert.True(Inventory.MyFigureShopList.All(n => !n.IsSoldOut));
+                Assert.Equal(100 - offers[2].Price, Inventory.GemCount);
+
+                device.Run("tap UIPopupShop.OnFigureShopRefresh", "wait 1", "tap UIPopupFigureShopRefresh.OnGemButtonClicked", "wait 1");
+                Assert.Equal(100 - offers[2].Price - 20, Inventory.GemCount);
+                Assert.Contains(device.Screen(), line => line.StartsWith("~remainFigureRefreshTimeText: 05:59:5"));
+
+                List<MyFigureShopModel> before = Inventory.MyFigureShopList;
+                Inventory.NextRefreshFigureShopTime = 0;
+                device.Run("wait 2");
+                Assert.NotSame(before, Inventory.MyFigureShopList);
+                Assert.Equal(100 - offers[2].Price - 20, Inventory.GemCount);
+                Assert.Contains(device.Screen(), line => line.StartsWith("~remainFigureRefreshTimeText: 05:59:5"));
             }
         }
     }

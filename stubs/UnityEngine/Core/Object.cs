@@ -161,6 +161,11 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
+        {
+            return (T)Engine.FindObjects(typeof(T), includeInactive).FirstOrDefault();
+        }
+
         public static Object FindObjectOfType(Type type)
         {
             return Engine.FindObjects(type).FirstOrDefault();
