@@ -117,5 +117,37 @@ namespace Game.Tests
                 Assert.Contains(device.Screen(), line => line.StartsWith("~remainFigureRefreshTimeText: 05:59:5"));
             }
         }
+
+        [Fact]
+        public void CashGoodsPackagesPassesAndSubscriptionsEndCanceledUnpaidAndRestoreGrantsNothing()
+        {
+            using (Device device = new Device())
+            {
+                EnterLobby(device);
+                string inventory = Inventory.ToJson();
+                string[] purchases =
+                {
+                    "tap UIPopupShop.OnTapButtonClicked 3", "tap ListItemGem#2.OnPurchaseButton",
+                    "tap UIPopupShop.OnTapButtonClicked 0", "tap ListItemNormalPackage#1.OnPurchaseButton",
+                    "tap UIPopupShop.OnTapButtonClicked 0", "tap ListItemVIPPackage.OnPurchaseButton",
+                    "tap UIPopupShop.OnTapButtonClicked 0", "tap ListItemSubscriptionPackage#2.OnPurchaseButton",
+                };
+                device.Run("tap UIViewOutgameMain.OnShopButtonClick 3", "wait 1");
+                for (int i = 0; i < purchases.Length; i += 2)
+                {
+                    string output = device.Run(purchases[i], "wait 1", purchases[i + 1], "wait 1");
+                    Assert.Equal("", output);
+                    Assert.Contains("~contentText: The purchase was canceled.", device.Screen());
+                    device.Run("tap UIPopupAlert.OnAcceptButton", "wait 1");
+                }
+                Assert.Equal(inventory, Inventory.ToJson());
+                Assert.False(ServerNetworkManager.Instance.IsVIPPassOwned);
+
+                device.Run("tap ListItemVIPPackage.OnRestoreButton", "wait 1");
+                Assert.Equal(inventory, Inventory.ToJson());
+                Assert.False(UIManager.Instance.IsCanvasShowing("Loading Canvas"));
+                Assert.Contains("~itemNameText: Basic pass", device.Screen());
+            }
+        }
     }
 }
