@@ -149,5 +149,30 @@ namespace Game.Tests
                 Assert.Contains("~itemNameText: Basic pass", device.Screen());
             }
         }
+
+        [Fact]
+        public void TheOfferWallOpensAndEarnsNothingWithoutAnOfferDone()
+        {
+            List<string> shown = new List<string>();
+            TapjoyUnity.TJPlacement.OnContentShowHandler onShow = placement => shown.Add(placement.GetName());
+            TapjoyUnity.TJPlacement.OnContentShow += onShow;
+            try
+            {
+                using (Device device = new Device())
+                {
+                    EnterLobby(device);
+                    device.Run("tap UIViewOutgameMain.OnShopButtonClick 3", "wait 1", "tap ListItemGem#1.OnAdButton", "wait 5");
+                    Assert.Equal(new[] { "Main Menu" }, shown);
+                    Assert.True(TapjoyUnity.Tapjoy.IsConnected);
+                    Assert.Equal(0, Inventory.GemCount);
+                    Assert.Contains("~gemText: 0", device.Screen());
+                    Assert.False(UIManager.Instance.IsCanvasShowing("Loading Canvas"));
+                }
+            }
+            finally
+            {
+                TapjoyUnity.TJPlacement.OnContentShow -= onShow;
+            }
+        }
     }
 }
