@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    /// <summary>The shop popup's tabs and lists, and the shop's list item prefabs.</summary>
+    /// <summary>The shop and ranking popups' tabs and lists, and the shop's list item prefabs.</summary>
     public static partial class Scenes
     {
         private static readonly string[] ShopTabs = { "Package", "Figure", "Item", "Gem", "Gold" };
@@ -54,12 +54,54 @@ namespace Player
             Wire(shop, "noItemTextList", noItemTexts);
         }
 
-        /// <summary>A part of the shop named after its field, under its tab's content.</summary>
-        private static Transform ShopPart(UIPopupShop shop, string field, Transform parent, System.Type component = null)
+        /// <summary>A part of a popup named after its field, under its tab's content.</summary>
+        private static Transform ShopPart(Component popup, string field, Transform parent, System.Type component = null)
         {
             GameObject go = component == null ? Ui("~" + field, parent) : Ui("~" + field, parent, component);
-            Wire(shop, field, component == null ? (object)go.transform : go.GetComponent(component));
+            Wire(popup, field, component == null ? (object)go.transform : go.GetComponent(component));
             return go.transform;
+        }
+
+        /// <summary>Three tabs: the world and region tabs show the same table with their own rows; the hall of fame its own.</summary>
+        private static void BuildRanking(UIPopupRanking ranking)
+        {
+            Transform table = Ui("Ranking Content", ranking.transform).transform;
+            Transform hallOfFame = Ui("Hall Of Fame Content", ranking.transform).transform;
+            List<UIPopupRanking.TabButton> buttons = new List<UIPopupRanking.TabButton>();
+            foreach (string name in new[] { "World", "Region", "Hall Of Fame" })
+            {
+                GameObject button = Ui(name + " Tab", ranking.transform, typeof(Image), typeof(Button));
+                buttons.Add(new UIPopupRanking.TabButton
+                {
+                    background = button.GetComponent<Image>(),
+                    icon = Ui("Icon", button.transform, typeof(Image)).GetComponent<Image>(),
+                    button = button.GetComponent<Button>(),
+                });
+            }
+            Wire(ranking, "tabButtons", buttons);
+            Wire(ranking, "tabContents", new List<Transform> { table, table, hallOfFame });
+            Wire(ranking, "backgroundColorList", Sprites("grade_normal", "grade_rare", "grade_elite", "grade_heroic"));
+
+            foreach (string field in new[] { "titleText", "lastSeasonRankingTitleText", "firstSeasonRankingInfoText", "noLastRankingText", "myRankingTitleText" })
+                ShopPart(ranking, field, table, typeof(Text));
+            ShopPart(ranking, "lastRankingProfileListParentTransform", table);
+            ShopPart(ranking, "rankingProfileListParentTransform", table);
+            Transform lastRankingButton = ShopPart(ranking, "lastRankingButton", table, typeof(Button));
+            ShopPart(ranking, "lastSeasonRankingShowButtonText", lastRankingButton, typeof(Text));
+            Transform without = Ui("~withoutDataFormat", table).transform;
+            Wire(ranking, "withoutDataFormat", without.gameObject);
+            ShopPart(ranking, "noMyRankingText", without, typeof(Text));
+            Transform with = Ui("~withDataFormat", table).transform;
+            Wire(ranking, "withDataFormat", with.gameObject);
+            foreach (string field in new[] { "rankNumber", "nickname", "kdaInfo", "score" })
+                ShopPart(ranking, field, with, typeof(Text));
+            ShopPart(ranking, "usedCharacter", with, typeof(Image));
+            ShopPart(ranking, "usedCharacterBackgroundImage", with, typeof(Image));
+
+            ShopPart(ranking, "hallOfFameTitleText", hallOfFame, typeof(Text));
+            ShopPart(ranking, "top5RankingProfileListParentTransform", hallOfFame);
+            Wire(ranking, "leftButton", Ui("~leftButton", hallOfFame, typeof(Button)).gameObject);
+            Wire(ranking, "rightButton", Ui("~rightButton", hallOfFame, typeof(Button)).gameObject);
         }
 
         /// <summary>The shop's list items that need more than the fill gives: a titled ad button, the grade and price icons.</summary>

@@ -174,5 +174,68 @@ namespace Game.Tests
                 TapjoyUnity.TJPlacement.OnContentShow -= onShow;
             }
         }
+
+        /// <summary>A finished team match reported as the lobby reports it: its trophies are the ranking score.</summary>
+        private static void FinishTeamMatch(Device device, int trophies)
+        {
+            BattleResult result = new BattleResult();
+            result.CharacterStatList.Add(new StatModel { CharacterId = "character_001_soldier", KillCount = 4, DeathCount = 2, IngameBestScore = 30 });
+            PlayerInfoManager.Instance.lastBattleResult = result;
+            PlayerInfoManager.Instance.lastBattleGameplayMode = GameplayModeType.TEAM_DEATHMATCH;
+            PlayerInfoManager.Instance.lastTeamBattleTrophyIncrement = trophies;
+            bool reported = false;
+            ServerNetworkManager.Instance.ReportGameComplete(() => reported = true, () => { });
+            device.Run("wait 1");
+            Assert.True(reported);
+            PlayerInfoManager.Instance.lastBattleResult = null;
+        }
+
+        [Fact]
+        public void RankingShowsMyRankAndTheLastSeasonAndTheSeasonRewardIsClaimed()
+        {
+            using (Device device = new Device())
+            {
+                EnterLobby(device);
+                FinishTeamMatch(device, 12);
+                device.Run("tap UIViewOutgameMain.OnRankingButtonClick", "wait 1");
+                List<string> screen = device.Screen();
+                Assert.Contains("~titleText: World ranking: season 1", screen);
+                Assert.Contains("~rankNumber: 1", screen);
+                Assert.Contains("~score: 12", screen);
+                Assert.Contains("~kdaInfo: : 2.00", screen);
+                device.Run("tap UIPopupRanking.OnTabButton 1", "wait 1");
+                Assert.Contains("~titleText: Region ranking: season 1", device.Screen());
+                Assert.Contains("~rankNumber: 1", device.Screen());
+                device.Run("tap UIPopupRanking.OnTabButton 2", "wait 1");
+                Assert.Contains("~contentText: This is the first season.", device.Screen());
+
+                string seasonFile = System.IO.Path.Combine(device.Folder, "backend", "season.json");
+                long start = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 2419200 - 60;
+                System.IO.File.WriteAllText(seasonFile, "{ \"season\": 1, \"start\": " + start + ", \"length\": 2419200 }");
+                device.Start();
+                device.Run("wait 3");
+                screen = device.Screen();
+                Assert.Contains("~myWorldRankingScoreText: #1", screen);
+                Assert.Contains("~myBestRankingScoreText: 12", screen);
+                int gems = Inventory.GemCount;
+                RankingRewardModel reward = ServerNetworkManager.Instance.BalanceInfo.RankingRewardList.First(n => n.RewardTier == 0);
+                device.Run("tap UIPopupRankingResultPopup.OnRecevieButtonClicked", "wait 1");
+                Assert.Equal(gems + reward.RewardItems.Where(n => n.ItemCode == "gem").Sum(n => n.Count), Inventory.GemCount);
+                Assert.Equal(2, ServerNetworkManager.Instance.UserInfo.LastParticipatedSeason);
+
+                device.Run("tap UIPopupNotice.Close", "wait 1", "tap UIViewOutgameMain.OnRankingButtonClick", "wait 1");
+                screen = device.Screen();
+                Assert.Contains("~titleText: World ranking: season 2", screen);
+                Assert.Contains("~noMyRankingText: No ranking yet.", screen);
+                device.Run("tap UIPopupRanking.OnTabButton 2", "wait 1");
+                Assert.Contains("~hallOfFameTitleText: Hall of fame: season 1", device.Screen());
+                Assert.Contains("~nickname: Tester", device.Screen());
+                device.Run("tap UIPopupRanking.OnTabButton 0", "wait 1", "tap UIPopupRanking.OnShowLastSeasonWorldRankingTableButtonClicked", "wait 1");
+                screen = device.Screen();
+                Assert.Contains("~backButtonText: Back", screen);
+                Assert.Contains("~rankNumber: 1", screen);
+                Assert.Contains("~nickname: Tester", screen);
+            }
+        }
     }
 }
