@@ -69,12 +69,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NicknameMustBeTwoOrMoreLettersOrDigits()
+        public void NicknameCannotBeSkippedAndMustBeTwoOrMoreLettersOrDigits()
         {
             using (Device device = new Device())
             {
                 device.Run("wait 1", "tap UIPopupSelectAuthMethod.OnGuestButton", "wait 3",
                     "tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1");
+
+                device.Run("key Escape", "wait 1");
+                Assert.Contains("~titleText: Nickname", device.Screen());
 
                 foreach (string wrong in new[] { "a", "ab$" })
                 {
@@ -135,12 +138,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ServerIsSelectedBeforeTheFirstBattleAndInTheOptions()
+        public void ServerIsSelectedBeforeTheFirstBattleUnlessClosedAndInTheOptions()
         {
             using (Device device = new Device())
             {
                 EnterLobby(device);
                 PlayerPrefs.SetInt("tutorial_complete", 1);
+
+                device.Run("tap UIViewOutgameMain.OnBattleButtonClick", "wait 1", "tap ListItemServer#3.OnSelectButtonClick", "wait 1", "tap UIPopupServer.Close", "wait 1");
+                Assert.Equal(OptionManager.ServerModeType.AUTO, OptionManager.Instance.Server);
+                Assert.False(PlayerPrefs.HasKey("server_selection_complete"));
 
                 device.Run("tap UIViewOutgameMain.OnBattleButtonClick", "wait 1", "tap ListItemServer#3.OnSelectButtonClick", "wait 1", "tap UIPopupServer.OnStartButton", "wait 1");
 
