@@ -80,7 +80,7 @@ namespace Player
             }
             Wire(ranking, "tabButtons", buttons);
             Wire(ranking, "tabContents", new List<Transform> { table, table, hallOfFame });
-            Wire(ranking, "backgroundColorList", Sprites("grade_normal", "grade_rare", "grade_elite", "grade_heroic"));
+            Wire(ranking, "backgroundColorList", Sprites("rank background", 4));
 
             foreach (string field in new[] { "titleText", "lastSeasonRankingTitleText", "firstSeasonRankingInfoText", "noLastRankingText", "myRankingTitleText" })
                 ShopPart(ranking, field, table, typeof(Text));
@@ -119,8 +119,8 @@ namespace Player
             {
                 GameObject item = Ui("ListItemFigureShop", null, typeof(ListItemFigureShop));
                 ListItemFigureShop figure = item.GetComponent<ListItemFigureShop>();
-                Wire(figure, "gradeImageList", Sprites("grade_normal", "grade_rare", "grade_elite", "grade_heroic"));
-                Wire(figure, "buttonIconImageList", Sprites("icon_gem", "icon_gold"));
+                Wire(figure, "gradeImageList", Sprites("rank background", 4));
+                Wire(figure, "buttonIconImageList", Sprites("price icon", 2));
                 return item;
             });
             ItemPrefab<ListItemGacha>();
@@ -131,7 +131,7 @@ namespace Player
                 ListItemNormalPackage package = item.GetComponent<ListItemNormalPackage>();
                 Wire(package, "listItemNormalPackageRewardPrefab", Prefab("ListItemNormalPackageReward"));
                 Wire(package, "listItemPlusIconPrefab", Prefab("ListItemPlusIcon"));
-                Wire(package, "itemIconList", Sprites("icon_gem", "icon_gold", "icon_figure"));
+                Wire(package, "itemIconList", Sprites("reward icon", 3));
                 return item;
             });
             Engine.RegisterPrefab("ListItemSubscriptionPackage", () =>
@@ -149,14 +149,6 @@ namespace Player
                 Wire(item.GetComponent<ListItemSubscriptionPackage>(), "rewardTextList", rewardTexts);
                 return item;
             });
-        }
-
-        private static List<Sprite> Sprites(params string[] names)
-        {
-            List<Sprite> sprites = new List<Sprite>();
-            foreach (string name in names)
-                sprites.Add(Resources.Load<Sprite>(name));
-            return sprites;
         }
     }
 }
