@@ -15,11 +15,11 @@ namespace Game.Tests
                 "tap UIPopupNotice.Close", "wait 1");
         }
 
-        /// <summary>A coupon (WELCOME: 100 gems, GOLDRUSH: 5000 gold), redeemed as the coupon popup does.</summary>
+        /// <summary>A coupon typed into the coupon popup (WELCOME: 100 gems, GOLDRUSH: 5000 gold).</summary>
         private static void RedeemCoupon(Device device, string code = "WELCOME")
         {
-            UnityEngine.Object.FindObjectOfType<OutgameController>().RedeemCoupon(code, null);
-            device.Run("wait 1", "tap UIPopupAlert.OnAcceptButton", "wait 1");
+            device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField " + code, "tap UIPopupCoupon.OnAcceptButton", "wait 1",
+                "tap UIPopupAlert.OnAcceptButton", "wait 1");
         }
 
         private static InventoryModel Inventory
