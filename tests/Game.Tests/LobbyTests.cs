@@ -15,7 +15,7 @@ namespace Game.Tests
             {
                 OpenHero(device, 4);
                 Assert.Contains("~characterLastName: Jumper", device.Screen());
-                Assert.Contains("levelupGoldText: 5000", device.Screen());
+                Assert.Contains("~levelupGoldText: 5000", device.Screen());
                 device.Run("tap UIPopupCharacterInfo.OnLevelUpButtonClicked", "wait 1");
                 Assert.Contains("~contentText: Not enough gold", device.Screen());
                 device.Run("tap UIPopupAlert.OnCancelButton", "wait 1", "tap UIPopupCharacterInfo.Close", "wait 1");
@@ -30,7 +30,7 @@ namespace Game.Tests
                 Assert.Contains(inventory.PurchasedCharacterList, n => n.Id == "character_005_jumper" && n.Level == 1);
                 Assert.Equal(0, inventory.GoldCount);
                 device.Run("tap UIPopupUnlockCharacter.OnConfirmButton", "wait 3");
-                Assert.Contains("levelupButtonWithGoldText: Level up", device.Screen());
+                Assert.Contains("~levelupButtonWithGoldText: Level up", device.Screen());
 
                 device.Run("tap ListItemCharacterProfile#1.OnCharItemClicked", "wait 1", "tap UIPopupCharacterInfo.OnLevelUpButtonClicked", "wait 1");
                 List<string> screen = device.Screen();
@@ -54,7 +54,7 @@ namespace Game.Tests
                 Assert.Contains("~skillName: Grenade", screen);
                 Assert.Contains("~skillName: Armor", screen);
                 Assert.Contains("~skillTypeText: Active", screen);
-                Assert.Equal(2, screen.Count(n => n == "~skillLevelText: Lv 1"));
+                Assert.Contains("~skillDesc: Take less damage.", screen);
             }
         }
 
@@ -200,8 +200,8 @@ namespace Game.Tests
                 Assert.Equal(0.5f, options.VerticalAimSpeed, 3);
                 Assert.True(options.IsJoystickLocked);
                 device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UITab.OnTabButton 2");
-                Assert.Contains("frameRateDropDownLabel: 30f", device.Screen());
-                Assert.Contains("resolutionDropDownLabel: 320 DPI", device.Screen());
+                Assert.Contains("~frameRateDropDownLabel: 30f", device.Screen());
+                Assert.Contains("~resolutionDropDownLabel: 320 DPI", device.Screen());
             }
         }
 
