@@ -27,21 +27,6 @@ namespace UnityEngine.Events
             return listeners.ToArray();
         }
 
-        public int GetPersistentEventCount()
-        {
-            return listeners.Count;
-        }
-
-        public Object GetPersistentTarget(int index)
-        {
-            return listeners[index].Target as Object;
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            return listeners[index].Method.Name;
-        }
-
         public int ListenerCount
         {
             get { return listeners.Count; }
