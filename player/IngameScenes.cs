@@ -78,7 +78,7 @@ namespace Player
             Wire(fixedHud, "crosshairList", crosshairs);
             Wire(fixedHud, "crosshairToExpandList", expands);
             Wire(fixedHud, "teamInfotextColorList", new List<Color> { Color.blue, Color.red });
-            Wire(fixedHud, "weaponIconList", new List<Sprite> { Resources.Load<Sprite>("weapon_default") });
+            Wire(fixedHud, "weaponIconList", WeaponIcons());
             Wire(fixedHud, "skillImageList", new List<Sprite> { Resources.Load<Sprite>("skill_default") });
             Wire(fixedHud, "skillIconColorSet", new List<Color> { Color.red, Color.blue, Color.green });
             Wire(fixedHud, "skillBackgroundColorSet", new List<Color> { Color.red, Color.blue, Color.green });
@@ -87,11 +87,9 @@ namespace Player
             UIViewRespawnHUD respawn = Ui("UIViewRespawnHUD", respawnCanvas, typeof(UIViewRespawnHUD)).GetComponent<UIViewRespawnHUD>();
             Wire(respawn, "characterProfilePrefab", Prefab("ListItemIngameProfile"));
             Wire(respawn, "figurePrefab", Prefab("ListItemFigure"));
+            Wire(respawn, "characterProfileListParent", Ui("Character Profiles", respawn.transform, typeof(GridLayoutGroup)).transform);
             Wire(respawn, "itemList", Items<ListItemRank>(Ui("Ranks", respawn.transform).transform, 8));
-            Wire(respawn, "thumbnailBackgroundList", new List<Sprite>
-            {
-                Resources.Load<Sprite>("thumbnail_normal"), Resources.Load<Sprite>("thumbnail_rare"), Resources.Load<Sprite>("thumbnail_elite"),
-            });
+            Wire(respawn, "thumbnailBackgroundList", RankBackgrounds());
 
             Transform waitingCanvas = Canvas("Respawn Waiting HUD Canvas", root, false).transform;
             UIViewRespawnWaitingHUD waiting = Ui("UIViewRespawnWaitingHUD", waitingCanvas, typeof(UIViewRespawnWaitingHUD)).GetComponent<UIViewRespawnWaitingHUD>();
@@ -114,7 +112,10 @@ namespace Player
 
             Transform feedCanvas = Canvas("Feed Canvas", root).transform;
             UIViewFeed feed = Ui("UIViewFeed", feedCanvas, typeof(UIViewFeed)).GetComponent<UIViewFeed>();
-            Wire(feed, "feedList", Items<ListItemFeed, ListItemFeedKill>(feed.transform, 4));
+            List<ListItemFeed> feedItems = Items<ListItemFeed, ListItemFeedKill>(feed.transform, 4);
+            foreach (ListItemFeed item in feedItems)
+                Wire(item, "weaponIconList", WeaponIcons());
+            Wire(feed, "feedList", feedItems);
 
             Transform skillCanvas = Canvas("Skill Selection Canvas", root).transform;
             UIViewSkillSelection skills = Ui("UIViewSkillSelection", skillCanvas, typeof(UIViewSkillSelection)).GetComponent<UIViewSkillSelection>();
@@ -130,6 +131,23 @@ namespace Player
             Wire(skills, "skillDescriptionParent", description.transform);
             Wire(skills, "skillDescriptionText", Ui("Description Text", description.transform, typeof(Text)).GetComponent<Text>());
             Wire(skills, "skillBackgroundColorList", new List<Color> { Color.red, Color.blue, Color.green });
+        }
+
+        /// <summary>One backdrop per CharacterType, in its order.</summary>
+        private static List<Sprite> RankBackgrounds()
+        {
+            List<Sprite> backgrounds = new List<Sprite>();
+            foreach (string rank in Enum.GetNames(typeof(CharacterType)))
+                backgrounds.Add(Resources.Load<Sprite>("thumbnail_" + rank.ToLowerInvariant()));
+            return backgrounds;
+        }
+
+        private static List<Sprite> WeaponIcons()
+        {
+            List<Sprite> icons = new List<Sprite>();
+            foreach (string weapon in new[] { "weapon_rifle", "weapon_sword", "weapon_launcher", "weapon_missile", "weapon_grenade" })
+                icons.Add(Resources.Load<Sprite>(weapon));
+            return icons;
         }
 
         /// <summary>count UI children carrying T, as a list.</summary>
@@ -206,7 +224,12 @@ namespace Player
         #region Prefabs
         private static void RegisterHudPrefabs()
         {
-            ItemPrefab<ListItemIngameProfile>();
+            Engine.RegisterPrefab("ListItemIngameProfile", () =>
+            {
+                GameObject go = Ui("ListItemIngameProfile", null, typeof(ListItemIngameProfile));
+                Wire(go.GetComponent<ListItemIngameProfile>(), "backgroundColorList", RankBackgrounds());
+                return go;
+            });
             ItemPrefab<ListItemFigure>();
             ItemPrefab<FloatingHUDItemHP>();
             ItemPrefab<FloatingHUDItemHP>("FloatingHUDItemAdditionalHP");
