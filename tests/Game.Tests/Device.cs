@@ -41,7 +41,7 @@ namespace Game.Tests
             return Commands.Screen();
         }
 
-        /// <summary>Signs a new player in as a guest and accepts the privacy notice.</summary>
+        /// <summary>Signs a new player in as a guest; the privacy notice is then open.</summary>
         public void SignInAsGuest()
         {
             Run("wait 1", "tap UIPopupSelectAuthMethod.OnGuestButton", "wait 3");
