@@ -441,6 +441,7 @@ namespace Player
                 loadout.weaponList = new List<Weapon> { Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray") };
                 SkillIndirectAttack grenade = Add<SkillIndirectAttack>(loadout.transform, "active_grenade_001_soldier");
                 Wire(grenade, "skillId", "active_grenade_001_soldier");
+                grenade.aiConditionTarget = SkillAIConditionType.INVISIBLE_TARGET;
                 Wire(grenade, "carriedWeapon", Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"));
                 loadout.activeSkillList = new List<Skill> { grenade };
                 return loadout.gameObject;
@@ -452,6 +453,7 @@ namespace Player
                 SkillMotion dash = Add<SkillMotion>(loadout.transform, "active_dash_002_knight");
                 Wire(dash, "skillId", "active_dash_002_knight");
                 Wire(dash, "type", SkillMotionType.DASH);
+                dash.aiConditionTarget = SkillAIConditionType.NEAR_TARGET;
                 loadout.activeSkillList = new List<Skill> { dash };
                 return loadout.gameObject;
             });
@@ -462,6 +464,7 @@ namespace Player
                 SkillMotion jump = Add<SkillMotion>(loadout.transform, "active_jump_005_jumper");
                 Wire(jump, "skillId", "active_jump_005_jumper");
                 Wire(jump, "type", SkillMotionType.SOAR);
+                jump.aiConditionTarget = SkillAIConditionType.LOWER_HP;
                 loadout.activeSkillList = new List<Skill> { jump };
                 return loadout.gameObject;
             });
@@ -471,6 +474,7 @@ namespace Player
                 loadout.weaponList = new List<Weapon> { Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile") };
                 SkillDirectAttack missile = Add<SkillDirectAttack>(loadout.transform, "active_missile_103_coa");
                 Wire(missile, "skillId", "active_missile_103_coa");
+                missile.aiConditionTarget = SkillAIConditionType.VISIBLE_TARGET;
                 loadout.activeSkillList = new List<Skill> { missile };
                 return loadout.gameObject;
             });

@@ -226,9 +226,9 @@ namespace UnityEngine.AI
                 pathSet = false;
                 return;
             }
-            float step = Math.Min(m_Speed * dt, distance - m_StoppingDistance);
-            if (step <= 0f)
+            if (distance <= m_StoppingDistance)
                 return;
+            float step = Math.Min(m_Speed * dt, distance);
             Vector3 move = to / distance * step;
             currentVelocity = move / dt;
             if (m_UpdatePosition)

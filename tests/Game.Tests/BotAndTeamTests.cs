@@ -1,0 +1,87 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BotAndTeamTests
+    {
+        private static void EnterMatch(Device device, string mode)
+        {
+            device.SignInAsGuest();
+            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
+                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2",
+                "tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
+            for (int i = 0; i < 4; i++)
+                device.Run("tap UIPopupTutorial.OnNextButton");
+            device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode." + mode, "wait 5");
+        }
+
+        [Fact]
+        public void BotsTargetMoveFireUseSkillsPickUpBeadsAndRespawnAsAHero()
+        {
+            using (Device device = new Device())
+            {
+                // A fixed seed makes the bots' choices repeatable.
+                Random.InitState(3);
+                EnterMatch(device, "OnIOModeButtonClicked");
+                CharacterState[] bots = Object.FindObjectsOfType<CharacterState>().Where(n => n.characterIndex > 0).ToArray();
+                Assert.True(bots.Length >= 2);
+                // The test puts the hero in a far corner and two bots face to face, as spawn points would.
+                Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == 0).GetComponent<CharacterMovement>().Reset(new Vector3(90f, 0f, 90f));
+                bots[0].GetComponent<CharacterMovement>().Reset(new Vector3(-3f, 0f, -80f));
+                bots[1].GetComponent<CharacterMovement>().Reset(new Vector3(3f, 0f, -80f));
+                device.Run("wait 0.1");
+                Vector3[] start = bots.Select(n => n.transform.position).ToArray();
+                bool seen = false, moved = false, hurt = false, skill = false;
+                for (int frame = 0; frame < 150 && !(seen && moved && hurt && skill); frame++)
+                {
+                    device.Run("wait 0.1");
+                    for (int i = 0; i < bots.Length; i++)
+                    {
+                        seen |= bots[i].GetComponent<CharacterAI>().IsRecentlyTargetCharacterVisible;
+                        moved |= Vector3.Distance(start[i], bots[i].transform.position) > 1f;
+                        skill |= bots[i].GetComponent<CharacterInventory>().IsUsingSkill;
+                    }
+                    // The hero stands still and never fires: every hit comes from a bot.
+                    hurt |= Object.FindObjectsOfType<CharacterHealth>().Any(n => n.Hp < n.MaxHP);
+                }
+                Assert.True(seen, "no bot saw its target");
+                Assert.True(moved, "no bot moved");
+                Assert.True(hurt, "no bot hit anyone");
+                Assert.True(skill, "no bot used a skill");
+
+                // The test puts a bot on a bead, as the bot walks over one.
+                CharacterState bot = bots.First(n => n.CurrentState == CharacterStateType.ALIVE);
+                Bead bead = Object.FindObjectsOfType<Bead>().First(n => n.BeadType == BeadType.EXP);
+                float exp = bot.GetComponent<CharacterScore>().Exp;
+                bot.transform.position = bead.transform.position;
+                device.Run("wait 0.1");
+                Assert.False(bead.gameObject.activeSelf);
+                Assert.True(bot.GetComponent<CharacterScore>().Exp > exp);
+
+                // The hero's hit kills the bot; it comes back under a new name as a released hero with that hero's weapon.
+                string nickname = bot.GetComponent<CharacterName>().Nickname;
+                for (int i = 0; i < 10 && bot.CurrentState == CharacterStateType.ALIVE; i++)
+                {
+                    bot.GetComponent<CharacterHealth>().ReceiveAttack(PhotonNetwork.player, 0, 0, 100000, 0f, 0f, Vector3.forward, Vector3.zero);
+                    device.Run("wait 0.5");
+                }
+                Assert.NotEqual(CharacterStateType.ALIVE, bot.CurrentState);
+                for (int i = 0; i < 10 && bot.CurrentState != CharacterStateType.ALIVE; i++)
+                    device.Run("wait 1");
+                Assert.Equal(CharacterStateType.ALIVE, bot.CurrentState);
+                Assert.Equal(bot.GetComponent<CharacterHealth>().MaxHP, bot.GetComponent<CharacterHealth>().Hp);
+                Assert.NotEqual(nickname, bot.GetComponent<CharacterName>().Nickname);
+                Assert.Contains(ServerNetworkManager.Instance.BalanceInfo.CharacterList, n => n.IsReleased && n.Id == bot.CharacterId);
+                Assert.Equal(Weapons[bot.CharacterId], bot.GetComponent<CharacterInventory>().CurrentWeapon.WeaponId);
+            }
+        }
+
+        private static readonly System.Collections.Generic.Dictionary<string, string> Weapons = new System.Collections.Generic.Dictionary<string, string>
+        {
+            { "character_001_soldier", "weapon_rifle" }, { "character_002_knight", "weapon_sword" },
+            { "character_005_jumper", "weapon_launcher" }, { "character_103_coa", "weapon_missile" },
+        };
+    }
+}
