@@ -90,6 +90,19 @@ namespace Player
             Wire(respawn, "characterProfileListParent", Ui("Character Profiles", respawn.transform, typeof(GridLayoutGroup)).transform);
             Wire(respawn, "itemList", Items<ListItemRank>(Ui("Ranks", respawn.transform).transform, 8));
             Wire(respawn, "thumbnailBackgroundList", RankBackgrounds());
+            string[][] respawnPages =
+            {
+                new[] { "successionRespawnPage", "successionRespawnDescText", "successionRespawnGemButtonText", "successionRespawnAdsButtonText", "successionRespawnSkipButtonText" },
+                new[] { "adsRespawnPage", "adsRespawnDescText", "adsRespawnButtonText" },
+                new[] { "respawnTicketPurchasePage", "respawnTicketDescText", "vipPassNameText", "freeFor3DaysText", "respawnTicketButtonText", "unlimitedRespawnButtonText" }
+            };
+            foreach (string[] page in respawnPages)
+            {
+                GameObject pageObject = Ui("~" + page[0], respawn.transform);
+                Wire(respawn, page[0], pageObject);
+                for (int i = 1; i < page.Length; i++)
+                    Wire(respawn, page[i], Ui("~" + page[i], pageObject.transform, typeof(Text)).GetComponent<Text>());
+            }
 
             Transform waitingCanvas = Canvas("Respawn Waiting HUD Canvas", root, false).transform;
             UIViewRespawnWaitingHUD waiting = Ui("UIViewRespawnWaitingHUD", waitingCanvas, typeof(UIViewRespawnWaitingHUD)).GetComponent<UIViewRespawnWaitingHUD>();

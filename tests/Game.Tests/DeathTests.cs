@@ -34,7 +34,38 @@ namespace Game.Tests
 
         private static CharacterState Bot()
         {
-            return Object.FindObjectsOfType<CharacterState>().First(n => n.characterIndex > 0 && n.CurrentState == CharacterStateType.ALIVE);
+            return Object.FindObjectsOfType<CharacterState>().FirstOrDefault(n => n.characterIndex > 0 && n.CurrentState == CharacterStateType.ALIVE);
+        }
+
+        /// <summary>The hero kills living bots until it has that many more kills (a bot just respawned is shielded and takes no hit).</summary>
+        private static CharacterState KillBots(Device device, CharacterState hero, int kills)
+        {
+            CharacterScore score = hero.GetComponent<CharacterScore>();
+            int goal = score.KillCount + kills;
+            CharacterState victim = null;
+            for (int i = 0; i < 60 && score.KillCount < goal; i++)
+            {
+                CharacterState bot = Bot();
+                if (bot != null)
+                {
+                    victim = bot;
+                    Kill(bot, hero);
+                }
+                device.Run("wait 0.25");
+            }
+            return victim;
+        }
+
+        /// <summary>A living bot kills the hero once its respawn shield is gone; the respawn menu opens when the hero is dead.</summary>
+        private static void KillHero(Device device, CharacterState hero)
+        {
+            for (int i = 0; i < 60 && hero.CurrentState == CharacterStateType.ALIVE; i++)
+            {
+                if (Bot() != null)
+                    Kill(hero, Bot());
+                device.Run("wait 0.25");
+            }
+            device.Run("wait 3.5");
         }
 
         /// <summary>A hit that takes all health, dealt through the game's own damage call as a shot of the attacker's first weapon would.</summary>
@@ -44,15 +75,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AKillShowsInTheFeedPaysTheKillerAndDropsAFigure()
+        public void AKillShowsInTheFeedPaysTheKillerAndDropsAFigureOrGold()
         {
             using (Device device = InMatch())
             {
                 CharacterState hero = Hero();
-                CharacterState bot = Bot();
+                CharacterState bot = KillBots(device, hero, 1);
                 string botName = bot.GetComponent<CharacterName>().Nickname;
-                Kill(bot, hero);
-                device.Run("wait 0.5");
 
                 Assert.Contains("~announceDefaultText: You killed " + botName, device.Screen());
                 Assert.Contains("~killerText: Tester", device.Screen());
@@ -60,11 +89,42 @@ namespace Game.Tests
                 Assert.Equal(10, IngameController.Instance.CurrentStatModel.GoldAcquireFromKill);
                 Assert.Equal(1, hero.GetComponent<CharacterScore>().KillCount);
                 Assert.True(hero.GetComponent<CharacterScore>().Score > 0);
-                DropItem drop = Object.FindObjectsOfType<DropItem>().Single();
+                DropItem drop = Object.FindObjectsOfType<DropItem>().OrderBy(n => Vector3.Distance(n.transform.position, bot.transform.position)).First();
+                bool gold = drop.itemsToGive[0] == "gold";
 
                 hero.transform.position = drop.transform.position;
                 device.Run("wait 0.5");
-                Assert.Single(IngameController.Instance.CurrentStatModel.CollectedDebrisList);
+                Assert.Equal(gold ? 0 : 1, IngameController.Instance.CurrentStatModel.CollectedDebrisList.Count);
+                Assert.Equal(gold ? 30 : 0, IngameController.Instance.CurrentStatModel.GoldAcquireFromBead);
+            }
+        }
+
+        [Fact]
+        public void AResignedHeroRespawnsAsTheChosenHeroForATicketAndThreeStarsKeepTheirScoreForGems()
+        {
+            using (Device device = InMatch(1, 3))
+            {
+                CharacterState hero = Hero();
+                device.Run("key Escape", "wait 0.2", "tap UIPopupAlert.OnAcceptButton", "wait 3.5");
+                Assert.Equal(CharacterStateType.DEAD, hero.CurrentState);
+                Assert.Contains("~respawnCountLimitedText: x5", device.Screen());
+
+                device.Run("tap ListItemIngameProfile#2.SelectProfile", "tap UIViewRespawnHUD.OnRespawnButtonClicked", "wait 4");
+                Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
+                Assert.Equal("character_001_soldier", hero.CharacterId);
+                Assert.Equal(4, ServerNetworkManager.Instance.UserInventory.RespawnTicket);
+
+                KillBots(device, hero, 3);
+                int score = hero.GetComponent<CharacterScore>().Score;
+                Assert.Equal(3, hero.GetComponent<CharacterScore>().Star);
+                KillHero(device, hero);
+                Assert.Contains("~successionRespawnGemButtonText: 15", device.Screen());
+
+                device.Run("tap UIViewRespawnHUD.OnGemSuccessionResapwnButtonClicked", "wait 4");
+                Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
+                Assert.Equal(85, ServerNetworkManager.Instance.UserInventory.GemCount);
+                Assert.Equal(3, ServerNetworkManager.Instance.UserInventory.RespawnTicket);
+                Assert.Equal(score, hero.GetComponent<CharacterScore>().Score);
             }
         }
     }
