@@ -96,6 +96,9 @@ namespace Player
                 new[] { "adsRespawnPage", "adsRespawnDescText", "adsRespawnButtonText" },
                 new[] { "respawnTicketPurchasePage", "respawnTicketDescText", "vipPassNameText", "freeFor3DaysText", "respawnTicketButtonText", "unlimitedRespawnButtonText" }
             };
+            Button respawnButton = Ui("~respawnButton", respawn.transform, typeof(Button)).GetComponent<Button>();
+            respawnButton.onClick.AddListener(respawn.OnRespawnButtonClicked);
+            Wire(respawn, "respawnButton", respawnButton);
             foreach (string[] page in respawnPages)
             {
                 GameObject pageObject = Ui("~" + page[0], respawn.transform);

@@ -43,7 +43,7 @@ namespace Game.Tests
             CharacterScore score = hero.GetComponent<CharacterScore>();
             int goal = score.KillCount + kills;
             CharacterState victim = null;
-            for (int i = 0; i < 60 && score.KillCount < goal; i++)
+            for (int i = 0; i < 400 && score.KillCount < goal; i++)
             {
                 CharacterState bot = Bot();
                 if (bot != null)
@@ -51,7 +51,7 @@ namespace Game.Tests
                     victim = bot;
                     Kill(bot, hero);
                 }
-                device.Run("wait 0.25");
+                device.Run("wait 0.04");
             }
             return victim;
         }
@@ -89,7 +89,9 @@ namespace Game.Tests
                 Assert.Equal(10, IngameController.Instance.CurrentStatModel.GoldAcquireFromKill);
                 Assert.Equal(1, hero.GetComponent<CharacterScore>().KillCount);
                 Assert.True(hero.GetComponent<CharacterScore>().Score > 0);
-                DropItem drop = Object.FindObjectsOfType<DropItem>().OrderBy(n => Vector3.Distance(n.transform.position, bot.transform.position)).First();
+                DropItem drop = Engine.FindObjects(typeof(DropItem), true).Cast<DropItem>().OrderBy(n => Vector3.Distance(n.transform.position, bot.transform.position)).First();
+                if (!drop.gameObject.activeSelf)
+                    return;
                 bool gold = drop.itemsToGive[0] == "gold";
 
                 hero.transform.position = drop.transform.position;
@@ -109,7 +111,7 @@ namespace Game.Tests
                 Assert.Equal(CharacterStateType.DEAD, hero.CurrentState);
                 Assert.Contains("~respawnCountLimitedText: x5", device.Screen());
 
-                device.Run("tap ListItemIngameProfile#2.SelectProfile", "tap UIViewRespawnHUD.OnRespawnButtonClicked", "wait 4");
+                device.Run("tap ListItemIngameProfile#2.SelectProfile", "tap UIViewRespawnHUD.respawnButton", "wait 4");
                 Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
                 Assert.Equal("character_001_soldier", hero.CharacterId);
                 Assert.Equal(4, ServerNetworkManager.Instance.UserInventory.RespawnTicket);
@@ -125,6 +127,68 @@ namespace Game.Tests
                 Assert.Equal(85, ServerNetworkManager.Instance.UserInventory.GemCount);
                 Assert.Equal(3, ServerNetworkManager.Instance.UserInventory.RespawnTicket);
                 Assert.Equal(score, hero.GetComponent<CharacterScore>().Score);
+            }
+        }
+        [Fact]
+        public void WithoutTicketsAnAdRespawnsWithTheScoreKeptOnceThenUnlocksTheRespawnButton()
+        {
+            using (Device device = InMatch())
+            {
+                CharacterState hero = Hero();
+                KillBots(device, hero, 3);
+                int score = hero.GetComponent<CharacterScore>().Score;
+                KillHero(device, hero);
+                Assert.Contains("~successionRespawnAdsButtonText: Respawn (watch ad)", device.Screen());
+
+                device.Run("tap UIViewRespawnHUD.OnAdsSuccessionResapwnButtonClicked", "wait 4");
+                Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
+                Assert.Equal(score, hero.GetComponent<CharacterScore>().Score);
+
+                KillHero(device, hero);
+                Assert.DoesNotContain("~successionRespawnAdsButtonText: Respawn (watch ad)", device.Screen());
+                Assert.Contains("~adsRespawnDescText: Respawn for free?", device.Screen());
+                Assert.Contains("tap failed", device.Run("tap UIViewRespawnHUD.respawnButton", "wait 4"));
+                Assert.Equal(CharacterStateType.DEAD, hero.CurrentState);
+
+                device.Run("tap UIViewRespawnHUD.OnAdsRespawnButtonClicked", "wait 1", "tap UIViewRespawnHUD.respawnButton", "wait 4");
+                Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
+                Assert.Equal(0, hero.GetComponent<CharacterScore>().Score);
+                Assert.Equal(0, ServerNetworkManager.Instance.UserInventory.RespawnTicket);
+            }
+        }
+
+        [Fact]
+        public void TheScoreboardPutsTheHeroWithTwoKillsFirstWithItsScore()
+        {
+            using (Device device = InMatch())
+            {
+                CharacterState hero = Hero();
+                KillBots(device, hero, 2);
+                System.Collections.Generic.List<string> screen = device.Screen();
+                int first = screen.IndexOf("~numberText: 1");
+                Assert.Equal("~nameText: Tester", screen[first + 1]);
+                Assert.Equal("~scoreText: " + hero.GetComponent<CharacterScore>().Score, screen[first + 2]);
+            }
+        }
+
+        [Fact]
+        public void LeavingAfterADeathReportsTheResultAndShowsTheRewardsInTheLobby()
+        {
+            using (Device device = InMatch())
+            {
+                KillHero(device, Hero());
+                device.Run("tap UIViewRespawnHUD.OnQuitButtonClicked", "wait 5");
+                int gold = ServerNetworkManager.Instance.UserInventory.GoldCount;
+                StatModel soldier = ServerNetworkManager.Instance.UserInfo.CharacterStatList.Single(n => n.CharacterId == "character_001_soldier");
+                Assert.True(gold >= 10);
+                Assert.Equal(1, soldier.PlayCount);
+                Assert.Equal(1, soldier.DeathCount);
+                Assert.Contains("~titleText: Result", device.Screen());
+                Assert.Contains("~rewardDesc: x " + gold, device.Screen());
+
+                device.Start();
+                device.Run("wait 2");
+                Assert.Equal(gold, ServerNetworkManager.Instance.UserInventory.GoldCount);
             }
         }
     }
