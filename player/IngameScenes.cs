@@ -82,6 +82,8 @@ namespace Player
             Wire(fixedHud, "skillImageList", new List<Sprite> { Resources.Load<Sprite>("skill_default") });
             Wire(fixedHud, "skillIconColorSet", new List<Color> { Color.red, Color.blue, Color.green });
             Wire(fixedHud, "skillBackgroundColorSet", new List<Color> { Color.red, Color.blue, Color.green });
+            Wire(fixedHud, "jumpButton", InputButton("Jump Button", fixedHud.transform, "Jump").transform);
+            InputButton("Reload Button", fixedHud.transform, "Reload");
 
             Transform respawnCanvas = Canvas("Respawn HUD Canvas", root).transform;
             UIViewRespawnHUD respawn = Ui("UIViewRespawnHUD", respawnCanvas, typeof(UIViewRespawnHUD)).GetComponent<UIViewRespawnHUD>();
@@ -131,6 +133,16 @@ namespace Player
             Wire(skills, "skillDescriptionParent", description.transform);
             Wire(skills, "skillDescriptionText", Ui("Description Text", description.transform, typeof(Text)).GetComponent<Text>());
             Wire(skills, "skillBackgroundColorList", new List<Color> { Color.red, Color.blue, Color.green });
+        }
+
+        /// <summary>A HUD button that presses the named virtual button of the cross platform input.</summary>
+        private static GameObject InputButton(string name, Transform parent, string buttonName)
+        {
+            GameObject go = Ui(name, parent, typeof(Image), typeof(Button), typeof(MoblieInputToCrossPlatformInput));
+            MoblieInputToCrossPlatformInput input = go.GetComponent<MoblieInputToCrossPlatformInput>();
+            input.ButtonName = buttonName;
+            Wire(input, "buttonUI", go.GetComponent<Button>());
+            return go;
         }
 
         /// <summary>One backdrop per CharacterType, in its order.</summary>
@@ -367,6 +379,7 @@ namespace Player
                 head.layer = LayerMask.NameToLayer("Hitbox");
                 head.transform.localPosition = new Vector3(0f, 1.6f, 0f);
                 head.GetComponent<SphereCollider>().radius = 0.25f;
+                head.AddComponent<Rigidbody>().isKinematic = true;
 
                 Transform model = Make("Model", go.transform).transform;
                 Transform bones = Make("Bone Base", model).transform;
@@ -382,7 +395,12 @@ namespace Player
                 Wire(go.GetComponent<CharacterState>(), "spawnEffectPrefab", Prefab("Effect Spawn"));
                 Wire(go.GetComponent<CharacterState>(), "dyingEffectPrefab", Prefab("Effect Dying"));
                 Wire(go.GetComponent<CharacterExp>(), "starUpEffectPrefab", Prefab("Effect Star Up").gameObject);
-                GameObject barrier = Make("Barrier", go.transform, typeof(Barrier));
+                GameObject barrier = Make("Barrier", go.transform, typeof(Barrier), typeof(SphereCollider));
+                barrier.layer = LayerMask.NameToLayer("Barrier");
+                barrier.transform.localPosition = new Vector3(0f, 0.9f, 0f);
+                barrier.GetComponent<SphereCollider>().radius = 1.2f;
+                barrier.AddComponent<Rigidbody>().isKinematic = true;
+                Wire(barrier.GetComponent<Barrier>(), "ownerHealth", go.GetComponent<CharacterHealth>());
                 barrier.SetActive(false);
                 Wire(go.GetComponent<CharacterHealth>(), "barrier", barrier.GetComponent<Barrier>());
 
@@ -421,6 +439,13 @@ namespace Player
             return weapon;
         }
 
+        /// <summary>A magazine of count rounds (the weapon's default, -1, never runs out).</summary>
+        private static T Magazine<T>(T weapon, int count) where T : Weapon
+        {
+            weapon.AmmoPerMag = count;
+            return weapon;
+        }
+
         private static Loadout MakeLoadout(string name)
         {
             return Make(name, null, typeof(Loadout)).GetComponent<Loadout>();
@@ -431,14 +456,14 @@ namespace Player
             Engine.RegisterPrefab("loadout_000_default", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_000_default");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray"), 20) };
                 loadout.activeSkillList = new List<Skill>();
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_001_soldier", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_001_soldier");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray"), 20) };
                 SkillIndirectAttack grenade = Add<SkillIndirectAttack>(loadout.transform, "active_grenade_001_soldier");
                 Wire(grenade, "skillId", "active_grenade_001_soldier");
                 Wire(grenade, "carriedWeapon", Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"));
@@ -458,7 +483,7 @@ namespace Player
             Engine.RegisterPrefab("loadout_005_jumper", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_005_jumper");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"), 6) };
                 SkillMotion jump = Add<SkillMotion>(loadout.transform, "active_jump_005_jumper");
                 Wire(jump, "skillId", "active_jump_005_jumper");
                 Wire(jump, "type", SkillMotionType.SOAR);
@@ -468,7 +493,7 @@ namespace Player
             Engine.RegisterPrefab("loadout_103_coa", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_103_coa");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile"), 6) };
                 SkillDirectAttack missile = Add<SkillDirectAttack>(loadout.transform, "active_missile_103_coa");
                 Wire(missile, "skillId", "active_missile_103_coa");
                 loadout.activeSkillList = new List<Skill> { missile };

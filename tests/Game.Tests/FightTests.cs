@@ -1,0 +1,116 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class FightTests
+    {
+        private static void EnterMatch(Device device)
+        {
+            // The same bots and the same rolls each run.
+            Random.InitState(7);
+            device.SignInAsGuest();
+            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
+                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2",
+                "tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
+            for (int i = 0; i < 4; i++)
+                device.Run("tap UIPopupTutorial.OnNextButton");
+            device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode.OnIOModeButtonClicked", "wait 8");
+        }
+
+        private static CharacterState Character(int index)
+        {
+            return Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == index);
+        }
+
+        /// <summary>Puts the bot on the ground where the camera looks, at that distance, as the map brings an enemy in sight.</summary>
+        private static void PlaceInSight(CharacterState bot, float distance)
+        {
+            Vector3 at = Camera.main.transform.position + Camera.main.transform.forward * distance;
+            bot.transform.position = new Vector3(at.x, 0f, at.z);
+        }
+
+        /// <summary>Keeps the bot in sight, frame by frame, as the player's aim follows it.</summary>
+        private static void KeepInSight(Device device, CharacterState bot, float seconds)
+        {
+            for (float t = 0f; t < seconds; t += 0.02f)
+            {
+                PlaceInSight(bot, 8f);
+                device.Run("wait 0.02");
+            }
+        }
+
+        private static int Life(CharacterHealth health)
+        {
+            return health.Hp + health.AdditionalHp;
+        }
+
+        [Fact]
+        public void HeroMovesLooksJumpsAndDiesFallingOffTheMap()
+        {
+            using (Device device = new Device())
+            {
+                EnterMatch(device);
+                CharacterState hero = Character(0);
+                Vector3 start = hero.transform.position;
+                Vector3 forward = hero.transform.forward;
+
+                device.Run("axis Left.Vertical 1", "wait 1", "axis Left.Vertical 0", "wait 0.1");
+                Assert.True(Vector3.Dot(hero.transform.position - start, forward) > 3f);
+
+                float yaw = hero.transform.eulerAngles.y;
+                device.Run("axis Lookpad.Horizontal 1", "wait 0.5", "axis Lookpad.Horizontal 0", "wait 0.1");
+                Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, hero.transform.eulerAngles.y)) > 5f);
+
+                device.Run("tap MoblieInputToCrossPlatformInput#1.OnButtonClick", "wait 0.3");
+                Assert.True(hero.transform.position.y > 1f);
+                device.Run("wait 1.5");
+                Assert.True(hero.transform.position.y < 0.1f);
+                Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
+
+                // Near the edge of the square ground (200 wide), facing out.
+                Vector3 facing = hero.transform.forward;
+                hero.transform.position = new Vector3(facing.x, 0f, facing.z) * (97f / Mathf.Max(Mathf.Abs(facing.x), Mathf.Abs(facing.z)));
+                device.Run("wait 0.1", "axis Left.Vertical 1", "wait 1", "axis Left.Vertical 0", "wait 1");
+
+                Assert.NotEqual(CharacterStateType.ALIVE, hero.CurrentState);
+                Assert.Equal(AttackMethod.FALL, hero.GetComponent<CharacterHealth>().LastDeathReason);
+                Assert.Contains("~announceDefaultText: Tester died", device.Screen());
+            }
+        }
+
+        [Fact]
+        public void AutoFireHitsAnEnemyInSightHeadDoubleAndNotBehindItsBarrier()
+        {
+            using (Device device = new Device())
+            {
+                EnterMatch(device);
+                Weapon rifle = Character(0).GetComponent<CharacterInventory>().CurrentWeapon;
+                Assert.IsType<WeaponRay>(rifle);
+                CharacterState bot = Character(1);
+                CharacterHealth health = bot.GetComponent<CharacterHealth>();
+
+                int dealt = 0;
+                for (int frame = 0; frame < 50 && dealt <= 0; frame++)
+                {
+                    int life = Life(health);
+                    KeepInSight(device, bot, 0.02f);
+                    dealt = life - Life(health);
+                }
+                Assert.True(AutoFireController.Instance.IsTargeting);
+                Assert.True(dealt == rifle.ResultDamage * 2 || dealt == (int)(rifle.ResultDamage * 2 * 1.15f), "dealt " + dealt);
+
+                health.TurnOnBarrier();
+                int[] heroHits = { rifle.ResultDamage, (int)(rifle.ResultDamage * 1.15f), rifle.ResultDamage * 2, (int)(rifle.ResultDamage * 2 * 1.15f) };
+                for (int frame = 0; frame < 60; frame++)
+                {
+                    int life = Life(health);
+                    KeepInSight(device, bot, 0.02f);
+                    Assert.DoesNotContain(life - Life(health), heroHits);
+                }
+                Assert.True(AutoFireController.Instance.IsTargeting);
+            }
+        }
+    }
+}
