@@ -82,6 +82,13 @@ namespace Player
             Wire(fixedHud, "skillImageList", new List<Sprite> { Resources.Load<Sprite>("skill_default") });
             Wire(fixedHud, "skillIconColorSet", new List<Color> { Color.red, Color.blue, Color.green });
             Wire(fixedHud, "skillBackgroundColorSet", new List<Color> { Color.red, Color.blue, Color.green });
+            foreach (string button in new[] { "Active Skill 1", "Active Skill 2" })
+            {
+                GameObject go = Ui(button, fixedHud.transform, typeof(Image), typeof(Button), typeof(MoblieInputToCrossPlatformInput));
+                go.GetComponent<MoblieInputToCrossPlatformInput>().ButtonName = button;
+                Wire(go.GetComponent<MoblieInputToCrossPlatformInput>(), "buttonUI", go.GetComponent<Button>());
+            }
+            Wire(fixedHud, "skillButton", fixedHud.transform.Find("Active Skill 1"));
 
             Transform respawnCanvas = Canvas("Respawn HUD Canvas", root).transform;
             UIViewRespawnHUD respawn = Ui("UIViewRespawnHUD", respawnCanvas, typeof(UIViewRespawnHUD)).GetComponent<UIViewRespawnHUD>();
@@ -273,6 +280,7 @@ namespace Player
                     go.layer = LayerMask.NameToLayer("Loot");
                     Bead bead = go.GetComponent<Bead>();
                     Wire(bead, "beadType", type);
+                    Wire(bead, "isLargeBead", type >= BeadType.LARGE_ARMOR);
                     // None in the editor: the zone that spawns a bead sets it; a placeholder zone would run in every bead.
                     bead.ParentZone = Make("No Zone", null, typeof(BeadZone)).GetComponent<BeadZone>();
                     Wire(bead, "effectList", new List<GameObject> { Prefab("Effect Bead").gameObject, Prefab("Effect Bead").gameObject });
@@ -421,6 +429,21 @@ namespace Player
             return weapon;
         }
 
+        private static T Active<T>(Loadout loadout, string id, Action<T> set = null) where T : Skill
+        {
+            T skill = Add<T>(loadout.transform, id);
+            Wire(skill, "skillId", id);
+            if (set != null)
+                set(skill);
+            loadout.activeSkillList.Add(skill);
+            return skill;
+        }
+
+        private static void OnOff(Loadout loadout, string id, SkillOnOffType type)
+        {
+            Active<SkillOnOff>(loadout, id, s => Wire(s, "type", type));
+        }
+
         private static Loadout MakeLoadout(string name)
         {
             return Make(name, null, typeof(Loadout)).GetComponent<Loadout>();
@@ -443,6 +466,10 @@ namespace Player
                 Wire(grenade, "skillId", "active_grenade_001_soldier");
                 Wire(grenade, "carriedWeapon", Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"));
                 loadout.activeSkillList = new List<Skill> { grenade };
+                OnOff(loadout, "active_turret_001_soldier", SkillOnOffType.TURRET);
+                OnOff(loadout, "active_trap_001_soldier", SkillOnOffType.TRAP);
+                OnOff(loadout, "active_poison_001_soldier", SkillOnOffType.POISON_ZONE);
+                OnOff(loadout, "active_catbox_001_soldier", SkillOnOffType.CAT_BOX);
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_002_knight", () =>
@@ -453,6 +480,9 @@ namespace Player
                 Wire(dash, "skillId", "active_dash_002_knight");
                 Wire(dash, "type", SkillMotionType.DASH);
                 loadout.activeSkillList = new List<Skill> { dash };
+                OnOff(loadout, "active_barrier_002_knight", SkillOnOffType.BARRIER);
+                Active<SkillCharge>(loadout, "active_charge_002_knight", s => Wire(s, "type", SkillChargeType.HP));
+                Active<SkillBuff>(loadout, "active_buff_002_knight", s => s.type = SkillBuffType.BUFF_ATTACK_DAMAGE);
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_005_jumper", () =>
@@ -463,15 +493,18 @@ namespace Player
                 Wire(jump, "skillId", "active_jump_005_jumper");
                 Wire(jump, "type", SkillMotionType.SOAR);
                 loadout.activeSkillList = new List<Skill> { jump };
+                Active<SkillMotion>(loadout, "active_downsight_005_jumper", s => Wire(s, "type", SkillMotionType.DOWNSIGHT));
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_103_coa", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_103_coa");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile") };
+                loadout.weaponList = new List<Weapon> { Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile"),
+                    Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray") };
                 SkillDirectAttack missile = Add<SkillDirectAttack>(loadout.transform, "active_missile_103_coa");
                 Wire(missile, "skillId", "active_missile_103_coa");
                 loadout.activeSkillList = new List<Skill> { missile };
+                Active<SkillMotion>(loadout, "active_swap_103_coa", s => Wire(s, "type", SkillMotionType.SWAP_WEAPON));
                 return loadout.gameObject;
             });
         }
