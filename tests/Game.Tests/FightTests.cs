@@ -112,5 +112,72 @@ namespace Game.Tests
                 Assert.True(AutoFireController.Instance.IsTargeting);
             }
         }
+
+        [Fact]
+        public void MagazineEmptiesAsTheHeroFiresAndReloadRefillsIt()
+        {
+            using (Device device = new Device())
+            {
+                EnterMatch(device);
+                Weapon rifle = Character(0).GetComponent<CharacterInventory>().CurrentWeapon;
+                Assert.Contains("~ammoText: 20/20", device.Screen());
+
+                KeepInSight(device, Character(1), 1.2f);
+                int left = rifle.LoadedAmmo;
+                Assert.InRange(left, 16, 18);
+                Assert.Contains("~ammoText: " + left + "/20", device.Screen());
+
+                device.Run("tap MoblieInputToCrossPlatformInput#2.OnButtonClick", "wait 1");
+                Assert.Equal(left, rifle.LoadedAmmo);
+                device.Run("wait 1.04");
+                // Refilled; the auto fire may have spent one round since.
+                Assert.InRange(rifle.LoadedAmmo, 19, 20);
+            }
+        }
+
+        [Fact]
+        public void DamageTakesArmourBeforeHealthCriticalsAndCrowdControl()
+        {
+            using (Device device = new Device())
+            {
+                EnterMatch(device);
+                CharacterState hero = Character(0);
+                CharacterHealth health = hero.GetComponent<CharacterHealth>();
+                CharacterCC cc = hero.GetComponent<CharacterCC>();
+                CharacterState bot = Character(1);
+                PhotonPlayer owner = bot.photonView.owner;
+                int hp = health.Hp;
+                int armour = health.AdditionalHp;
+                Assert.True(armour > 0);
+
+                // The bot's hits, as its weapon deals them: a plain hit goes to the armour, a critical one is 15% more.
+                health.ReceiveAttack(owner, 1, 0, armour - 10, 0f, 0f, Vector3.forward, Vector3.zero);
+                Assert.Equal(hp, health.Hp);
+                Assert.Equal(10, health.AdditionalHp);
+                health.ReceiveAttack(owner, 1, 0, 40, 1f, 0f, Vector3.forward, Vector3.zero);
+                Assert.Equal(0, health.AdditionalHp);
+                Assert.Equal(hp - ((int)(40 * 1.15f) - 10), health.Hp);
+                device.Run("wait 0.02");
+                Assert.Contains("~shieldInfoText: 0/" + health.MaxAdditionalHP, device.Screen());
+
+                health.ReceiveAttack(owner, 1, 0, 10, 0f, 0f, Vector3.forward, Vector3.zero, CCType.CC_FAINT, 1f);
+                device.Run("wait 0.1");
+                Assert.True(cc.IsCCEnabled(CCType.CC_FAINT));
+                Assert.True(hero.GetComponent<CharacterMovement>().IsMovementBlocked);
+                device.Run("wait 1.2");
+                Assert.False(cc.IsCCEnabled(CCType.CC_FAINT));
+
+                foreach (CCType dot in new[] { CCType.CC_DOT_FIRE, CCType.CC_DOT_POISON, CCType.CC_DOT_BLEED })
+                {
+                    int before = health.Hp;
+                    health.ReceiveAttack(owner, 1, 0, 30, 0f, 0f, Vector3.forward, Vector3.zero, dot, 1f);
+                    Assert.True(cc.IsCCEnabled(dot));
+                    Assert.Equal(before, health.Hp);
+                    device.Run("wait 1.2");
+                    Assert.False(cc.IsCCEnabled(dot));
+                    Assert.True(health.Hp < before, dot + " did no damage");
+                }
+            }
+        }
     }
 }
