@@ -82,6 +82,15 @@ namespace Player
             Wire(fixedHud, "skillImageList", new List<Sprite> { Resources.Load<Sprite>("skill_default") });
             Wire(fixedHud, "skillIconColorSet", new List<Color> { Color.red, Color.blue, Color.green });
             Wire(fixedHud, "skillBackgroundColorSet", new List<Color> { Color.red, Color.blue, Color.green });
+            Wire(fixedHud, "jumpButton", InputButton("Jump Button", fixedHud.transform, "Jump").transform);
+            InputButton("Reload Button", fixedHud.transform, "Reload");
+            foreach (string button in new[] { "Active Skill 1", "Active Skill 2" })
+            {
+                GameObject go = Ui(button, fixedHud.transform, typeof(Image), typeof(Button), typeof(MoblieInputToCrossPlatformInput));
+                go.GetComponent<MoblieInputToCrossPlatformInput>().ButtonName = button;
+                Wire(go.GetComponent<MoblieInputToCrossPlatformInput>(), "buttonUI", go.GetComponent<Button>());
+            }
+            Wire(fixedHud, "skillButton", fixedHud.transform.Find("Active Skill 1"));
 
             Transform respawnCanvas = Canvas("Respawn HUD Canvas", root).transform;
             UIViewRespawnHUD respawn = Ui("UIViewRespawnHUD", respawnCanvas, typeof(UIViewRespawnHUD)).GetComponent<UIViewRespawnHUD>();
@@ -90,6 +99,22 @@ namespace Player
             Wire(respawn, "characterProfileListParent", Ui("Character Profiles", respawn.transform, typeof(GridLayoutGroup)).transform);
             Wire(respawn, "itemList", Items<ListItemRank>(Ui("Ranks", respawn.transform).transform, 8));
             Wire(respawn, "thumbnailBackgroundList", RankBackgrounds());
+            string[][] respawnPages =
+            {
+                new[] { "successionRespawnPage", "successionRespawnDescText", "successionRespawnGemButtonText", "successionRespawnAdsButtonText", "successionRespawnSkipButtonText" },
+                new[] { "adsRespawnPage", "adsRespawnDescText", "adsRespawnButtonText" },
+                new[] { "respawnTicketPurchasePage", "respawnTicketDescText", "vipPassNameText", "freeFor3DaysText", "respawnTicketButtonText", "unlimitedRespawnButtonText" }
+            };
+            Button respawnButton = Ui("~respawnButton", respawn.transform, typeof(Button)).GetComponent<Button>();
+            respawnButton.onClick.AddListener(respawn.OnRespawnButtonClicked);
+            Wire(respawn, "respawnButton", respawnButton);
+            foreach (string[] page in respawnPages)
+            {
+                GameObject pageObject = Ui("~" + page[0], respawn.transform);
+                Wire(respawn, page[0], pageObject);
+                for (int i = 1; i < page.Length; i++)
+                    Wire(respawn, page[i], Ui("~" + page[i], pageObject.transform, typeof(Text)).GetComponent<Text>());
+            }
 
             Transform waitingCanvas = Canvas("Respawn Waiting HUD Canvas", root, false).transform;
             UIViewRespawnWaitingHUD waiting = Ui("UIViewRespawnWaitingHUD", waitingCanvas, typeof(UIViewRespawnWaitingHUD)).GetComponent<UIViewRespawnWaitingHUD>();
@@ -131,6 +156,16 @@ namespace Player
             Wire(skills, "skillDescriptionParent", description.transform);
             Wire(skills, "skillDescriptionText", Ui("Description Text", description.transform, typeof(Text)).GetComponent<Text>());
             Wire(skills, "skillBackgroundColorList", new List<Color> { Color.red, Color.blue, Color.green });
+        }
+
+        /// <summary>A HUD button that presses the named virtual button of the cross platform input.</summary>
+        private static GameObject InputButton(string name, Transform parent, string buttonName)
+        {
+            GameObject go = Ui(name, parent, typeof(Image), typeof(Button), typeof(MoblieInputToCrossPlatformInput));
+            MoblieInputToCrossPlatformInput input = go.GetComponent<MoblieInputToCrossPlatformInput>();
+            input.ButtonName = buttonName;
+            Wire(input, "buttonUI", go.GetComponent<Button>());
+            return go;
         }
 
         /// <summary>One backdrop per CharacterType, in its order.</summary>
@@ -273,6 +308,7 @@ namespace Player
                     go.layer = LayerMask.NameToLayer("Loot");
                     Bead bead = go.GetComponent<Bead>();
                     Wire(bead, "beadType", type);
+                    Wire(bead, "isLargeBead", type >= BeadType.LARGE_ARMOR);
                     // None in the editor: the zone that spawns a bead sets it; a placeholder zone would run in every bead.
                     bead.ParentZone = Make("No Zone", null, typeof(BeadZone)).GetComponent<BeadZone>();
                     Wire(bead, "effectList", new List<GameObject> { Prefab("Effect Bead").gameObject, Prefab("Effect Bead").gameObject });
@@ -367,6 +403,7 @@ namespace Player
                 head.layer = LayerMask.NameToLayer("Hitbox");
                 head.transform.localPosition = new Vector3(0f, 1.6f, 0f);
                 head.GetComponent<SphereCollider>().radius = 0.25f;
+                head.AddComponent<Rigidbody>().isKinematic = true;
 
                 Transform model = Make("Model", go.transform).transform;
                 Transform bones = Make("Bone Base", model).transform;
@@ -382,7 +419,12 @@ namespace Player
                 Wire(go.GetComponent<CharacterState>(), "spawnEffectPrefab", Prefab("Effect Spawn"));
                 Wire(go.GetComponent<CharacterState>(), "dyingEffectPrefab", Prefab("Effect Dying"));
                 Wire(go.GetComponent<CharacterExp>(), "starUpEffectPrefab", Prefab("Effect Star Up").gameObject);
-                GameObject barrier = Make("Barrier", go.transform, typeof(Barrier));
+                GameObject barrier = Make("Barrier", go.transform, typeof(Barrier), typeof(SphereCollider));
+                barrier.layer = LayerMask.NameToLayer("Barrier");
+                barrier.transform.localPosition = new Vector3(0f, 0.9f, 0f);
+                barrier.GetComponent<SphereCollider>().radius = 1.2f;
+                barrier.AddComponent<Rigidbody>().isKinematic = true;
+                Wire(barrier.GetComponent<Barrier>(), "ownerHealth", go.GetComponent<CharacterHealth>());
                 barrier.SetActive(false);
                 Wire(go.GetComponent<CharacterHealth>(), "barrier", barrier.GetComponent<Barrier>());
 
@@ -421,6 +463,28 @@ namespace Player
             return weapon;
         }
 
+        /// <summary>A magazine of count rounds (the weapon's default, -1, never runs out).</summary>
+        private static T Magazine<T>(T weapon, int count) where T : Weapon
+        {
+            weapon.AmmoPerMag = count;
+            return weapon;
+        }
+
+        private static T Active<T>(Loadout loadout, string id, Action<T> set = null) where T : Skill
+        {
+            T skill = Add<T>(loadout.transform, id);
+            Wire(skill, "skillId", id);
+            if (set != null)
+                set(skill);
+            loadout.activeSkillList.Add(skill);
+            return skill;
+        }
+
+        private static void OnOff(Loadout loadout, string id, SkillOnOffType type)
+        {
+            Active<SkillOnOff>(loadout, id, s => Wire(s, "type", type));
+        }
+
         private static Loadout MakeLoadout(string name)
         {
             return Make(name, null, typeof(Loadout)).GetComponent<Loadout>();
@@ -431,19 +495,23 @@ namespace Player
             Engine.RegisterPrefab("loadout_000_default", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_000_default");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray"), 20) };
                 loadout.activeSkillList = new List<Skill>();
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_001_soldier", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_001_soldier");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray"), 20) };
                 SkillIndirectAttack grenade = Add<SkillIndirectAttack>(loadout.transform, "active_grenade_001_soldier");
                 Wire(grenade, "skillId", "active_grenade_001_soldier");
                 grenade.aiConditionTarget = SkillAIConditionType.INVISIBLE_TARGET;
                 Wire(grenade, "carriedWeapon", Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"));
                 loadout.activeSkillList = new List<Skill> { grenade };
+                OnOff(loadout, "active_turret_001_soldier", SkillOnOffType.TURRET);
+                OnOff(loadout, "active_trap_001_soldier", SkillOnOffType.TRAP);
+                OnOff(loadout, "active_poison_001_soldier", SkillOnOffType.POISON_ZONE);
+                OnOff(loadout, "active_catbox_001_soldier", SkillOnOffType.CAT_BOX);
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_002_knight", () =>
@@ -455,27 +523,33 @@ namespace Player
                 Wire(dash, "type", SkillMotionType.DASH);
                 dash.aiConditionTarget = SkillAIConditionType.NEAR_TARGET;
                 loadout.activeSkillList = new List<Skill> { dash };
+                OnOff(loadout, "active_barrier_002_knight", SkillOnOffType.BARRIER);
+                Active<SkillCharge>(loadout, "active_charge_002_knight", s => Wire(s, "type", SkillChargeType.HP));
+                Active<SkillBuff>(loadout, "active_buff_002_knight", s => s.type = SkillBuffType.BUFF_ATTACK_DAMAGE);
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_005_jumper", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_005_jumper");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"), 6) };
                 SkillMotion jump = Add<SkillMotion>(loadout.transform, "active_jump_005_jumper");
                 Wire(jump, "skillId", "active_jump_005_jumper");
                 Wire(jump, "type", SkillMotionType.SOAR);
                 jump.aiConditionTarget = SkillAIConditionType.LOWER_HP;
                 loadout.activeSkillList = new List<Skill> { jump };
+                Active<SkillMotion>(loadout, "active_downsight_005_jumper", s => Wire(s, "type", SkillMotionType.DOWNSIGHT));
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_103_coa", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_103_coa");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile") };
+                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile"), 6),
+                    Magazine(Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray"), 20) };
                 SkillDirectAttack missile = Add<SkillDirectAttack>(loadout.transform, "active_missile_103_coa");
                 Wire(missile, "skillId", "active_missile_103_coa");
                 missile.aiConditionTarget = SkillAIConditionType.VISIBLE_TARGET;
                 loadout.activeSkillList = new List<Skill> { missile };
+                Active<SkillMotion>(loadout, "active_swap_103_coa", s => Wire(s, "type", SkillMotionType.SWAP_WEAPON));
                 return loadout.gameObject;
             });
         }
