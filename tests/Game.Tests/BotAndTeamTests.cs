@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -75,6 +77,73 @@ namespace Game.Tests
                 Assert.NotEqual(nickname, bot.GetComponent<CharacterName>().Nickname);
                 Assert.Contains(ServerNetworkManager.Instance.BalanceInfo.CharacterList, n => n.IsReleased && n.Id == bot.CharacterId);
                 Assert.Equal(Weapons[bot.CharacterId], bot.GetComponent<CharacterInventory>().CurrentWeapon.WeaponId);
+            }
+        }
+
+        [Fact]
+        public void TeamDeathmatchScoresKillsMakesTheDeadWaitAndEndsAtTheGoalWithTrophies()
+        {
+            using (Device device = new Device())
+            {
+                Random.InitState(3);
+                // Team mode opens at the balance's unlock level, 1: a new player may start it.
+                EnterMatch(device, "OnTeamModeButtonClicked");
+                Assert.Equal(GameplayModeType.TEAM_DEATHMATCH, RealtimeNetworkManager.Instance.GameplayMode);
+                CharacterState[] characters = Object.FindObjectsOfType<CharacterState>();
+                CharacterState hero = characters.Single(n => n.characterIndex == 0);
+                CharacterTeamType ally = hero.GetComponent<CharacterTeam>().Team;
+                Assert.NotEqual(CharacterTeamType.NONE, ally);
+                Assert.Equal(characters.Length / 2, characters.Count(n => n.GetComponent<CharacterTeam>().Team == CharacterTeamType.TEAM_1));
+                Assert.Equal(characters.Length / 2, characters.Count(n => n.GetComponent<CharacterTeam>().Team == CharacterTeamType.TEAM_2));
+                Assert.Contains("~goalScoreText: 30", device.Screen());
+
+                int allyScore = ally == CharacterTeamType.TEAM_1 ? TeamController.Instance.Team1Score : TeamController.Instance.Team2Score;
+                CharacterState enemy = characters.First(n => n.GetComponent<CharacterTeam>().Team != ally && n.CurrentState == CharacterStateType.ALIVE);
+                for (int i = 0; i < 10 && enemy.CurrentState == CharacterStateType.ALIVE; i++)
+                {
+                    enemy.GetComponent<CharacterHealth>().ReceiveAttack(PhotonNetwork.player, 0, 0, 100000, 0f, 0f, Vector3.forward, Vector3.zero);
+                    device.Run("wait 0.5");
+                }
+                Assert.Equal(1, hero.GetComponent<CharacterScore>().TotalKillCount);
+                Assert.Contains("~allyScoreText: " + (allyScore + 1), device.Screen());
+
+                // An enemy bot's hit kills the hero, who waits to respawn.
+                CharacterState killer = characters.First(n => n.GetComponent<CharacterTeam>().Team != ally && n.CurrentState == CharacterStateType.ALIVE);
+                for (int i = 0; i < 10 && hero.CurrentState == CharacterStateType.ALIVE; i++)
+                {
+                    hero.GetComponent<CharacterHealth>().ReceiveAttack(PhotonNetwork.player, killer.characterIndex, 0, 100000, 0f, 0f, Vector3.forward, Vector3.zero);
+                    device.Run("wait 0.5");
+                }
+                device.Run("wait 3");
+                Assert.True(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));
+                Assert.Contains("~respawnTimeInfoText: Respawn in 10", device.Screen());
+                Assert.Contains("~enemyScoreText: 1", device.Screen());
+                device.Run("wait 11");
+                Assert.False(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));
+                Assert.True(UIManager.Instance.IsCanvasShowing("Respawn HUD Canvas"));
+                device.Run("tap UIViewRespawnHUD.OnRespawnButtonClicked", "wait 5");
+                Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
+                Assert.Contains("~hpInfoText: 300/300", device.Screen());
+
+                // The test brings the hero's team to the goal through the score call that kills make.
+                while ((ally == CharacterTeamType.TEAM_1 ? TeamController.Instance.Team1Score : TeamController.Instance.Team2Score) < ServerNetworkManager.Instance.BalanceInfo.TeamModeGoalValue)
+                    TeamController.Instance.IncrementScoreForMyTeam((int)ally);
+                device.Run("wait 5");
+                Assert.True(UIManager.Instance.IsCanvasShowing("Team Result HUD Canvas"));
+                List<string> result = device.Screen();
+                Assert.Contains("~gameResultText: Victory", result);
+                Assert.Contains("~allyTeamScoreText: 30", result);
+                int trophies = PlayerInfoManager.Instance.lastTeamBattleTrophyIncrement;
+                Assert.True(trophies == 5 || trophies == 6, "a win gives 5 trophies, 6 for the MVP");
+                Assert.Contains("~trophyResultText: +" + trophies, result);
+
+                device.Run("tap UIViewTeamResultHUD.QuitIngame", "wait 5");
+                Assert.Contains("~myTropyChangeCountText: " + trophies, device.Screen());
+                Assert.Contains("~myCurrentTropyCountText: " + trophies, device.Screen());
+                device.Run("tap UIPopupTeamModeResult.Close", "wait 1");
+                Assert.Contains("~trophyCountText: " + trophies, device.Screen());
+                Assert.Equal(trophies, ServerNetworkManager.Instance.UserInfo.trophyCount);
+                Assert.Contains("\"trophyCount\":" + trophies, string.Join("", Directory.GetFiles(Path.Combine(device.Folder, "backend"), "*", SearchOption.AllDirectories).Select(File.ReadAllText)).Replace(" ", ""));
             }
         }
 
