@@ -405,10 +405,10 @@ public class CharacterAI : PunBehaviour
                 if (currentTarget != null)
                 {
                     Vector3 diff = currentTarget.transform.position - this.transform.position;
-                    // This is the z offset divided by the xy length, with the divisor at least 1.
-                    // A value above 1 counts as blocked. For example, an offset of (0, 0, 3) gives
-                    // 3.
-                    float angle = diff.z / Mathf.Clamp(Vector3.Magnitude(new Vector3(diff.x, diff.y, 0)), 1, float.MaxValue);
+                    // This is the height offset divided by the ground length, with the divisor at
+                    // least 1. A value above 1 counts as blocked. For example, an offset of (0, 3, 0)
+                    // gives 3.
+                    float angle = diff.y / Mathf.Clamp(Vector3.Magnitude(new Vector3(diff.x, 0, diff.z)), 1, float.MaxValue);
 
                     // Both ends are raised 1.2 units so the ray runs between torsos, not feet.
                     RaycastHit hit; Vector3 startPos = this.transform.position + Vector3.up * 1.2f; Vector3 endPos = currentTarget.transform.position + Vector3.up * 1.2f;

@@ -69,7 +69,8 @@ namespace UnityEngine
             return sceneBuilders.ContainsKey(name);
         }
 
-        /// <summary>Destroys every object and forgets the time, so that a test starts as a fresh player.</summary>
+        /// <summary>Destroys every object, forgets the time and the input and seeds Random, so that a run
+        /// repeats and a test starts as a fresh player.</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToArray())
@@ -84,6 +85,8 @@ namespace UnityEngine
             deferred = null;
             fixedTime = 0f;
             Time.Reset();
+            Random.InitState(0);
+            Input.Reset();
             SceneManager.Reset();
         }
         #endregion

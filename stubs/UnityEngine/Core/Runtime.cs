@@ -277,8 +277,17 @@ namespace UnityEngine
         /// <summary>The start's "key" command: the key reads as pressed during the next frame.</summary>
         public static void PressKey(KeyCode key)
         {
+            if (frame != Time.frameCount + 1)
+                downThisFrame.Clear();
             downThisFrame.Add(key);
             frame = Time.frameCount + 1;
+        }
+
+        internal static void Reset()
+        {
+            downThisFrame.Clear();
+            axes.Clear();
+            frame = -1;
         }
 
         public static bool GetKeyDown(KeyCode key)
