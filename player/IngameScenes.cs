@@ -20,6 +20,12 @@ namespace Player
         static partial void RegisterIngame()
         {
             Engine.RegisterScene("Ingame", BuildIngame);
+            // A placed object's owner fields are set when it is placed; a blank character would count as a player.
+            Engine.PlaceholderMade += (go, type) =>
+            {
+                if (type == typeof(CharacterState))
+                    UnityEngine.Object.DestroyImmediate(go.GetComponent<CharacterState>());
+            };
             for (int map = 1; map <= 4; map++)
             {
                 int id = map;
@@ -341,9 +347,19 @@ namespace Player
             Engine.RegisterPrefab("Turret", () =>
             {
                 GameObject go = Make("Turret", null, typeof(PhotonView), typeof(PhotonCharacterView), typeof(TurretHealth), typeof(TurretName),
-                    typeof(TurretAttackMovement), typeof(CapsuleCollider));
+                    typeof(TurretAttackMovement), typeof(CapsuleCollider), typeof(WeaponRay));
                 Make("Inside", go.transform, typeof(TurretInsideCheck));
                 Wire(go.GetComponent<TurretHealth>(), "dieEffectPrefab", Prefab("Effect Dying"));
+                Transform head = Make("Head", go.transform).transform;
+                Transform gun = Make("Gun", head).transform;
+                gun.localPosition = Vector3.up * 0.5f;
+                WeaponRay weapon = go.GetComponent<WeaponRay>();
+                Wire(weapon, "muzzles", new List<Transform> { Make("Muzzle", gun).transform });
+                Wire(weapon, "overrideDirectionByOwner", false);
+                Wire(weapon, "ProjectilePrefab", Prefab("Projectile Ray"));
+                Wire(go.GetComponent<TurretAttackMovement>(), "weapon", weapon);
+                Wire(go.GetComponent<TurretAttackMovement>(), "turretHead", head);
+                Wire(go.GetComponent<TurretAttackMovement>(), "turretGun", gun);
                 return go;
             });
             Engine.RegisterPrefab("Trap", () => Trigger("Trap", 1f, typeof(PhotonView), typeof(Trap)));

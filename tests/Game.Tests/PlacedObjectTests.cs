@@ -1,0 +1,112 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlacedObjectTests
+    {
+        /// <summary>A new player signs in and starts a free-for-all; answers the hero.</summary>
+        private static CharacterState EnterMatch(Device device)
+        {
+            device.SignInAsGuest();
+            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
+                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2",
+                "tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
+            for (int i = 0; i < 4; i++)
+                device.Run("tap UIPopupTutorial.OnNextButton");
+            device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode.OnIOModeButtonClicked", "wait 8");
+            return CharacterState.CharacterStateList.Single(n => n.characterIndex == 0);
+        }
+
+        private static CharacterState[] Bots()
+        {
+            return CharacterState.CharacterStateList.Where(n => n.characterIndex > 0).OrderBy(n => n.characterIndex).ToArray();
+        }
+
+        private static CharacterHealth Health(Component c)
+        {
+            return c.GetComponent<CharacterHealth>();
+        }
+
+        /// <summary>Health and armour together: a hit takes the armour first.</summary>
+        private static int Life(Component c)
+        {
+            return Health(c).Hp + Health(c).AdditionalHp;
+        }
+
+        [Fact]
+        public void TheTurretShootsTheNearestEnemyAndDiesWithItsOwner()
+        {
+            using (Device device = new Device())
+            {
+                CharacterState hero = EnterMatch(device);
+                device.Run("tap MoblieInputToCrossPlatformInput#4.OnButtonClick", "wait 0.5");
+                TurretHealth turret = Object.FindObjectsOfType<TurretHealth>().Single();
+                Assert.Equal(4, CharacterState.CharacterStateList.Count);
+
+                // One bot comes within the turret's sight, the others stay far off as the map spreads them.
+                CharacterState[] bots = Bots();
+                bots[0].transform.position = turret.transform.position + new Vector3(4f, 0f, 0f);
+                bots[1].transform.position = new Vector3(-20f, 0f, -20f);
+                bots[2].transform.position = new Vector3(-20f, 0f, 20f);
+                int life = Life(bots[0]);
+                device.Run("wait 2");
+                Assert.True(Life(bots[0]) < life);
+
+                Health(hero).ReceiveAttack(bots[0].photonView.owner, bots[0].characterIndex, 0, 5000, 0f, 0f, Vector3.zero, Vector3.zero);
+                device.Run("wait 0.2");
+                Assert.Empty(Object.FindObjectsOfType<TurretHealth>());
+            }
+        }
+
+        [Fact]
+        public void TheTrapHoldsTheCatBoxSlowsAndThePoisonZoneHurtsEnemiesAndHealsItsOwner()
+        {
+            using (Device device = new Device())
+            {
+                CharacterState hero = EnterMatch(device);
+                CharacterInventory inventory = hero.GetComponent<CharacterInventory>();
+                Vector3 start = hero.transform.position;
+                inventory.UseActiveSkill(2);
+                device.Run("wait 0.5");
+                hero.transform.position = start + new Vector3(-8f, 0f, 0f);
+                device.Run("wait 0.2");
+                inventory.UseActiveSkill(4);
+                device.Run("wait 0.5");
+                hero.transform.position = start + new Vector3(0f, 0f, -8f);
+                device.Run("wait 0.2");
+                inventory.UseActiveSkill(3);
+                device.Run("wait 0.5");
+                Trap trap = Object.FindObjectsOfType<Trap>().Single();
+                CatBox box = Object.FindObjectsOfType<CatBox>().Single();
+                PoisonZone zone = Object.FindObjectsOfType<PoisonZone>().Single();
+
+                // Bots step onto the trap's and the box's edges, as they would walking in.
+                CharacterState[] bots = Bots();
+                bots[0].transform.position = trap.transform.position + new Vector3(0.8f, 0f, 0f);
+                bots[1].transform.position = box.transform.position + new Vector3(0.8f, 0f, 0f);
+                device.Run("wait 0.5");
+                Vector3 held = bots[0].transform.position;
+                Assert.True(bots[0].GetComponent<CharacterMovement>().IsTrapped);
+                CharacterAI slowed = bots[1].GetComponent<CharacterAI>();
+                Assert.Equal(bots[1].GetComponent<CharacterMovement>().ResultMoveSpeedMultiplier / 5f, slowed.SpeedOfNav, 3);
+                device.Run("wait 1.5");
+                Assert.True(Vector3.Distance(held, bots[0].transform.position) < 0.5f);
+
+                // The bots keep off while the owner stands in the zone, then one walks in.
+                foreach (CharacterState bot in bots)
+                    bot.transform.position = new Vector3(-20f, 0f, bot.characterIndex * 10f - 20f);
+                Health(hero).ReceiveAttack(bots[2].photonView.owner, bots[2].characterIndex, 0, 150, 0f, 0f, Vector3.zero, Vector3.zero);
+                device.Run("wait 0.1");
+                int heroHp = Health(hero).Hp;
+                device.Run("wait 0.5");
+                Assert.True(Health(hero).Hp > heroHp);
+                bots[0].transform.position = zone.transform.position + new Vector3(2.5f, 0f, 0f);
+                int botLife = Life(bots[0]);
+                device.Run("wait 1");
+                Assert.True(Life(bots[0]) < botLife);
+            }
+        }
+    }
+}
