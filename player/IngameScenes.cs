@@ -257,6 +257,7 @@ namespace Player
             GameObject spring = Make("Springboard", map, typeof(BoxCollider), typeof(Springboard));
             spring.transform.position = new Vector3(0f, 0f, -10f);
             spring.GetComponent<BoxCollider>().isTrigger = true;
+            spring.layer = LayerMask.NameToLayer("Ignore Raycast");
             spring.GetComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 2f);
             Wire(spring.GetComponent<Springboard>(), "forceVector", new Vector3(0f, 15f, 5f));
         }

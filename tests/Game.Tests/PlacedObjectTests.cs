@@ -108,5 +108,19 @@ namespace Game.Tests
                 Assert.True(Life(bots[0]) < botLife);
             }
         }
+
+        [Fact]
+        public void TheSpringboardThrowsTheHeroUp()
+        {
+            using (Device device = new Device())
+            {
+                CharacterState hero = EnterMatch(device);
+                Springboard board = Object.FindObjectsOfType<Springboard>().Single();
+                float ground = hero.transform.position.y;
+                hero.transform.position = board.transform.position + new Vector3(0.5f, 0f, 0f);
+                device.Run("wait 1");
+                Assert.True(hero.transform.position.y > ground + 5f);
+            }
+        }
     }
 }
