@@ -10,13 +10,8 @@ namespace Game.Tests
     {
         private static void EnterMatch(Device device, string mode)
         {
-            device.SignInAsGuest();
-            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2",
-                "tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
-            for (int i = 0; i < 4; i++)
-                device.Run("tap UIPopupTutorial.OnNextButton");
-            device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode." + mode, "wait 5");
+            device.EnterLobby();
+            device.StartBattle(mode, 5);
         }
 
         [Fact]

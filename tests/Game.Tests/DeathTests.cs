@@ -10,9 +10,7 @@ namespace Game.Tests
         private static Device InMatch(params int[] mails)
         {
             Device device = new Device();
-            device.SignInAsGuest();
-            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2");
+            device.EnterLobby();
             if (mails.Length > 0)
             {
                 device.Run("tap UIViewOutgameMain.OnMailBoxButtonClick", "wait 1");
@@ -20,10 +18,7 @@ namespace Game.Tests
                     device.Run("tap ListItemPost#" + mail + ".OnReceiveButtonClick", "wait 1", "tap UIPopupAlert.OnAcceptButton");
                 device.Run("tap UIPopupMailBox.Close", "wait 1");
             }
-            device.Run("tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
-            for (int i = 0; i < 4; i++)
-                device.Run("tap UIPopupTutorial.OnNextButton");
-            device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode.OnIOModeButtonClicked", "wait 8");
+            device.StartBattle();
             return device;
         }
 

@@ -47,6 +47,25 @@ namespace Game.Tests
             Run("wait 1", "tap UIPopupSelectAuthMethod.OnGuestButton", "wait 3");
         }
 
+        /// <summary>A new player in the lobby: signed in as a guest, the privacy notice accepted, the
+        /// nickname Tester taken.</summary>
+        public void EnterLobby()
+        {
+            SignInAsGuest();
+            Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
+                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2");
+        }
+
+        /// <summary>From the lobby: the battle button, the tutorial, the server, the game mode's handler,
+        /// then the seconds of play.</summary>
+        public void StartBattle(string modeHandler = "OnIOModeButtonClicked", int seconds = 8)
+        {
+            Run("tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
+            for (int i = 0; i < 4; i++)
+                Run("tap UIPopupTutorial.OnNextButton");
+            Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode." + modeHandler, "wait " + seconds);
+        }
+
         public void Dispose()
         {
             Engine.Reset();

@@ -10,13 +10,8 @@ namespace Game.Tests
         {
             // The same bots and the same rolls each run.
             Random.InitState(7);
-            device.SignInAsGuest();
-            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2",
-                "tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
-            for (int i = 0; i < 4; i++)
-                device.Run("tap UIPopupTutorial.OnNextButton");
-            device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode.OnIOModeButtonClicked", "wait 8");
+            device.EnterLobby();
+            device.StartBattle();
         }
 
         private static CharacterState Character(int index)

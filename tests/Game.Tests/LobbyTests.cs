@@ -244,9 +244,8 @@ namespace Game.Tests
         private static Device SignedIn()
         {
             Device device = new Device();
-            device.SignInAsGuest();
-            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2", "tap UIPopupNotice.Close", "wait 1");
+            device.EnterLobby();
+            device.Run("tap UIPopupNotice.Close", "wait 1");
             return device;
         }
 

@@ -9,10 +9,8 @@ namespace Game.Tests
         /// <summary>A new player in the lobby: consent, a nickname, the news closed.</summary>
         private static void EnterLobby(Device device)
         {
-            device.SignInAsGuest();
-            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 1",
-                "tap UIPopupNotice.Close", "wait 1");
+            device.EnterLobby();
+            device.Run("tap UIPopupNotice.Close", "wait 1");
         }
 
         /// <summary>A coupon typed into the coupon popup (WELCOME: 100 gems, GOLDRUSH: 5000 gold).</summary>
