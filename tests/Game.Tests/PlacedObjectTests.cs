@@ -9,13 +9,8 @@ namespace Game.Tests
         /// <summary>A new player signs in and starts a free-for-all; answers the hero.</summary>
         private static CharacterState EnterMatch(Device device)
         {
-            device.SignInAsGuest();
-            device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2",
-                "tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
-            for (int i = 0; i < 4; i++)
-                device.Run("tap UIPopupTutorial.OnNextButton");
-            device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode.OnIOModeButtonClicked", "wait 8");
+            device.EnterLobby();
+            device.StartBattle();
             return CharacterState.CharacterStateList.Single(n => n.characterIndex == 0);
         }
 
