@@ -334,6 +334,8 @@ namespace Player
             Engine.RegisterPrefab("Projectile Grenade", () =>
             {
                 GameObject go = Trigger("Projectile Grenade", 0.2f, typeof(ProjectilePhysics), typeof(Rigidbody), typeof(PhotonView));
+                // Comes to rest near where it lands, to burst there when its life ends.
+                go.GetComponent<Rigidbody>().drag = 2f;
                 WireHitEffects(go.GetComponent<Projectile>());
                 return go;
             });
@@ -517,7 +519,10 @@ namespace Player
             Engine.RegisterPrefab("loadout_002_knight", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_002_knight");
-                loadout.weaponList = new List<Weapon> { Weapon<WeaponMelee>(loadout.transform, "weapon_sword", "Sword", CrossHairType.WhiteDotDefault, "Projectile Melee") };
+                WeaponMelee sword = Weapon<WeaponMelee>(loadout.transform, "weapon_sword", "Sword", CrossHairType.WhiteDotDefault, "Projectile Melee");
+                // Reaches as far as the knight's auto fire swings (its 4 m sight).
+                Wire(sword, "range", 4f);
+                loadout.weaponList = new List<Weapon> { sword };
                 SkillMotion dash = Add<SkillMotion>(loadout.transform, "active_dash_002_knight");
                 Wire(dash, "skillId", "active_dash_002_knight");
                 Wire(dash, "type", SkillMotionType.DASH);
