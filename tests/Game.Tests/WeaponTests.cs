@@ -1,0 +1,104 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WeaponTests
+    {
+        /// <summary>A new player in the lobby with the news closed.</summary>
+        private static void EnterLobby(Device device)
+        {
+            device.EnterLobby();
+            device.Run("tap UIPopupNotice.Close", "wait 1");
+        }
+
+        /// <summary>Makes the hero of that row of the hero list the main hero and starts a free-for-all.</summary>
+        private static void EnterMatchAs(Device device, int row, string lastName)
+        {
+            device.Run("tap UIViewOutgameMain.OnCharacterInfoButtonClick", "wait 1", "tap ListItemCharacterProfile#" + row + ".OnCharItemClicked", "wait 1",
+                "tap UIPopupCharacterInfo.OnSetMainCharacterButtonClicked", "wait 1", "tap UIPopupCharacterInfo.Close", "wait 1");
+            Assert.Contains("~characterLastName: " + lastName, device.Screen());
+            device.StartBattle();
+        }
+
+        private static CharacterState Character(int index)
+        {
+            return UnityEngine.Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == index);
+        }
+
+        private static int Life(CharacterHealth health)
+        {
+            return health.Hp + health.AdditionalHp;
+        }
+
+        /// <summary>Puts the first bot on the ground where the camera looks, at that distance, as the map brings an enemy in sight,
+        /// and the other bots far off, out of the fight.</summary>
+        private static void Place(CharacterState[] bots, float distance)
+        {
+            Vector3 at = Camera.main.transform.position + Camera.main.transform.forward * distance;
+            bots[0].transform.position = new Vector3(at.x, 0f, at.z);
+            for (int i = 1; i < bots.Length; i++)
+                bots[i].transform.position = new Vector3(-90f + 3f * i, 0f, -90f);
+        }
+
+        /// <summary>Keeps the bots placed, frame by frame as the player's aim follows the first, until the hero's auto fire hurts it.
+        /// Answers the life it lost; flew tells whether one of the hero's projectiles of that kind was out the frame before.</summary>
+        private static int FireAt(Device device, float distance, Type projectile, out bool flew)
+        {
+            CharacterState[] bots = UnityEngine.Object.FindObjectsOfType<CharacterState>().Where(n => n.characterIndex != 0).OrderBy(n => n.characterIndex).ToArray();
+            CharacterInventory hero = Character(0).GetComponent<CharacterInventory>();
+            CharacterHealth health = bots[0].GetComponent<CharacterHealth>();
+            // Three seconds for the other bots to lose sight of the fight and the shots already out (a grenade lies 3 s) to land.
+            for (int frame = 0; frame < 150; frame++)
+            {
+                Place(bots, distance);
+                device.Run("wait 0.02");
+            }
+            int life = Life(health);
+            flew = false;
+            bool aimed = false;
+            for (int frame = 0; frame < 250 && Life(health) == life; frame++)
+            {
+                Place(bots, distance);
+                flew = projectile != null && UnityEngine.Object.FindObjectsOfType<Projectile>().Any(n => n.GetType() == projectile && n.FiringCharacter == hero);
+                device.Run("wait 0.02");
+                aimed |= AutoFireController.Instance.IsTargeting;
+            }
+            Assert.True(aimed);
+            return life - Life(health);
+        }
+
+        private static void AssertHit<T>(Device device, float distance, Type projectile) where T : Weapon
+        {
+            Weapon weapon = Character(0).GetComponent<CharacterInventory>().CurrentWeapon;
+            Assert.IsType<T>(weapon);
+            bool flew;
+            int dealt = FireAt(device, distance, projectile, out flew);
+            // One hit, less if the bot's own perks (a knight's shield) soften it.
+            Assert.InRange(dealt, 1, (int)(weapon.ResultDamage * 1.15f));
+            Assert.Equal(projectile != null, flew);
+        }
+
+        [Fact]
+        public void AutoFireHitsAnEnemyInSightWithTheSwordAndTheLauncher()
+        {
+            using (Device device = new Device())
+            {
+                EnterLobby(device);
+                EnterMatchAs(device, 3, "Knight");
+                // About 3 m before the knight, within the 4 m its auto fire swings at.
+                AssertHit<WeaponMelee>(device, 5.5f, null);
+            }
+            using (Device device = new Device())
+            {
+                EnterLobby(device);
+                device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField JUMPER", "tap UIPopupCoupon.OnAcceptButton", "wait 1",
+                    "tap UIPopupAlert.OnAcceptButton", "wait 1");
+                EnterMatchAs(device, 4, "Jumper");
+                AssertHit<WeaponPhysics>(device, 8f, typeof(ProjectilePhysics));
+            }
+        }
+    }
+}
