@@ -565,7 +565,10 @@ namespace Player
             Engine.RegisterPrefab("loadout_103_coa", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_103_coa");
-                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile"), 6),
+                WeaponMissile missiles = Magazine(Weapon<WeaponMissile>(loadout.transform, "weapon_missile", "Rifle", CrossHairType.ArcsExpandCenter, "Projectile Missile"), 6);
+                // The blast reaches as far as a missile bursts from its target (its autoExplosionDistance).
+                Wire(missiles, "range", 3f);
+                loadout.weaponList = new List<Weapon> { missiles,
                     Magazine(Weapon<WeaponRay>(loadout.transform, "weapon_rifle", "Rifle", CrossHairType.Default, "Projectile Ray"), 20) };
                 SkillDirectAttack missile = Add<SkillDirectAttack>(loadout.transform, "active_missile_103_coa");
                 Wire(missile, "skillId", "active_missile_103_coa");

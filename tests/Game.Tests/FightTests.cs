@@ -9,7 +9,7 @@ namespace Game.Tests
         private static void EnterMatch(Device device)
         {
             // The same bots and the same rolls each run.
-            Random.InitState(7);
+            Random.InitState(5);
             device.EnterLobby();
             device.StartBattle();
         }

@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AutoFireHitsAnEnemyInSightWithTheSwordAndTheLauncher()
+        public void AutoFireHitsAnEnemyInSightWithTheSwordTheLauncherAndTheMissiles()
         {
             using (Device device = new Device())
             {
@@ -98,6 +98,18 @@ namespace Game.Tests
                     "tap UIPopupAlert.OnAcceptButton", "wait 1");
                 EnterMatchAs(device, 4, "Jumper");
                 AssertHit<WeaponPhysics>(device, 8f, typeof(ProjectilePhysics));
+            }
+            using (Device device = new Device())
+            {
+                EnterLobby(device);
+                // The coa comes only with a paid package: added to the inventory as the package's unlock adds it.
+                ServerNetworkManager.Instance.UserInventory.PurchasedCharacterList.Add(new CharacterInstanceModel
+                {
+                    Id = "character_103_coa", Level = 1,
+                    characterModel = ServerNetworkManager.Instance.BalanceInfo.CharacterList.First(n => n.Id == "character_103_coa")
+                });
+                EnterMatchAs(device, 1, "Coa");
+                AssertHit<WeaponMissile>(device, 8f, typeof(ProjectileMissile));
             }
         }
     }
