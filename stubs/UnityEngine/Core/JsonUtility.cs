@@ -312,7 +312,8 @@ namespace UnityEngine
             else sb.Append(text);
         }
 
-        static void WriteString(StringBuilder sb, string s)
+        /// <summary>Writes s as a quoted JSON string; SimpleJSON writes its strings through it too.</summary>
+        internal static void WriteString(StringBuilder sb, string s)
         {
             sb.Append('"');
             foreach (var c in s)
