@@ -20,12 +20,6 @@ namespace Player
         static partial void RegisterIngame()
         {
             Engine.RegisterScene("Ingame", BuildIngame);
-            // A placed object's owner fields are set when it is placed; a blank character would count as a player.
-            Engine.PlaceholderMade += (go, type) =>
-            {
-                if (type == typeof(CharacterState))
-                    UnityEngine.Object.DestroyImmediate(go.GetComponent<CharacterState>());
-            };
             for (int map = 1; map <= 4; map++)
             {
                 int id = map;
@@ -360,6 +354,7 @@ namespace Player
                 Wire(weapon, "muzzles", new List<Transform> { Make("Muzzle", gun).transform });
                 Wire(weapon, "overrideDirectionByOwner", false);
                 Wire(weapon, "ProjectilePrefab", Prefab("Projectile Ray"));
+                Wire(weapon, "weaponMuzzleFlashPrefabs", new List<Transform> { Prefab("Effect Muzzle Flash") });
                 Wire(go.GetComponent<TurretAttackMovement>(), "weapon", weapon);
                 Wire(go.GetComponent<TurretAttackMovement>(), "turretHead", head);
                 Wire(go.GetComponent<TurretAttackMovement>(), "turretGun", gun);

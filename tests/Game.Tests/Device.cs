@@ -66,6 +66,24 @@ namespace Game.Tests
             Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode." + modeHandler, "wait " + seconds);
         }
 
+        /// <summary>Puts the bots far off, apart from each other.</summary>
+        public static void KeepBotsAway()
+        {
+            foreach (CharacterState bot in CharacterState.CharacterStateList)
+                if (bot.characterIndex > 0)
+                    bot.transform.position = new Vector3(-20f, 0f, bot.characterIndex * 10f - 20f);
+        }
+
+        /// <summary>Plays whole seconds with the bots kept far off, so that none shoots the hero or comes near what it placed.</summary>
+        public void WaitAway(int seconds)
+        {
+            for (int second = 0; second < seconds; second++)
+            {
+                KeepBotsAway();
+                Run("wait 1");
+            }
+        }
+
         public void Dispose()
         {
             Engine.Reset();

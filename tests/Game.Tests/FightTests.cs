@@ -135,7 +135,9 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterMatch(device);
+                device.EnterLobby();
+                device.StartBattle(seconds: 0);
+                device.WaitAway(8);
                 CharacterState hero = Character(0);
                 CharacterHealth health = hero.GetComponent<CharacterHealth>();
                 CharacterCC cc = hero.GetComponent<CharacterCC>();

@@ -90,8 +90,7 @@ namespace Game.Tests
                 Assert.True(Vector3.Distance(held, bots[0].transform.position) < 0.5f);
 
                 // The bots keep off while the owner stands in the zone, then one walks in.
-                foreach (CharacterState bot in bots)
-                    bot.transform.position = new Vector3(-20f, 0f, bot.characterIndex * 10f - 20f);
+                Device.KeepBotsAway();
                 Health(hero).ReceiveAttack(bots[2].photonView.owner, bots[2].characterIndex, 0, 150, 0f, 0f, Vector3.zero, Vector3.zero);
                 device.Run("wait 0.1");
                 int heroHp = Health(hero).Hp;
@@ -101,6 +100,38 @@ namespace Game.Tests
                 int botLife = Life(bots[0]);
                 device.Run("wait 1");
                 Assert.True(Life(bots[0]) < botLife);
+            }
+        }
+
+        [Fact]
+        public void PlacedObjectsAreKeptToTheirCountsTheOldestGoingFirst()
+        {
+            using (Device device = new Device())
+            {
+                CharacterState hero = EnterMatch(device);
+                CharacterInventory inventory = hero.GetComponent<CharacterInventory>();
+                Vector3 start = hero.transform.position;
+                Trap firstTrap = null;
+                CatBox firstBox = null;
+
+                // Each round places what is ready: a trap (8 s cooldown) and a cat box (10 s) every round, a turret and a poison zone (12 s) every other.
+                for (int round = 0; round < 4; round++)
+                {
+                    for (int skill = 1; skill <= 4; skill++)
+                    {
+                        hero.transform.position = start + new Vector3(round * 3f, 0f, skill * 3f);
+                        inventory.UseActiveSkill(skill);
+                        device.WaitAway(1);
+                    }
+                    firstTrap = firstTrap ?? Object.FindObjectsOfType<Trap>().Single();
+                    firstBox = firstBox ?? Object.FindObjectsOfType<CatBox>().Single();
+                    Assert.Single(Object.FindObjectsOfType<TurretHealth>());
+                    Assert.Single(Object.FindObjectsOfType<PoisonZone>());
+                    device.WaitAway(7);
+                }
+                Assert.Equal(3, Object.FindObjectsOfType<Trap>().Length);
+                Assert.Equal(3, Object.FindObjectsOfType<CatBox>().Length);
+                Assert.True(firstTrap == null && firstBox == null);
             }
         }
 

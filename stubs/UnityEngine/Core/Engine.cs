@@ -561,7 +561,9 @@ namespace UnityEngine
                         f.SetValue(b, empty);
                         continue;
                     }
-                    if (!(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) || type.IsAbstract || f.Name.StartsWith("<", StringComparison.Ordinal))
+                    // A read-only field is shown in the inspector and set at run time: a scene leaves it empty.
+                    if (!(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) || type.IsAbstract || f.Name.StartsWith("<", StringComparison.Ordinal)
+                        || f.IsDefined(typeof(Sirenix.OdinInspector.ReadOnlyAttribute), false))
                         continue;
                     Object current = f.GetValue(b) as Object;
                     if (current != null)
