@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Player;
 using UnityEngine;
 
@@ -66,12 +67,17 @@ namespace Game.Tests
             Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode." + modeHandler, "wait " + seconds);
         }
 
+        /// <summary>The match's bots, in the order of their character index.</summary>
+        public static CharacterState[] Bots()
+        {
+            return CharacterState.CharacterStateList.Where(n => n.characterIndex > 0).OrderBy(n => n.characterIndex).ToArray();
+        }
+
         /// <summary>Puts the bots far off, apart from each other.</summary>
         public static void KeepBotsAway()
         {
-            foreach (CharacterState bot in CharacterState.CharacterStateList)
-                if (bot.characterIndex > 0)
-                    bot.transform.position = new Vector3(-20f, 0f, bot.characterIndex * 10f - 20f);
+            foreach (CharacterState bot in Bots())
+                bot.transform.position = new Vector3(-20f, 0f, bot.characterIndex * 10f - 20f);
         }
 
         /// <summary>Plays whole seconds with the bots kept far off, so that none shoots the hero or comes near what it placed.</summary>

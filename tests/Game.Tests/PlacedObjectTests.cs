@@ -14,11 +14,6 @@ namespace Game.Tests
             return CharacterState.CharacterStateList.Single(n => n.characterIndex == 0);
         }
 
-        private static CharacterState[] Bots()
-        {
-            return CharacterState.CharacterStateList.Where(n => n.characterIndex > 0).OrderBy(n => n.characterIndex).ToArray();
-        }
-
         private static CharacterHealth Health(Component c)
         {
             return c.GetComponent<CharacterHealth>();
@@ -41,7 +36,7 @@ namespace Game.Tests
                 Assert.Equal(4, CharacterState.CharacterStateList.Count);
 
                 // One bot comes within the turret's sight, the others stay far off as the map spreads them.
-                CharacterState[] bots = Bots();
+                CharacterState[] bots = Device.Bots();
                 bots[0].transform.position = turret.transform.position + new Vector3(4f, 0f, 0f);
                 bots[1].transform.position = new Vector3(-20f, 0f, -20f);
                 bots[2].transform.position = new Vector3(-20f, 0f, 20f);
@@ -78,7 +73,7 @@ namespace Game.Tests
                 PoisonZone zone = Object.FindObjectsOfType<PoisonZone>().Single();
 
                 // Bots step onto the trap's and the box's edges, as they would walking in.
-                CharacterState[] bots = Bots();
+                CharacterState[] bots = Device.Bots();
                 bots[0].transform.position = trap.transform.position + new Vector3(0.8f, 0f, 0f);
                 bots[1].transform.position = box.transform.position + new Vector3(0.8f, 0f, 0f);
                 device.Run("wait 0.5");

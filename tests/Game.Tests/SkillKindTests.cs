@@ -34,16 +34,11 @@ namespace Game.Tests
             return Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == 0).GetComponent<CharacterInventory>();
         }
 
-        private static CharacterState[] Bots()
-        {
-            return Object.FindObjectsOfType<CharacterState>().Where(n => n.characterIndex != 0).OrderBy(n => n.characterIndex).ToArray();
-        }
-
         /// <summary>Puts the bots far off, but the first `near` of them before the hero at 5 m.</summary>
         private static void PlaceBots(int near)
         {
             Transform hero = Hero().transform;
-            CharacterState[] bots = Bots();
+            CharacterState[] bots = Device.Bots();
             for (int i = 0; i < bots.Length; i++)
                 bots[i].transform.position = i < near ? new Vector3(hero.position.x, 0f, hero.position.z) + hero.forward * 5f : new Vector3(-90f + 3f * i, 0f, -90f);
         }
@@ -77,7 +72,7 @@ namespace Game.Tests
                 Assert.True(health.Barrier.gameObject.activeSelf);
                 device.Run("wait 3");
 
-                CharacterState bot = Bots()[0];
+                CharacterState bot = Device.Bots()[0];
                 health.ReceiveAttack(bot.photonView.owner, bot.characterIndex, 0, 300, 0f, 0f, Vector3.zero, Vector3.zero);
                 device.Run("wait 0.1");
                 int hp = health.Hp;
@@ -129,7 +124,7 @@ namespace Game.Tests
                 Assert.Equal(SkillMotionType.SWAP_WEAPON, Type(hero.activeSkillList[1]));
 
                 PlaceBots(1);
-                CharacterHealth bot = Bots()[0].GetComponent<CharacterHealth>();
+                CharacterHealth bot = Device.Bots()[0].GetComponent<CharacterHealth>();
                 Use(device, hero, 0, 0.02f);
                 PlaceBots(1);
                 // The skill's blow lands half a second after use, of its power; the hero's own auto fire may hit the bot besides.
