@@ -58,8 +58,7 @@ namespace Player
             Ui("UIViewFade", fade, typeof(UIViewFade));
             Ui("UIViewPhotonStatus", Canvas("Loading Canvas", root, false).transform, typeof(UIViewPhotonStatus));
             Transform popups = Canvas("Popup Main Canvas", root).transform;
-            foreach (Type popup in IngamePopups)
-                Ui(popup.Name, popups, popup).SetActive(false);
+            Popups(popups, IngamePopups);
             Wire(Get<UIPopupSkillInfo>(popups), "listItemSkillInfoPrefab", Prefab("ListItemSkillInfo"));
         }
 
@@ -91,6 +90,7 @@ namespace Player
                 Wire(go.GetComponent<MoblieInputToCrossPlatformInput>(), "buttonUI", go.GetComponent<Button>());
             }
             Wire(fixedHud, "skillButton", fixedHud.transform.Find("Active Skill 1"));
+            Clickable(fixedHud.transform, fixedHud, "OnBackButtonClicked");
 
             Transform respawnCanvas = Canvas("Respawn HUD Canvas", root).transform;
             UIViewRespawnHUD respawn = Ui("UIViewRespawnHUD", respawnCanvas, typeof(UIViewRespawnHUD)).GetComponent<UIViewRespawnHUD>();
@@ -105,23 +105,34 @@ namespace Player
                 new[] { "adsRespawnPage", "adsRespawnDescText", "adsRespawnButtonText" },
                 new[] { "respawnTicketPurchasePage", "respawnTicketDescText", "vipPassNameText", "freeFor3DaysText", "respawnTicketButtonText", "unlimitedRespawnButtonText" }
             };
-            Button respawnButton = Ui("~respawnButton", respawn.transform, typeof(Button)).GetComponent<Button>();
-            respawnButton.onClick.AddListener(respawn.OnRespawnButtonClicked);
-            Wire(respawn, "respawnButton", respawnButton);
+            Dictionary<string, string> pageButtons = new Dictionary<string, string>
+            {
+                { "successionRespawnGemButtonText", "OnGemSuccessionResapwnButtonClicked" }, { "successionRespawnAdsButtonText", "OnAdsSuccessionResapwnButtonClicked" },
+                { "successionRespawnSkipButtonText", "OnSkipButtonClicked" }, { "adsRespawnButtonText", "OnAdsRespawnButtonClicked" },
+                { "respawnTicketButtonText", "OnPackageButtonClicked" }, { "unlimitedRespawnButtonText", "OnBoosterButtonClicked" },
+            };
+            ButtonField(respawn, "respawnButton", respawn, "OnRespawnButtonClicked");
+            Clickable(respawn.transform, respawn, "OnBackButtonClicked");
+            Clickable(respawn.transform, respawn, "OnQuitButtonClicked");
             foreach (string[] page in respawnPages)
             {
                 GameObject pageObject = Ui("~" + page[0], respawn.transform);
                 Wire(respawn, page[0], pageObject);
                 for (int i = 1; i < page.Length; i++)
-                    Wire(respawn, page[i], Ui("~" + page[i], pageObject.transform, typeof(Text)).GetComponent<Text>());
+                {
+                    string handler;
+                    Transform parent = pageButtons.TryGetValue(page[i], out handler) ? Clickable(pageObject.transform, respawn, handler).transform : pageObject.transform;
+                    Wire(respawn, page[i], Ui("~" + page[i], parent, typeof(Text)).GetComponent<Text>());
+                }
             }
 
             Transform waitingCanvas = Canvas("Respawn Waiting HUD Canvas", root, false).transform;
             UIViewRespawnWaitingHUD waiting = Ui("UIViewRespawnWaitingHUD", waitingCanvas, typeof(UIViewRespawnWaitingHUD)).GetComponent<UIViewRespawnWaitingHUD>();
-            Wire(waiting, "respawnButtonTextList", Items<Text>(waiting.transform, 1));
+            Wire(waiting, "respawnButtonTextList", Items<Text>(ButtonField(waiting, "respawnCountLimitedBack", waiting, "OnRespawnButtonClicked").transform, 1));
 
             Transform teamCanvas = Canvas("Team Result HUD Canvas", root).transform;
             UIViewTeamResultHUD team = Ui("UIViewTeamResultHUD", teamCanvas, typeof(UIViewTeamResultHUD)).GetComponent<UIViewTeamResultHUD>();
+            Clickable(team.transform, team, "QuitIngame");
             Wire(team, "allyPlayerStatList", Items<ListItemPlayerTotalStat>(Ui("Allies", team.transform).transform, 4));
             Wire(team, "enemyPlayerStatList", Items<ListItemPlayerTotalStat>(Ui("Enemies", team.transform).transform, 4));
 
@@ -148,6 +159,8 @@ namespace Player
             panel.gameObject.SetActive(false);
             Wire(skills, "skillSelectionHUD", panel);
             Wire(skills, "skillIconImageList", Items<Image>(Ui("Icons", panel).transform, 3));
+            for (int i = 0; i < 3; i++)
+                Clickable(panel, skills, "OnButtonClick", i);
             Wire(skills, "skillBackgroundImageList", Items<Image>(Ui("Backgrounds", panel).transform, 3));
             Wire(skills, "skillLevelTextList", Items<Text>(Ui("Levels", panel).transform, 3));
             Wire(skills, "skillDescTextList", Items<Text>(Ui("Descriptions", panel).transform, 3));
@@ -263,7 +276,10 @@ namespace Player
             Engine.RegisterPrefab("ListItemIngameProfile", () =>
             {
                 GameObject go = Ui("ListItemIngameProfile", null, typeof(ListItemIngameProfile));
-                Wire(go.GetComponent<ListItemIngameProfile>(), "backgroundColorList", RankBackgrounds());
+                ListItemIngameProfile profile = go.GetComponent<ListItemIngameProfile>();
+                Wire(profile, "backgroundColorList", RankBackgrounds());
+                ButtonField(profile, "selectButton", profile, "SelectProfile");
+                ButtonField(profile, "unLockObject", profile, "UnlockButtonClick");
                 return go;
             });
             ItemPrefab<ListItemFigure>();

@@ -19,7 +19,7 @@ namespace Player
             List<Text> titles = new List<Text>();
             foreach (string name in ShopTabs)
             {
-                GameObject button = Ui(name + " Tab", group, typeof(Image), typeof(Button));
+                GameObject button = Clickable(group, shop, "OnTapButtonClicked", contents.Count, name + " Tab").gameObject;
                 Text title = Ui("~tapTitleText", button.transform, typeof(Text)).GetComponent<Text>();
                 buttons.Add(new UITab.TabButton { background = button.GetComponent<Image>(), text = title });
                 titles.Add(title);
@@ -35,6 +35,7 @@ namespace Player
             ShopPart(shop, "packageSandboxListParentTransform", contents[0]);
             ShopPart(shop, "figureListParentTransform", contents[1]);
             ShopPart(shop, "remainFigureRefreshTimeText", contents[1], typeof(Text));
+            Clickable(contents[1], shop, "OnFigureShopRefresh");
             Transform gachaList = Ui("~gachaListParentTransform", contents[1]).transform;
             Wire(controller, "gachaListParentTransform", gachaList);
             Wire(controller, "listItemGachaPrefab", Prefab("ListItemGacha"));
@@ -70,7 +71,7 @@ namespace Player
             List<UIPopupRanking.TabButton> buttons = new List<UIPopupRanking.TabButton>();
             foreach (string name in new[] { "World", "Region", "Hall Of Fame" })
             {
-                GameObject button = Ui(name + " Tab", ranking.transform, typeof(Image), typeof(Button));
+                GameObject button = Clickable(ranking.transform, ranking, "OnTabButton", buttons.Count, name + " Tab").gameObject;
                 buttons.Add(new UIPopupRanking.TabButton
                 {
                     background = button.GetComponent<Image>(),
@@ -100,8 +101,8 @@ namespace Player
 
             ShopPart(ranking, "hallOfFameTitleText", hallOfFame, typeof(Text));
             ShopPart(ranking, "top5RankingProfileListParentTransform", hallOfFame);
-            Wire(ranking, "leftButton", Ui("~leftButton", hallOfFame, typeof(Button)).gameObject);
-            Wire(ranking, "rightButton", Ui("~rightButton", hallOfFame, typeof(Button)).gameObject);
+            ButtonField(ranking, "leftButton", ranking, "OnLeftButtonClicked", null, hallOfFame);
+            ButtonField(ranking, "rightButton", ranking, "OnRightButtonClicked", null, hallOfFame);
         }
 
         /// <summary>The shop's list items that need more than the fill gives: a titled ad button, the grade and price icons.</summary>
@@ -110,25 +111,37 @@ namespace Player
             Engine.RegisterPrefab("ListItemGem", () =>
             {
                 GameObject item = Ui("ListItemGem", null, typeof(ListItemGem));
-                Transform adButton = Ui("~adButton", item.transform, typeof(Button)).transform;
-                Ui("Text", adButton, typeof(Text));
-                Wire(item.GetComponent<ListItemGem>(), "adButton", adButton);
+                ListItemGem gem = item.GetComponent<ListItemGem>();
+                ButtonField(gem, "purchaseButton", gem, "OnPurchaseButton");
+                Ui("Text", ButtonField(gem, "adButton", gem, "OnAdButton").transform, typeof(Text));
                 return item;
             });
             Engine.RegisterPrefab("ListItemFigureShop", () =>
             {
                 GameObject item = Ui("ListItemFigureShop", null, typeof(ListItemFigureShop));
                 ListItemFigureShop figure = item.GetComponent<ListItemFigureShop>();
+                // Hidden until the entry's layout shows one: a sold-out entry shows neither.
+                ButtonField(figure, "button", figure, "OnPurchaseButton").gameObject.SetActive(false);
+                ButtonField(figure, "iconButton", figure, "OnPurchaseButton").gameObject.SetActive(false);
                 Wire(figure, "gradeImageList", Sprites("rank background", 4));
                 Wire(figure, "buttonIconImageList", Sprites("price icon", 2));
                 return item;
             });
-            ItemPrefab<ListItemGacha>();
+            Engine.RegisterPrefab("ListItemGacha", () =>
+            {
+                GameObject item = Ui("ListItemGacha", null, typeof(ListItemGacha));
+                ListItemGacha gacha = item.GetComponent<ListItemGacha>();
+                ButtonField(gacha, "button", gacha, "OnGachaButton");
+                ButtonField(gacha, "iconButton", gacha, "OnGachaButton");
+                Clickable(item.transform, gacha, "OnGachaInfoButton");
+                return item;
+            });
             Engine.RegisterPrefab("ListItemPlusIcon", () => Ui("ListItemPlusIcon", null, typeof(Image)));
             Engine.RegisterPrefab("ListItemNormalPackage", () =>
             {
                 GameObject item = Ui("ListItemNormalPackage", null, typeof(ListItemNormalPackage));
                 ListItemNormalPackage package = item.GetComponent<ListItemNormalPackage>();
+                Clickable(item.transform, package, "OnPurchaseButton");
                 Wire(package, "listItemNormalPackageRewardPrefab", Prefab("ListItemNormalPackageReward"));
                 Wire(package, "listItemPlusIconPrefab", Prefab("ListItemPlusIcon"));
                 Wire(package, "itemIconList", Sprites("reward icon", 3));
@@ -137,6 +150,7 @@ namespace Player
             Engine.RegisterPrefab("ListItemSubscriptionPackage", () =>
             {
                 GameObject item = Ui("ListItemSubscriptionPackage", null, typeof(ListItemSubscriptionPackage));
+                Clickable(item.transform, item.GetComponent<ListItemSubscriptionPackage>(), "OnPurchaseButton");
                 List<GameObject> rewards = new List<GameObject>();
                 List<Text> rewardTexts = new List<Text>();
                 for (int i = 0; i < 6; i++)

@@ -112,13 +112,13 @@ namespace Game.Tests
                 device.Run("wait 3");
                 Assert.True(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));
                 Assert.Contains("~respawnTimeInfoText: Respawn in 10", device.Screen());
-                Assert.Contains("~enemyScoreText: 1", device.Screen());
                 device.Run("wait 11");
                 Assert.False(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));
                 Assert.True(UIManager.Instance.IsCanvasShowing("Respawn HUD Canvas"));
                 device.Run("tap UIViewRespawnHUD.OnRespawnButtonClicked", "wait 5");
                 Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
                 Assert.Contains("~hpInfoText: 300/300", device.Screen());
+                Assert.Contains("~enemyScoreText: 1", device.Screen());
 
                 // The test brings the hero's team to the goal through the score call that kills make.
                 while ((ally == CharacterTeamType.TEAM_1 ? TeamController.Instance.Team1Score : TeamController.Instance.Team2Score) < ServerNetworkManager.Instance.BalanceInfo.TeamModeGoalValue)

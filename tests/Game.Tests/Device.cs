@@ -49,12 +49,19 @@ namespace Game.Tests
         }
 
         /// <summary>A new player in the lobby: signed in as a guest, the privacy notice accepted, the
-        /// nickname Tester taken.</summary>
+        /// nickname Tester taken, the news that follow closed.</summary>
         public void EnterLobby()
         {
             SignInAsGuest();
             Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2");
+                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2", "tap UIPopupNotice.Close", "wait 1");
+        }
+
+        /// <summary>From the lobby: the options' coupon button, the code, its answer accepted, the options closed.</summary>
+        public void RedeemCoupon(string code)
+        {
+            Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField " + code,
+                "tap UIPopupCoupon.OnAcceptButton", "wait 1", "tap UIPopupAlert.OnAcceptButton", "wait 1", "tap UIPopupOption.Close", "wait 1");
         }
 
         /// <summary>From the lobby: the battle button, the tutorial, the server, the game mode's handler,

@@ -64,9 +64,11 @@ namespace Game.Tests
             using (Device device = SignedIn())
             {
                 InventoryModel inventory = ServerNetworkManager.Instance.UserInventory;
-                // A finished match raises the quest's progress in the stored inventory; here it is set to the goal.
+                // A finished match raises the quest's progress in the stored inventory; here it is set to the
+                // goal, and the lobby shows it when the options close.
                 inventory.CurrentQuest.CurrentValue = inventory.CurrentQuest.GoalValue;
-                device.Run("tap UIViewOutgameMain.OnQuestButtonClick", "wait 4");
+                device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UIPopupOption.Close", "wait 1",
+                    "tap UIViewOutgameMain.OnQuestButtonClick", "wait 4");
 
                 Assert.Contains("~titleText: You got", device.Screen());
                 Assert.Contains(device.Screen(), n => n.StartsWith("~characterCountText: x"));
@@ -245,7 +247,6 @@ namespace Game.Tests
         {
             Device device = new Device();
             device.EnterLobby();
-            device.Run("tap UIPopupNotice.Close", "wait 1");
             return device;
         }
 

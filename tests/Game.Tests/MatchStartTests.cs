@@ -13,7 +13,7 @@ namespace Game.Tests
             {
                 device.SignInAsGuest();
                 device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                    "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2",
+                    "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2", "tap UIPopupNotice.Close", "wait 1",
                     "tap UIViewOutgameMain.OnBattleButtonClick", "wait 1");
                 for (int i = 0; i < 4; i++)
                     device.Run("tap UIPopupTutorial.OnNextButton");

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,7 +42,7 @@ namespace Game.Tests
                 Assert.Equal(OptionManager.LoginModeType.UDID, OptionManager.Instance.LoginMode);
                 Assert.Equal(player, ServerNetworkManager.Instance.UserInfo.UniqueId);
 
-                device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UIPopupSelectAuthMethod.OpenWithValues false", "wait 1");
+                device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UIPopupSelectAuthMethod.OpenWithValues False", "wait 1");
                 Assert.Contains("~facebookText: Facebook", device.Screen());
                 device.Run("tap UIPopupSelectAuthMethod.OnFacebookButton", "wait 3");
 
@@ -87,12 +88,42 @@ namespace Game.Tests
                     Assert.Equal("", ServerNetworkManager.Instance.UserInfo.Nickname);
                 }
 
-                device.Run("type UIPopupNickname.textField Hero 7", "tap UIPopupNickname.OnChangeButton", "wait 1");
+                device.Run("type UIPopupNickname.textField Hero 7 of the Arena 2", "tap UIPopupNickname.OnChangeButton", "wait 1");
 
-                Assert.Equal("Hero 7", ServerNetworkManager.Instance.UserInfo.Nickname);
-                Assert.Contains("~nickNameText: Hero 7", device.Screen());
+                Assert.Equal("Hero 7 of th", ServerNetworkManager.Instance.UserInfo.Nickname);
+                Assert.Contains("~nickNameText: Hero 7 of th", device.Screen());
                 Assert.DoesNotContain("~titleText: Nickname", device.Screen());
             }
+        }
+
+        [Fact]
+        public void TapsPressOnlyShownInteractableButtonsAndTheFreeGemButtonGivesItsGemsAfterTheAd()
+        {
+            using (Device device = new Device())
+            {
+                device.SignInAsGuest();
+                string stored = Stored(device);
+                Assert.Equal("tap failed: no button calls OutgameController.OnPurchseStatReset\n"
+                    + "tap failed: UIPopupGDPR.OnOkButtonClicked is not active or not interactable\n",
+                    device.Run("tap OutgameController.OnPurchseStatReset", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1"));
+                Assert.Equal(stored, Stored(device));
+
+                device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1");
+                stored = Stored(device);
+                Assert.Equal("tap failed: no button calls OutgameController.SetPlayerName $\n", device.Run("tap OutgameController.SetPlayerName $", "wait 1"));
+                Assert.Equal(stored, Stored(device));
+
+                device.Run("type UIPopupNickname.textField Hero7", "tap UIPopupNickname.OnChangeButton", "wait 1", "tap UIPopupNotice.Close", "wait 1",
+                    "tap OutgameController.RequestFreeGem", "wait 1");
+                Assert.Equal(5, ServerNetworkManager.Instance.UserInventory.GemCount);
+                Assert.Contains("~contentText: You got Gems x5.", device.Screen());
+            }
+        }
+
+        /// <summary>The device's stored files: its settings and the backend's storage.</summary>
+        private static string Stored(Device device)
+        {
+            return string.Join("\n", Directory.GetFiles(device.Folder, "*", SearchOption.AllDirectories).OrderBy(n => n).Select(File.ReadAllText));
         }
 
         [Fact]
@@ -102,7 +133,7 @@ namespace Game.Tests
             {
                 EnterLobby(device);
 
-                device.Run("tap UIPopupFlagSelect.Open", "wait 1", "tap UIPopupFlagSelect.OnFlagButtonClick 5", "wait 1");
+                device.Run("tap UIPopupFlagSelect.Open", "wait 1", "tap UIPopupFlagSelect#6.OnFlagButtonClick", "wait 1");
 
                 Assert.Equal(5, ServerNetworkManager.Instance.UserInfo.FlagIndex);
                 Assert.DoesNotContain("~titleText: Choose your flag", device.Screen());
@@ -157,7 +188,7 @@ namespace Game.Tests
 
                 device.Run("tap UIPopupGameMode.Close", "wait 1", "tap UIViewOutgameMain.OnOptionButtonClick", "wait 1");
                 Assert.Contains("~serverDropDownLabel: " + SmartLocalization.LanguageManager.Instance.GetTextValue("Server." + chosen), device.Screen());
-                device.Run("tap UIPopupOption.OnServerDropDown 0", "tap UIPopupOption.Close", "wait 1", "tap UIViewOutgameMain.OnOptionButtonClick", "wait 1");
+                device.Run("type UIPopupOption.serverDropDown 0", "tap UIPopupOption.Close", "wait 1", "tap UIViewOutgameMain.OnOptionButtonClick", "wait 1");
 
                 Assert.Equal(OptionManager.ServerModeType.AUTO, OptionManager.Instance.Server);
                 Assert.Contains("~serverDropDownLabel: Auto", device.Screen());

@@ -11,10 +11,8 @@ namespace Game.Tests
         private static CharacterInventory EnterMatchAs(Device device, int row, string lastName, string coupon = null, string purchased = null)
         {
             device.EnterLobby();
-            device.Run("tap UIPopupNotice.Close", "wait 1");
             if (coupon != null)
-                device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField " + coupon, "tap UIPopupCoupon.OnAcceptButton", "wait 1",
-                    "tap UIPopupAlert.OnAcceptButton", "wait 1");
+                device.RedeemCoupon(coupon);
             if (purchased != null)
                 ServerNetworkManager.Instance.UserInventory.PurchasedCharacterList.Add(new CharacterInstanceModel
                 {

@@ -7,13 +7,6 @@ namespace Game.Tests
 {
     public class WeaponTests
     {
-        /// <summary>A new player in the lobby with the news closed.</summary>
-        private static void EnterLobby(Device device)
-        {
-            device.EnterLobby();
-            device.Run("tap UIPopupNotice.Close", "wait 1");
-        }
-
         /// <summary>Makes the hero of that row of the hero list the main hero and starts a free-for-all.</summary>
         private static void EnterMatchAs(Device device, int row, string lastName)
         {
@@ -86,22 +79,21 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
                 EnterMatchAs(device, 3, "Knight");
                 // About 3 m before the knight, within the 4 m its auto fire swings at.
                 AssertHit<WeaponMelee>(device, 5.5f, null);
             }
             using (Device device = new Device())
             {
-                EnterLobby(device);
-                device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField JUMPER", "tap UIPopupCoupon.OnAcceptButton", "wait 1",
-                    "tap UIPopupAlert.OnAcceptButton", "wait 1");
+                device.EnterLobby();
+                device.RedeemCoupon("JUMPER");
                 EnterMatchAs(device, 4, "Jumper");
                 AssertHit<WeaponPhysics>(device, 8f, typeof(ProjectilePhysics));
             }
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
                 // The coa comes only with a paid package: added to the inventory as the package's unlock adds it.
                 ServerNetworkManager.Instance.UserInventory.PurchasedCharacterList.Add(new CharacterInstanceModel
                 {

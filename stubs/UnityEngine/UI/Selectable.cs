@@ -1,6 +1,7 @@
 // Stand-in for Unity UI's Selectable, Button, Toggle, ToggleGroup, Slider, InputField and Dropdown:
 // values the game sets and reads; a change of value runs the onValueChanged listeners and a click
-// (Click) runs onClick, as a touch would. Listeners added by code are not copied by Instantiate.
+// (Click) runs onClick, as a touch would. Buttons and toggles keep their persistent listeners, which
+// Instantiate copies; listeners added by code are not copied.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,11 +45,12 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
+        [Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
-        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick
         {
@@ -68,12 +70,13 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
+        [Serializable]
         public class ToggleEvent : UnityEvent<bool>
         {
         }
 
         [SerializeField] private bool m_IsOn;
-        private ToggleEvent m_OnValueChanged = new ToggleEvent();
+        [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
         private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged
