@@ -88,7 +88,7 @@ namespace Game.Tests
                     Assert.Equal("", ServerNetworkManager.Instance.UserInfo.Nickname);
                 }
 
-                device.Run("type UIPopupNickname.textField Hero 7 of the Arena 2", "tap UIPopupNickname.OnChangeButton", "wait 1");
+                device.Run("type UIPopupNickname.textField Hero 7 of the Arenas", "tap UIPopupNickname.OnChangeButton", "wait 1");
 
                 Assert.Equal("Hero 7 of th", ServerNetworkManager.Instance.UserInfo.Nickname);
                 Assert.Contains("~nickNameText: Hero 7 of th", device.Screen());
