@@ -42,7 +42,7 @@ namespace Game.Tests
                 Assert.Equal(OptionManager.LoginModeType.UDID, OptionManager.Instance.LoginMode);
                 Assert.Equal(player, ServerNetworkManager.Instance.UserInfo.UniqueId);
 
-                device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UIPopupSelectAuthMethod.OpenWithValues False", "wait 1");
+                device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UIPopupSelectAuthMethod.OpenWithValues false", "wait 1");
                 Assert.Contains("~facebookText: Facebook", device.Screen());
                 device.Run("tap UIPopupSelectAuthMethod.OnFacebookButton", "wait 3");
 

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         public object argument;
     }
 
-    [Serializable]
     public abstract class UnityEventBase
     {
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
@@ -97,7 +96,6 @@ namespace UnityEngine.Events
         }
     }
 
-    [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
@@ -111,7 +109,6 @@ namespace UnityEngine.Events
         }
     }
 
-    [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
@@ -125,7 +122,6 @@ namespace UnityEngine.Events
         }
     }
 
-    [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
