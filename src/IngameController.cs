@@ -634,7 +634,7 @@ public class IngameController : MonoBehaviour
     {
         switch (type)
         {
-            // Ad prices are never paid here; they always report failure.
+            // Cash prices are never paid here; they always report failure.
             case GoodsPriceType.CASH:
                 {
                     onFailure();

@@ -8,7 +8,6 @@ using UnityEngine;
 public class SkinApplier : MonoBehaviour
 {
     private Skin currentSkin = null;
-    private string currentSkinId = "";
 
     /// <summary>
     /// "character_005_jumper" loads "skin_005_jumper" and shows "part_005_jumper". High quality
@@ -26,7 +25,6 @@ public class SkinApplier : MonoBehaviour
         }
 
         currentSkin = skin;
-        currentSkinId = skinId;
         string partId = "part" + characterId.Substring(9);
 
         foreach (Renderer renderer in GetComponentsInChildren<Renderer>(true))

@@ -21,11 +21,11 @@ public class TeamController : Photon.PunBehaviour
     }
     private static TeamController instance;
 
-    public const string team1ScoreKey = "team1_score";
-    public const string team2ScoreKey = "team2_score";
+    private const string Team1ScoreKey = "team1_score";
+    private const string Team2ScoreKey = "team2_score";
 
-    public int Team1Score { get { return GetScore(team1ScoreKey); } }
-    public int Team2Score { get { return GetScore(team2ScoreKey); } }
+    public int Team1Score { get { return GetScore(Team1ScoreKey); } }
+    public int Team2Score { get { return GetScore(Team2ScoreKey); } }
 
     public void AssignTeam()
     {
@@ -71,9 +71,9 @@ public class TeamController : Photon.PunBehaviour
 
         string key;
         if (team == (int)CharacterTeamType.TEAM_1)
-            key = team1ScoreKey;
+            key = Team1ScoreKey;
         else if (team == (int)CharacterTeamType.TEAM_2)
-            key = team2ScoreKey;
+            key = Team2ScoreKey;
         else
             return;
 
@@ -82,7 +82,7 @@ public class TeamController : Photon.PunBehaviour
 
     public override void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged)
     {
-        if (propertiesThatChanged == null || !(propertiesThatChanged.ContainsKey(team1ScoreKey) || propertiesThatChanged.ContainsKey(team2ScoreKey)))
+        if (propertiesThatChanged == null || !(propertiesThatChanged.ContainsKey(Team1ScoreKey) || propertiesThatChanged.ContainsKey(Team2ScoreKey)))
             return;
 
         // A room that is nearly decided takes no new players.

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// The match's timer mode (waiting, playing, ending) and the Photon time at which play began.
+/// </summary>
 public class TimeController : MonoBehaviour
 {
     public enum TimerModeType
