@@ -310,8 +310,6 @@ namespace Player
                     Bead bead = go.GetComponent<Bead>();
                     Wire(bead, "beadType", type);
                     Wire(bead, "isLargeBead", type >= BeadType.LARGE_ARMOR);
-                    // None in the editor: the zone that spawns a bead sets it; a placeholder zone would run in every bead.
-                    bead.ParentZone = Make("No Zone", null, typeof(BeadZone)).GetComponent<BeadZone>();
                     Wire(bead, "effectList", new List<GameObject> { Prefab("Effect Bead").gameObject, Prefab("Effect Bead").gameObject });
                     Wire(bead, "pillarEffectList", new List<GameObject> { Make("Pillar 1", go.transform), Make("Pillar 2", go.transform) });
                     return go;

@@ -568,7 +568,7 @@ namespace UnityEngine
                     Object current = f.GetValue(b) as Object;
                     if (current != null)
                         continue;
-                    f.SetValue(b, FindOrMake(b, f.Name, type, list));
+                    f.SetValue(b, FindOrMake(b, f, type, list));
                 }
             }
         }
@@ -601,7 +601,7 @@ namespace UnityEngine
             return depth;
         }
 
-        private static Object FindOrMake(MonoBehaviour owner, string fieldName, Type type, List<MonoBehaviour> list)
+        private static Object FindOrMake(MonoBehaviour owner, FieldInfo field, Type type, List<MonoBehaviour> list)
         {
             bool plain = type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type) || type == typeof(Component)
                 || type.Namespace == "UnityEngine.UI" || type.Namespace == "UnityEngine";
@@ -610,11 +610,12 @@ namespace UnityEngine
                 Object found = owner.transform.root.GetComponentsInChildren(type, true).FirstOrDefault();
                 if (found == null && !owner.gameObject.isPrefab)
                     found = FindObjects(type, true).FirstOrDefault();
-                if (found != null)
+                // A prefab holds no scene object: a public reference to a component outside it is set by what spawns it.
+                if (found != null || (owner.gameObject.isPrefab && field.IsPublic))
                     return found;
             }
             GameObject child = typeof(Transform).IsAssignableFrom(type) && type != typeof(Transform)
-                ? new GameObject("~" + fieldName, type) : new GameObject("~" + fieldName);
+                ? new GameObject("~" + field.Name, type) : new GameObject("~" + field.Name);
             child.transform.SetParent(owner.transform, false);
             if (type == typeof(GameObject))
                 return child;
