@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using Player;
 using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Game.Tests
 {
