@@ -22,10 +22,10 @@ namespace Game.Tests
                 // A fixed seed makes the bots' choices repeatable.
                 Random.InitState(3);
                 EnterMatch(device, "OnIOModeButtonClicked");
-                CharacterState[] bots = Object.FindObjectsOfType<CharacterState>().Where(n => n.characterIndex > 0).ToArray();
+                CharacterState[] bots = Device.Bots();
                 Assert.True(bots.Length >= 2);
                 // The test puts the hero in a far corner and two bots face to face, as spawn points would.
-                Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == 0).GetComponent<CharacterMovement>().Reset(new Vector3(90f, 0f, 90f));
+                Device.Hero().GetComponent<CharacterMovement>().Reset(new Vector3(90f, 0f, 90f));
                 bots[0].GetComponent<CharacterMovement>().Reset(new Vector3(-3f, 0f, -80f));
                 bots[1].GetComponent<CharacterMovement>().Reset(new Vector3(3f, 0f, -80f));
                 device.Run("wait 0.1");

@@ -22,11 +22,6 @@ namespace Game.Tests
             return device;
         }
 
-        private static CharacterState Hero()
-        {
-            return Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == 0);
-        }
-
         private static CharacterState Bot()
         {
             return Object.FindObjectsOfType<CharacterState>().FirstOrDefault(n => n.characterIndex > 0 && n.CurrentState == CharacterStateType.ALIVE);
@@ -74,7 +69,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
-                CharacterState hero = Hero();
+                CharacterState hero = Device.Hero();
                 CharacterState bot = KillBots(device, hero, 1);
                 string botName = bot.GetComponent<CharacterName>().Nickname;
 
@@ -101,7 +96,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch(1, 3))
             {
-                CharacterState hero = Hero();
+                CharacterState hero = Device.Hero();
                 device.Run("key Escape", "wait 0.2", "tap UIPopupAlert.OnAcceptButton", "wait 3.5");
                 Assert.Equal(CharacterStateType.DEAD, hero.CurrentState);
                 Assert.Contains("~respawnCountLimitedText: x5", device.Screen());
@@ -129,7 +124,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
-                CharacterState hero = Hero();
+                CharacterState hero = Device.Hero();
                 KillBots(device, hero, 3);
                 int score = hero.GetComponent<CharacterScore>().Score;
                 KillHero(device, hero);
@@ -157,7 +152,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
-                CharacterState hero = Hero();
+                CharacterState hero = Device.Hero();
                 KillBots(device, hero, 2);
                 System.Collections.Generic.List<string> screen = device.Screen();
                 int first = screen.IndexOf("~numberText: 1");
@@ -171,7 +166,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
-                KillHero(device, Hero());
+                KillHero(device, Device.Hero());
                 device.Run("tap UIViewRespawnHUD.OnQuitButtonClicked", "wait 5");
                 int gold = ServerNetworkManager.Instance.UserInventory.GoldCount;
                 StatModel soldier = ServerNetworkManager.Instance.UserInfo.CharacterStatList.Single(n => n.CharacterId == "character_001_soldier");

@@ -45,19 +45,19 @@ namespace Game.Tests
             return Commands.Screen();
         }
 
-        /// <summary>Signs a new player in as a guest; the privacy notice is then open.</summary>
-        public void SignInAsGuest()
+        /// <summary>Signs a new player in with that button of the sign-in popup (the guest's unless named); the privacy notice is then open.</summary>
+        public void SignIn(string button = "OnGuestButton")
         {
-            Run("wait 1", "tap UIPopupSelectAuthMethod.OnGuestButton", "wait 3");
+            Run("wait 1", "tap UIPopupSelectAuthMethod." + button, "wait 3");
         }
 
-        /// <summary>A new player in the lobby: signed in as a guest, the privacy notice accepted, the
-        /// nickname Tester taken.</summary>
-        public void EnterLobby()
+        /// <summary>A new player in the lobby: signed in (as a guest unless named), the privacy notice accepted, the
+        /// nickname Tester taken, the news closed.</summary>
+        public void EnterLobby(string signIn = "OnGuestButton")
         {
-            SignInAsGuest();
+            SignIn(signIn);
             Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2");
+                "type UIPopupNickname.textField Tester", "tap UIPopupNickname.OnChangeButton", "wait 2", "tap UIPopupNotice.Close", "wait 1");
         }
 
         /// <summary>From the lobby: the battle button, the tutorial, the server, the game mode's handler,
@@ -68,6 +68,45 @@ namespace Game.Tests
             for (int i = 0; i < 4; i++)
                 Run("tap UIPopupTutorial.OnNextButton");
             Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1", "tap UIPopupGameMode." + modeHandler, "wait " + seconds);
+        }
+
+        /// <summary>A coupon typed into the coupon popup (WELCOME: 100 gems, GOLDRUSH: 5000 gold, JUMPER: the jumper), the answer accepted.</summary>
+        public void RedeemCoupon(string code = "WELCOME")
+        {
+            Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField " + code, "tap UIPopupCoupon.OnAcceptButton", "wait 1",
+                "tap UIPopupAlert.OnAcceptButton", "wait 1");
+        }
+
+        /// <summary>A new player in the lobby starts a free-for-all; answers the hero.</summary>
+        public CharacterState EnterMatch()
+        {
+            EnterLobby();
+            StartBattle();
+            return Hero();
+        }
+
+        /// <summary>A new player makes the hero of that row of the hero list the main hero and starts a free-for-all; answers the hero.
+        /// A coupon is redeemed first; a purchased hero is added to the inventory as a paid package's unlock adds it.</summary>
+        public CharacterState EnterMatchAs(int row, string lastName, string coupon = null, string purchased = null)
+        {
+            EnterLobby();
+            if (coupon != null)
+                RedeemCoupon(coupon);
+            if (purchased != null)
+                ServerNetworkManager.Instance.UserInventory.PurchasedCharacterList.Add(new CharacterInstanceModel
+                {
+                    Id = purchased, Level = 1, characterModel = ServerNetworkManager.Instance.BalanceInfo.CharacterList.First(n => n.Id == purchased)
+                });
+            Run("tap UIViewOutgameMain.OnCharacterInfoButtonClick", "wait 1", "tap ListItemCharacterProfile#" + row + ".OnCharItemClicked", "wait 1",
+                "tap UIPopupCharacterInfo.OnSetMainCharacterButtonClicked", "wait 1", "tap UIPopupCharacterInfo.Close", "wait 1");
+            Assert.Contains("~characterLastName: " + lastName, Screen());
+            StartBattle();
+            return Hero();
+        }
+
+        public static CharacterState Hero()
+        {
+            return CharacterState.CharacterStateList.Single(n => n.characterIndex == 0);
         }
 
         /// <summary>The match's bots, in the order of their character index.</summary>

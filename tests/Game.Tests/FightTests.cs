@@ -10,8 +10,7 @@ namespace Game.Tests
         {
             // The same bots and the same rolls each run.
             Random.InitState(5);
-            device.EnterLobby();
-            device.StartBattle();
+            device.EnterMatch();
         }
 
         private static CharacterState Character(int index)

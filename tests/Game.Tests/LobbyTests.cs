@@ -240,12 +240,11 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>A new player signed in as a guest, with the privacy notice accepted and a nickname.</summary>
+        /// <summary>A new player signed in as a guest, with the privacy notice accepted, a nickname and the news closed.</summary>
         private static Device SignedIn()
         {
             Device device = new Device();
             device.EnterLobby();
-            device.Run("tap UIPopupNotice.Close", "wait 1");
             return device;
         }
 

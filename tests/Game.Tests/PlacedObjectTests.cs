@@ -6,14 +6,6 @@ namespace Game.Tests
 {
     public class PlacedObjectTests
     {
-        /// <summary>A new player signs in and starts a free-for-all; answers the hero.</summary>
-        private static CharacterState EnterMatch(Device device)
-        {
-            device.EnterLobby();
-            device.StartBattle();
-            return CharacterState.CharacterStateList.Single(n => n.characterIndex == 0);
-        }
-
         private static CharacterHealth Health(Component c)
         {
             return c.GetComponent<CharacterHealth>();
@@ -30,7 +22,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterState hero = EnterMatch(device);
+                CharacterState hero = device.EnterMatch();
                 device.Run("tap MoblieInputToCrossPlatformInput#4.OnButtonClick", "wait 0.5");
                 TurretHealth turret = Object.FindObjectsOfType<TurretHealth>().Single();
                 Assert.Equal(4, CharacterState.CharacterStateList.Count);
@@ -55,7 +47,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterState hero = EnterMatch(device);
+                CharacterState hero = device.EnterMatch();
                 CharacterInventory inventory = hero.GetComponent<CharacterInventory>();
                 Vector3 start = hero.transform.position;
                 inventory.UseActiveSkill(2);
@@ -103,7 +95,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterState hero = EnterMatch(device);
+                CharacterState hero = device.EnterMatch();
                 CharacterInventory inventory = hero.GetComponent<CharacterInventory>();
                 Vector3 start = hero.transform.position;
                 Trap firstTrap = null;
@@ -135,7 +127,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterState hero = EnterMatch(device);
+                CharacterState hero = device.EnterMatch();
                 Springboard board = Object.FindObjectsOfType<Springboard>().Single();
                 float ground = hero.transform.position.y;
                 hero.transform.position = board.transform.position + new Vector3(0.5f, 0f, 0f);

@@ -7,25 +7,15 @@ namespace Game.Tests
 {
     public class ProfileTests
     {
-        /// <summary>Signs a new player in as a guest, accepts the privacy notice, names the player
-        /// and closes the news that follow: the lobby with nothing over it.</summary>
-        private static void EnterLobby(Device device, string signIn = "tap UIPopupSelectAuthMethod.OnGuestButton")
-        {
-            device.Run("wait 1", signIn, "wait 3",
-                "tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1",
-                "type UIPopupNickname.textField Hero7", "tap UIPopupNickname.OnChangeButton", "wait 1",
-                "tap UIPopupNotice.Close", "wait 1");
-        }
-
         [Fact]
         public void EachSignInMethodSignsInAgainToTheSameAccount()
         {
             using (Device device = new Device())
             {
-                EnterLobby(device, "tap UIPopupSelectAuthMethod.OnSocialButton");
+                device.EnterLobby("OnSocialButton");
                 string player = ServerNetworkManager.Instance.UserInfo.UniqueId;
                 Assert.Equal(OptionManager.LoginModeType.SOCIAL, OptionManager.Instance.LoginMode);
-                Assert.Contains("~nickNameText: Hero7", device.Screen());
+                Assert.Contains("~nickNameText: Tester", device.Screen());
 
                 string output = device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1",
                     "tap UIPopupOption.OnAchievementButtonClick", "tap UIPopupOption.OnLeaderboardButtonClick");
@@ -48,7 +38,7 @@ namespace Game.Tests
                 Assert.Equal(OptionManager.LoginModeType.FACEBOOK, OptionManager.Instance.LoginMode);
                 Assert.Equal(player, ServerNetworkManager.Instance.UserInfo.UniqueId);
                 Assert.StartsWith("fb_", ServerNetworkManager.Instance.UserInfo.FaceBookId);
-                Assert.Contains("~nickNameText: Hero7", device.Screen());
+                Assert.Contains("~nickNameText: Tester", device.Screen());
             }
         }
 
@@ -57,7 +47,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
 
                 device.Run("tap UIViewOutgameMain.OnOptionButtonClick", "wait 1", "tap UIPopupOption.OnFacebookButtonClick", "wait 1");
 
@@ -73,8 +63,8 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                device.Run("wait 1", "tap UIPopupSelectAuthMethod.OnGuestButton", "wait 3",
-                    "tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1");
+                device.SignIn();
+                device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1");
 
                 device.Run("key Escape", "wait 1");
                 Assert.Contains("~titleText: Nickname", device.Screen());
@@ -100,7 +90,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
 
                 device.Run("tap UIPopupFlagSelect.Open", "wait 1", "tap UIPopupFlagSelect.OnFlagButtonClick 5", "wait 1");
 
@@ -116,7 +106,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                device.Run("wait 1", "tap UIPopupSelectAuthMethod.OnGuestButton", "wait 3");
+                device.SignIn();
                 Assert.Contains("~titleText: Privacy", device.Screen());
                 Assert.False(ServerNetworkManager.Instance.UserInfo.isAgreeGDPR);
 
@@ -142,7 +132,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
                 PlayerPrefs.SetInt("tutorial_complete", 1);
 
                 device.Run("tap UIViewOutgameMain.OnBattleButtonClick", "wait 1", "tap ListItemServer#3.OnSelectButtonClick", "wait 1", "tap UIPopupServer.Close", "wait 1");
@@ -169,7 +159,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
 
                 device.Run("tap UIViewOutgameMain.OnCharacterInfoButtonClick", "wait 1", "tap ListItemCharacterProfile#3.OnCharItemClicked", "wait 1");
                 Assert.Contains("~setMainButtonText: Select", device.Screen());
@@ -189,7 +179,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
                 string soldierFigures = "tap ListItemPost#5.OnReceiveButtonClick";
                 string welcomeGold = "tap ListItemPost#2.OnReceiveButtonClick";
                 string[] levelUp = { "tap UIViewOutgameMain.OnCharacterInfoButtonClick", "wait 1", "tap UIPopupCharacterInfo.OnLevelUpButtonClicked", "wait 1" };

@@ -6,20 +6,6 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        /// <summary>A new player in the lobby: consent, a nickname, the news closed.</summary>
-        private static void EnterLobby(Device device)
-        {
-            device.EnterLobby();
-            device.Run("tap UIPopupNotice.Close", "wait 1");
-        }
-
-        /// <summary>A coupon typed into the coupon popup (WELCOME: 100 gems, GOLDRUSH: 5000 gold).</summary>
-        private static void RedeemCoupon(Device device, string code = "WELCOME")
-        {
-            device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField " + code, "tap UIPopupCoupon.OnAcceptButton", "wait 1",
-                "tap UIPopupAlert.OnAcceptButton", "wait 1");
-        }
-
         private static InventoryModel Inventory
         {
             get { return ServerNetworkManager.Instance.UserInventory; }
@@ -30,12 +16,12 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
                 device.Run("tap UIViewOutgameMain.OnShopButtonClick 4", "wait 1", "tap ListItemGold#1.OnPurchaseButton", "wait 1");
                 Assert.Contains("~contentText: Not enough gems.", device.Screen());
                 device.Run("tap UIPopupAlert.OnAcceptButton", "wait 1");
 
-                RedeemCoupon(device);
+                device.RedeemCoupon();
                 device.Run("tap UIPopupShop.OnTapButtonClicked 4", "wait 1", "tap ListItemGold#1.OnPurchaseButton", "wait 1");
                 List<string> screen = device.Screen();
                 Assert.Contains("~contentText: Thank you!", screen);
@@ -54,8 +40,8 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
-                RedeemCoupon(device);
+                device.EnterLobby();
+                device.RedeemCoupon();
                 device.Run("tap UIViewOutgameMain.OnShopButtonClick 1", "wait 1", "tap ListItemGacha#3.OnGachaButton", "wait 1");
                 Assert.Contains("~contentText: Not enough gems.", device.Screen());
 
@@ -80,9 +66,9 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
-                RedeemCoupon(device);
-                RedeemCoupon(device, "GOLDRUSH");
+                device.EnterLobby();
+                device.RedeemCoupon();
+                device.RedeemCoupon("GOLDRUSH");
                 device.Run("tap UIViewOutgameMain.OnShopButtonClick 1", "wait 1");
                 List<MyFigureShopModel> offers = Inventory.MyFigureShopList.OrderBy(n => n.PaymentType).ThenBy(n => n.Price).ToList();
                 Assert.Equal(new[] { PaymentMethodType.FREE, PaymentMethodType.GOLD, PaymentMethodType.GEM }, offers.Select(n => n.PaymentType));
@@ -121,7 +107,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
                 string inventory = Inventory.ToJson();
                 string[] purchases =
                 {
@@ -158,7 +144,7 @@ namespace Game.Tests
             {
                 using (Device device = new Device())
                 {
-                    EnterLobby(device);
+                    device.EnterLobby();
                     device.Run("tap UIViewOutgameMain.OnShopButtonClick 3", "wait 1", "tap ListItemGem#1.OnAdButton", "wait 5");
                     Assert.Equal(new[] { "Main Menu" }, shown);
                     Assert.True(TapjoyUnity.Tapjoy.IsConnected);
@@ -193,7 +179,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
+                device.EnterLobby();
                 FinishTeamMatch(device, 12);
                 device.Run("tap UIViewOutgameMain.OnRankingButtonClick", "wait 1");
                 List<string> screen = device.Screen();

@@ -6,38 +6,18 @@ namespace Game.Tests
 {
     public class SkillKindTests
     {
-        /// <summary>A new player makes the hero of that row of the hero list the main hero and starts a free-for-all; answers the hero,
-        /// with the bots placed far off, out of the fight, as the map would keep them.</summary>
-        private static CharacterInventory EnterMatchAs(Device device, int row, string lastName, string coupon = null, string purchased = null)
+        /// <summary>Puts the bots far off, out of the fight, as the map would keep them; answers the hero.</summary>
+        private static CharacterInventory KeepBotsOff(Device device)
         {
-            device.EnterLobby();
-            device.Run("tap UIPopupNotice.Close", "wait 1");
-            if (coupon != null)
-                device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField " + coupon, "tap UIPopupCoupon.OnAcceptButton", "wait 1",
-                    "tap UIPopupAlert.OnAcceptButton", "wait 1");
-            if (purchased != null)
-                ServerNetworkManager.Instance.UserInventory.PurchasedCharacterList.Add(new CharacterInstanceModel
-                {
-                    Id = purchased, Level = 1, characterModel = ServerNetworkManager.Instance.BalanceInfo.CharacterList.First(n => n.Id == purchased)
-                });
-            device.Run("tap UIViewOutgameMain.OnCharacterInfoButtonClick", "wait 1", "tap ListItemCharacterProfile#" + row + ".OnCharItemClicked", "wait 1",
-                "tap UIPopupCharacterInfo.OnSetMainCharacterButtonClicked", "wait 1", "tap UIPopupCharacterInfo.Close", "wait 1");
-            Assert.Contains("~characterLastName: " + lastName, device.Screen());
-            device.StartBattle();
             PlaceBots(0);
             device.Run("wait 1");
-            return Hero();
-        }
-
-        private static CharacterInventory Hero()
-        {
-            return Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == 0).GetComponent<CharacterInventory>();
+            return Device.Hero().GetComponent<CharacterInventory>();
         }
 
         /// <summary>Puts the bots far off, but the first `near` of them before the hero at 5 m.</summary>
         private static void PlaceBots(int near)
         {
-            Transform hero = Hero().transform;
+            Transform hero = Device.Hero().transform;
             CharacterState[] bots = Device.Bots();
             for (int i = 0; i < bots.Length; i++)
                 bots[i].transform.position = i < near ? new Vector3(hero.position.x, 0f, hero.position.z) + hero.forward * 5f : new Vector3(-90f + 3f * i, 0f, -90f);
@@ -57,7 +37,8 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterInventory hero = EnterMatchAs(device, 3, "Knight");
+                device.EnterMatchAs(3, "Knight");
+                CharacterInventory hero = KeepBotsOff(device);
                 CharacterHealth health = hero.GetComponent<CharacterHealth>();
                 Assert.Equal(new[] { typeof(SkillMotion), typeof(SkillOnOff), typeof(SkillCharge), typeof(SkillBuff) }, hero.activeSkillList.Select(n => n.GetType()));
 
@@ -97,7 +78,8 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterInventory hero = EnterMatchAs(device, 4, "Jumper", coupon: "JUMPER");
+                device.EnterMatchAs(4, "Jumper", coupon: "JUMPER");
+                CharacterInventory hero = KeepBotsOff(device);
                 CharacterAim aim = hero.GetComponent<CharacterAim>();
                 Assert.Equal(new[] { SkillMotionType.SOAR, SkillMotionType.DOWNSIGHT }, hero.activeSkillList.Select(n => Type(n)));
 
@@ -119,7 +101,8 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterInventory hero = EnterMatchAs(device, 1, "Coa", purchased: "character_103_coa");
+                device.EnterMatchAs(1, "Coa", purchased: "character_103_coa");
+                CharacterInventory hero = KeepBotsOff(device);
                 Assert.IsType<SkillDirectAttack>(hero.activeSkillList[0]);
                 Assert.Equal(SkillMotionType.SWAP_WEAPON, Type(hero.activeSkillList[1]));
 

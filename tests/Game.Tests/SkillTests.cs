@@ -1,27 +1,11 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     public class SkillTests
     {
-        private readonly ITestOutputHelper log;
-
-        public SkillTests(ITestOutputHelper log)
-        {
-            this.log = log;
-        }
-
-        /// <summary>A new player signs in and starts a free-for-all; answers the hero.</summary>
-        private static CharacterState EnterMatch(Device device)
-        {
-            device.EnterLobby();
-            device.StartBattle();
-            return Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == 0);
-        }
-
         private static void Touch(Component hero, Component what, Device device)
         {
             hero.transform.position = what.transform.position;
@@ -42,7 +26,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterState hero = EnterMatch(device);
+                CharacterState hero = device.EnterMatch();
                 CharacterHealth health = hero.GetComponent<CharacterHealth>();
                 CharacterState bot = Object.FindObjectsOfType<CharacterState>().First(n => n.characterIndex > 0);
                 health.ReceiveAttack(bot.photonView.owner, bot.characterIndex, 0, 150, 0f, 0f, Vector3.zero, Vector3.zero);
@@ -81,7 +65,7 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                CharacterState hero = EnterMatch(device);
+                CharacterState hero = device.EnterMatch();
                 Touch(hero, LargeBead(hero, "Bead Large Exp"), device);
                 Assert.Contains("~starCountText: 1", device.Screen());
                 Assert.Equal(3, device.Screen().Count(n => n.StartsWith("Text ")) / 2);
@@ -93,24 +77,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSoldiersSkillButtonsAndOnOffSkillsPlaceTheirObjects()
+        public void TheSoldiersGrenadeButtonUsesItsSkill()
         {
             using (Device device = new Device())
             {
-                CharacterState hero = EnterMatch(device);
+                CharacterState hero = device.EnterMatch();
                 CharacterInventory inventory = hero.GetComponent<CharacterInventory>();
                 device.Run("tap MoblieInputToCrossPlatformInput#3.OnButtonClick", "wait 0.5");
                 Assert.NotEqual(-1f, inventory.activeSkillList[0].CoolPassed);
-                device.Run("tap MoblieInputToCrossPlatformInput#4.OnButtonClick", "wait 1");
-                Assert.Single(Object.FindObjectsOfType<TurretHealth>());
-                for (int i = 2; i < inventory.activeSkillList.Count; i++)
-                {
-                    inventory.UseActiveSkill(i);
-                    device.Run("wait 1");
-                }
-                Assert.Single(Object.FindObjectsOfType<Trap>());
-                Assert.Single(Object.FindObjectsOfType<PoisonZone>());
-                Assert.Single(Object.FindObjectsOfType<CatBox>());
             }
         }
     }

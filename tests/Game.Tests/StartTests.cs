@@ -11,7 +11,7 @@ namespace Game.Tests
             {
                 Assert.Contains("~guestText: Guest", device.Screen());
 
-                device.SignInAsGuest();
+                device.SignIn();
 
                 var screen = device.Screen();
                 Assert.Contains("~levelText: 1", screen);

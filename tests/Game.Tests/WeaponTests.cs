@@ -7,27 +7,6 @@ namespace Game.Tests
 {
     public class WeaponTests
     {
-        /// <summary>A new player in the lobby with the news closed.</summary>
-        private static void EnterLobby(Device device)
-        {
-            device.EnterLobby();
-            device.Run("tap UIPopupNotice.Close", "wait 1");
-        }
-
-        /// <summary>Makes the hero of that row of the hero list the main hero and starts a free-for-all.</summary>
-        private static void EnterMatchAs(Device device, int row, string lastName)
-        {
-            device.Run("tap UIViewOutgameMain.OnCharacterInfoButtonClick", "wait 1", "tap ListItemCharacterProfile#" + row + ".OnCharItemClicked", "wait 1",
-                "tap UIPopupCharacterInfo.OnSetMainCharacterButtonClicked", "wait 1", "tap UIPopupCharacterInfo.Close", "wait 1");
-            Assert.Contains("~characterLastName: " + lastName, device.Screen());
-            device.StartBattle();
-        }
-
-        private static CharacterState Character(int index)
-        {
-            return UnityEngine.Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == index);
-        }
-
         private static int Life(CharacterHealth health)
         {
             return health.Hp + health.AdditionalHp;
@@ -47,8 +26,8 @@ namespace Game.Tests
         /// Answers the life it lost; flew tells whether one of the hero's projectiles of that kind was out the frame before.</summary>
         private static int FireAt(Device device, float distance, Type projectile, out bool flew)
         {
-            CharacterState[] bots = UnityEngine.Object.FindObjectsOfType<CharacterState>().Where(n => n.characterIndex != 0).OrderBy(n => n.characterIndex).ToArray();
-            CharacterInventory hero = Character(0).GetComponent<CharacterInventory>();
+            CharacterState[] bots = Device.Bots();
+            CharacterInventory hero = Device.Hero().GetComponent<CharacterInventory>();
             CharacterHealth health = bots[0].GetComponent<CharacterHealth>();
             // Three seconds for the other bots to lose sight of the fight and the shots already out (a grenade lies 3 s) to land.
             for (int frame = 0; frame < 150; frame++)
@@ -72,7 +51,7 @@ namespace Game.Tests
 
         private static void AssertHit<T>(Device device, float distance, Type projectile) where T : Weapon
         {
-            Weapon weapon = Character(0).GetComponent<CharacterInventory>().CurrentWeapon;
+            Weapon weapon = Device.Hero().GetComponent<CharacterInventory>().CurrentWeapon;
             Assert.IsType<T>(weapon);
             bool flew;
             int dealt = FireAt(device, distance, projectile, out flew);
@@ -86,29 +65,19 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                EnterLobby(device);
-                EnterMatchAs(device, 3, "Knight");
+                device.EnterMatchAs(3, "Knight");
                 // About 3 m before the knight, within the 4 m its auto fire swings at.
                 AssertHit<WeaponMelee>(device, 5.5f, null);
             }
             using (Device device = new Device())
             {
-                EnterLobby(device);
-                device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField JUMPER", "tap UIPopupCoupon.OnAcceptButton", "wait 1",
-                    "tap UIPopupAlert.OnAcceptButton", "wait 1");
-                EnterMatchAs(device, 4, "Jumper");
+                device.EnterMatchAs(4, "Jumper", coupon: "JUMPER");
                 AssertHit<WeaponPhysics>(device, 8f, typeof(ProjectilePhysics));
             }
             using (Device device = new Device())
             {
-                EnterLobby(device);
-                // The coa comes only with a paid package: added to the inventory as the package's unlock adds it.
-                ServerNetworkManager.Instance.UserInventory.PurchasedCharacterList.Add(new CharacterInstanceModel
-                {
-                    Id = "character_103_coa", Level = 1,
-                    characterModel = ServerNetworkManager.Instance.BalanceInfo.CharacterList.First(n => n.Id == "character_103_coa")
-                });
-                EnterMatchAs(device, 1, "Coa");
+                // The coa comes only with a paid package.
+                device.EnterMatchAs(1, "Coa", purchased: "character_103_coa");
                 AssertHit<WeaponMissile>(device, 8f, typeof(ProjectileMissile));
             }
         }
