@@ -65,11 +65,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AKillShowsInTheFeedPaysTheKillerAndDropsAFigureOrGold()
+        public void AKillShowsInTheFeedPaysTheKillerAndDropsTheVictimsFigure()
         {
-            using (Device device = InMatch())
+            using (Device device = new Device())
             {
-                CharacterState hero = Device.Hero();
+                // A seed whose first victim is a soldier: its figure drops where the hero can pick it up.
+                Random.InitState(6);
+                CharacterState hero = device.EnterMatch();
                 CharacterState bot = KillBots(device, hero, 1);
                 string botName = bot.GetComponent<CharacterName>().Nickname;
 
@@ -80,14 +82,14 @@ namespace Game.Tests
                 Assert.Equal(1, hero.GetComponent<CharacterScore>().KillCount);
                 Assert.True(hero.GetComponent<CharacterScore>().Score > 0);
                 DropItem drop = Engine.FindObjects(typeof(DropItem), true).Cast<DropItem>().OrderBy(n => Vector3.Distance(n.transform.position, bot.transform.position)).First();
-                if (!drop.gameObject.activeSelf)
-                    return;
-                bool gold = drop.itemsToGive[0] == "gold";
+                Assert.Equal(new[] { "character_001_soldier" }, drop.itemsToGive);
 
                 hero.transform.position = drop.transform.position;
                 device.Run("wait 0.5");
-                Assert.Equal(gold ? 0 : 1, IngameController.Instance.CurrentStatModel.CollectedDebrisList.Count);
-                Assert.Equal(gold ? 30 : 0, IngameController.Instance.CurrentStatModel.GoldAcquireFromBead);
+                DebrisModel figure = IngameController.Instance.CurrentStatModel.CollectedDebrisList.Single();
+                Assert.Equal("character_001_soldier", figure.Id);
+                Assert.Equal(1, figure.Count);
+                Assert.Equal(0, IngameController.Instance.CurrentStatModel.GoldAcquireFromBead);
             }
         }
 

@@ -61,8 +61,11 @@ namespace Game.Tests
         [Fact]
         public void DailyQuestRewardThenShortenWithGemsThenRenew()
         {
-            using (Device device = SignedIn())
+            using (Device device = new Device())
             {
+                // The same first quest and the same reward each run.
+                UnityEngine.Random.InitState(1);
+                device.EnterLobby();
                 InventoryModel inventory = ServerNetworkManager.Instance.UserInventory;
                 // A finished match raises the quest's progress in the stored inventory; here it is set to the goal.
                 inventory.CurrentQuest.CurrentValue = inventory.CurrentQuest.GoalValue;
@@ -71,13 +74,13 @@ namespace Game.Tests
                 Assert.Contains("~titleText: You got", device.Screen());
                 Assert.Contains(device.Screen(), n => n.StartsWith("~characterCountText: x"));
                 Assert.False(inventory.IsQuestActive);
-                Assert.True(inventory.GoldCount + inventory.GemCount > 0);
+                Assert.Equal(255, inventory.GoldCount);
+                Assert.Equal(0, inventory.GemCount);
                 device.Run("tap UIPopupGachaResult.OnConfirmButton", "wait 2");
                 Assert.Contains("~questNameText: Complete", device.Screen());
 
                 device.Run("tap UIViewOutgameMain.OnQuestTimeShortenButtonClick", "wait 1", "tap UIPopupAlert.OnAcceptButton", "wait 1");
-                if (inventory.GemCount < 20)
-                    Assert.Contains("~contentText: Not enough gems.", device.Screen());
+                Assert.Contains("~contentText: Not enough gems.", device.Screen());
                 device.Run("tap UIPopupAlert.OnCancelButton", "wait 1");
 
                 RedeemCoupon(device, "WELCOME");
