@@ -24,7 +24,7 @@ namespace Game.Tests
 
         private static CharacterState Bot()
         {
-            return Object.FindObjectsOfType<CharacterState>().FirstOrDefault(n => n.characterIndex > 0 && n.CurrentState == CharacterStateType.ALIVE);
+            return Device.Bots().FirstOrDefault(n => n.CurrentState == CharacterStateType.ALIVE);
         }
 
         /// <summary>The hero kills living bots until it has that many more kills (a bot just respawned is shielded and takes no hit).</summary>

@@ -13,11 +13,6 @@ namespace Game.Tests
             device.EnterMatch();
         }
 
-        private static CharacterState Character(int index)
-        {
-            return Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == index);
-        }
-
         /// <summary>Puts the bot on the ground where the camera looks, at that distance, as the map brings an enemy in sight.</summary>
         private static void PlaceInSight(CharacterState bot, float distance)
         {
@@ -46,7 +41,7 @@ namespace Game.Tests
             using (Device device = new Device())
             {
                 EnterMatch(device);
-                CharacterState hero = Character(0);
+                CharacterState hero = Device.Hero();
                 Vector3 start = hero.transform.position;
                 Vector3 forward = hero.transform.forward;
 
@@ -80,9 +75,9 @@ namespace Game.Tests
             using (Device device = new Device())
             {
                 EnterMatch(device);
-                Weapon rifle = Character(0).GetComponent<CharacterInventory>().CurrentWeapon;
+                Weapon rifle = Device.Hero().GetComponent<CharacterInventory>().CurrentWeapon;
                 Assert.IsType<WeaponRay>(rifle);
-                CharacterState bot = Character(1);
+                CharacterState bot = Device.Bots()[0];
                 CharacterHealth health = bot.GetComponent<CharacterHealth>();
 
                 int dealt = 0;
@@ -113,10 +108,10 @@ namespace Game.Tests
             using (Device device = new Device())
             {
                 EnterMatch(device);
-                Weapon rifle = Character(0).GetComponent<CharacterInventory>().CurrentWeapon;
+                Weapon rifle = Device.Hero().GetComponent<CharacterInventory>().CurrentWeapon;
                 Assert.Contains("~ammoText: 20/20", device.Screen());
 
-                KeepInSight(device, Character(1), 1.2f);
+                KeepInSight(device, Device.Bots()[0], 1.2f);
                 int left = rifle.LoadedAmmo;
                 Assert.InRange(left, 16, 18);
                 Assert.Contains("~ammoText: " + left + "/20", device.Screen());
@@ -137,10 +132,10 @@ namespace Game.Tests
                 device.EnterLobby();
                 device.StartBattle(seconds: 0);
                 device.WaitAway(8);
-                CharacterState hero = Character(0);
+                CharacterState hero = Device.Hero();
                 CharacterHealth health = hero.GetComponent<CharacterHealth>();
                 CharacterCC cc = hero.GetComponent<CharacterCC>();
-                CharacterState bot = Character(1);
+                CharacterState bot = Device.Bots()[0];
                 PhotonPlayer owner = bot.photonView.owner;
                 int hp = health.Hp;
                 int armour = health.AdditionalHp;

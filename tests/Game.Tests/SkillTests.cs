@@ -28,7 +28,7 @@ namespace Game.Tests
             {
                 CharacterState hero = device.EnterMatch();
                 CharacterHealth health = hero.GetComponent<CharacterHealth>();
-                CharacterState bot = Object.FindObjectsOfType<CharacterState>().First(n => n.characterIndex > 0);
+                CharacterState bot = Device.Bots()[0];
                 health.ReceiveAttack(bot.photonView.owner, bot.characterIndex, 0, 150, 0f, 0f, Vector3.zero, Vector3.zero);
                 device.Run("wait 0.1");
                 int hp = health.Hp;
