@@ -22,14 +22,9 @@ namespace Game.Tests
             return device;
         }
 
-        private static CharacterState Hero()
-        {
-            return Object.FindObjectsOfType<CharacterState>().Single(n => n.characterIndex == 0);
-        }
-
         private static CharacterState Bot()
         {
-            return Object.FindObjectsOfType<CharacterState>().FirstOrDefault(n => n.characterIndex > 0 && n.CurrentState == CharacterStateType.ALIVE);
+            return Device.Bots().FirstOrDefault(n => n.CurrentState == CharacterStateType.ALIVE);
         }
 
         /// <summary>The hero kills living bots until it has that many more kills (a bot just respawned is shielded and takes no hit).</summary>
@@ -70,11 +65,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AKillShowsInTheFeedPaysTheKillerAndDropsAFigureOrGold()
+        public void AKillShowsInTheFeedPaysTheKillerAndDropsTheVictimsFigure()
         {
-            using (Device device = InMatch())
+            using (Device device = new Device())
             {
-                CharacterState hero = Hero();
+                // A seed whose first victim is a soldier: its figure drops where the hero can pick it up.
+                Random.InitState(6);
+                CharacterState hero = device.EnterMatch();
                 CharacterState bot = KillBots(device, hero, 1);
                 string botName = bot.GetComponent<CharacterName>().Nickname;
 
@@ -85,14 +82,14 @@ namespace Game.Tests
                 Assert.Equal(1, hero.GetComponent<CharacterScore>().KillCount);
                 Assert.True(hero.GetComponent<CharacterScore>().Score > 0);
                 DropItem drop = Engine.FindObjects(typeof(DropItem), true).Cast<DropItem>().OrderBy(n => Vector3.Distance(n.transform.position, bot.transform.position)).First();
-                if (!drop.gameObject.activeSelf)
-                    return;
-                bool gold = drop.itemsToGive[0] == "gold";
+                Assert.Equal(new[] { "character_001_soldier" }, drop.itemsToGive);
 
                 hero.transform.position = drop.transform.position;
                 device.Run("wait 0.5");
-                Assert.Equal(gold ? 0 : 1, IngameController.Instance.CurrentStatModel.CollectedDebrisList.Count);
-                Assert.Equal(gold ? 30 : 0, IngameController.Instance.CurrentStatModel.GoldAcquireFromBead);
+                DebrisModel figure = IngameController.Instance.CurrentStatModel.CollectedDebrisList.Single();
+                Assert.Equal("character_001_soldier", figure.Id);
+                Assert.Equal(1, figure.Count);
+                Assert.Equal(0, IngameController.Instance.CurrentStatModel.GoldAcquireFromBead);
             }
         }
 
@@ -101,7 +98,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch(1, 3))
             {
-                CharacterState hero = Hero();
+                CharacterState hero = Device.Hero();
                 device.Run("key Escape", "wait 0.2", "tap UIPopupAlert.OnAcceptButton", "wait 3.5");
                 Assert.Equal(CharacterStateType.DEAD, hero.CurrentState);
                 Assert.Contains("~respawnCountLimitedText: x5", device.Screen());
@@ -129,7 +126,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
-                CharacterState hero = Hero();
+                CharacterState hero = Device.Hero();
                 KillBots(device, hero, 3);
                 int score = hero.GetComponent<CharacterScore>().Score;
                 KillHero(device, hero);
@@ -157,7 +154,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
-                CharacterState hero = Hero();
+                CharacterState hero = Device.Hero();
                 KillBots(device, hero, 2);
                 System.Collections.Generic.List<string> screen = device.Screen();
                 int first = screen.IndexOf("~numberText: 1");
@@ -171,7 +168,7 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
-                KillHero(device, Hero());
+                KillHero(device, Device.Hero());
                 device.Run("tap UIViewRespawnHUD.OnQuitButtonClicked", "wait 5");
                 int gold = ServerNetworkManager.Instance.UserInventory.GoldCount;
                 StatModel soldier = ServerNetworkManager.Instance.UserInfo.CharacterStatList.Single(n => n.CharacterId == "character_001_soldier");
