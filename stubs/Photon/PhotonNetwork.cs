@@ -9,13 +9,7 @@ using UnityEngine;
 public class Region
 {
     public CloudRegionCode Code;
-    public string HostAndPort;
     public int Ping;
-
-    public override string ToString()
-    {
-        return string.Format("'{0}' \t{1}ms \t{2}", Code, Ping, HostAndPort);
-    }
 }
 
 public class NetworkingPeer
@@ -29,7 +23,6 @@ public class NetworkingPeer
 public static class PhotonNetwork
 {
     public const string versionPUN = "1.91";
-    public const int FixedPing = 30;
     public const CloudRegionCode DefaultRegion = CloudRegionCode.eu;
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
     public static string gameVersion;
@@ -214,9 +207,10 @@ public static class PhotonNetwork
         set { monoMessageTargets = value; }
     }
 
+    /// <summary>The room is in this process: a round trip to it takes no time.</summary>
     public static int GetPing()
     {
-        return FixedPing;
+        return 0;
     }
     #endregion
 
@@ -273,9 +267,6 @@ public static class PhotonNetwork
             if (state != ClientState.ConnectingToNameServer)
                 return;
             networkingPeer.CloudRegion = region;
-            networkingPeer.AvailableRegions = Enum.GetValues(typeof(CloudRegionCode)).Cast<CloudRegionCode>()
-                .Where(c => c != CloudRegionCode.none)
-                .Select(c => new Region { Code = c, HostAndPort = "127.0.0.1:5055", Ping = FixedPing }).ToList();
             localPlayer.UserId = AuthValues != null && !string.IsNullOrEmpty(AuthValues.UserId) ? AuthValues.UserId : Guid.NewGuid().ToString();
             state = ClientState.ConnectedToMaster;
             SendMonoMessage(PhotonNetworkingMessage.OnConnectedToPhoton);
