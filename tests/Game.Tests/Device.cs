@@ -22,10 +22,12 @@ namespace Game.Tests
             Start();
         }
 
-        /// <summary>Starts the game again on the same folder, as a player reopening the app.</summary>
+        /// <summary>Starts the game again on the same folder, as a player reopening the app; Random then
+        /// takes a fixed seed, so that a test repeats.</summary>
         public void Start()
         {
             Player.Game.Start(Folder);
+            UnityEngine.Random.InitState(0);
         }
 
         /// <summary>Runs the command lines and answers what they printed.</summary>

@@ -69,8 +69,8 @@ namespace UnityEngine
             return sceneBuilders.ContainsKey(name);
         }
 
-        /// <summary>Destroys every object, forgets the time and the input and seeds Random, so that a run
-        /// repeats and a test starts as a fresh player.</summary>
+        /// <summary>Destroys every object, forgets the time and the input and seeds Random from the clock,
+        /// as the player does at its start, so that a test starts as a fresh player.</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToArray())
@@ -85,7 +85,7 @@ namespace UnityEngine
             deferred = null;
             fixedTime = 0f;
             Time.Reset();
-            Random.InitState(0);
+            Random.InitState(Environment.TickCount);
             Input.Reset();
             SceneManager.Reset();
         }
