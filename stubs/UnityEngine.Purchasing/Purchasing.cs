@@ -189,7 +189,7 @@ namespace UnityEngine.Purchasing
     /// </summary>
     public sealed class StandInStore : IStoreController, IExtensionProvider
     {
-        private static readonly Queue<string> paidReceipts = new Queue<string>();
+        private readonly Queue<string> paidReceipts = new Queue<string>();
         private static readonly List<string> confirmed = new List<string>();
         private readonly IStoreListener listener;
         private readonly ProductCollection collection;
@@ -202,8 +202,8 @@ namespace UnityEngine.Purchasing
             collection = new ProductCollection(products);
         }
 
-        /// <summary>Test only: the next InitiatePurchase pays and hands ProcessPurchase a product with this receipt.</summary>
-        public static void PayNextPurchase(string receipt)
+        /// <summary>Test only: this store's next InitiatePurchase pays and hands ProcessPurchase a product with this receipt.</summary>
+        public void PayNextPurchase(string receipt)
         {
             paidReceipts.Enqueue(receipt);
         }
