@@ -81,7 +81,7 @@ public class UIManager : Singleton<UIManager>
         found = GameObject.Find(canvasName);
         if (found == null)
         {
-            found = Engine.SceneObjects().FirstOrDefault(n => n.name == canvasName);
+            found = Resources.FindObjectsOfTypeAll<GameObject>().FirstOrDefault(n => n.name == canvasName);
         }
 
         if (found != null)

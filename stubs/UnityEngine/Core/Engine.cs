@@ -318,7 +318,7 @@ namespace UnityEngine
 
         #region Find
         /// <summary>The live scene objects (not prefabs), oldest first.</summary>
-        public static IEnumerable<GameObject> SceneObjects()
+        internal static IEnumerable<GameObject> SceneObjects()
         {
             return objects.Where(g => !g.destroyed).ToArray();
         }

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -391,6 +392,12 @@ namespace UnityEngine
                 placeholders[key] = placeholder;
             }
             return placeholder;
+        }
+
+        /// <summary>The objects of the loaded scenes of that type, inactive ones included.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
