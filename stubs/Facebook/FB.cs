@@ -17,14 +17,10 @@ namespace Facebook.Unity
 
     public interface IResult
     {
-        string Error { get; }
-        bool Cancelled { get; }
-        string RawResult { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public class AccessToken
@@ -52,7 +48,6 @@ namespace Facebook.Unity
         {
             public AccessToken AccessToken { get; set; }
             public string Error { get; set; }
-            public bool Cancelled { get; set; }
             public string RawResult { get; set; }
         }
 
@@ -93,12 +88,6 @@ namespace Facebook.Unity
             }
             if (callback != null)
                 callback(result);
-        }
-
-        public static void LogOut()
-        {
-            if (File.Exists(SessionPath))
-                File.Delete(SessionPath);
         }
 
         private static string SessionPath

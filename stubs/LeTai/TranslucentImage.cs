@@ -4,6 +4,5 @@ namespace LeTai.Asset.TranslucentImage
 {
     public class TranslucentImage : UnityEngine.UI.Image
     {
-        public float spriteBlending { get; set; } = 0.65f;
     }
 }

@@ -20,9 +20,4 @@ public class MOBAEnergyBar : MonoBehaviour
         get { return value; }
         set { this.value = Mathf.Clamp(value, 0f, maxValue); }
     }
-
-    public float Fill
-    {
-        get { return maxValue <= 0f ? 0f : value / maxValue; }
-    }
 }

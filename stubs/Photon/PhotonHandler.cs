@@ -37,11 +37,6 @@ public class PhotonHandler : UnityEngine.MonoBehaviour
         PhotonNetwork.Service();
     }
 
-    private void OnApplicationQuit()
-    {
-        AppQuits = true;
-    }
-
     private void OnDestroy()
     {
         PhotonNetwork.HandlerGone(this);

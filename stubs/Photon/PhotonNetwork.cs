@@ -22,11 +22,9 @@ public class NetworkingPeer
 
 public static class PhotonNetwork
 {
-    public const string versionPUN = "1.91";
     public const CloudRegionCode DefaultRegion = CloudRegionCode.eu;
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
     public static string gameVersion;
-    public static PhotonLogLevel logLevel = PhotonLogLevel.ErrorsOnly;
     public static int sendRateOnSerialize = 10;
     public static float BackgroundTimeout = 60.0f;
     public static int MaxResendsBeforeDisconnect = 5;
@@ -34,7 +32,6 @@ public static class PhotonNetwork
     public static AuthenticationValues AuthValues;
 
     private const short NoRandomMatchFound = 32760;
-    private const short GameDoesNotExist = 32758;
     private const short OperationNotAllowedInCurrentState = -3;
     private static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
     private static readonly Dictionary<int, object[]> instantiationData = new Dictionary<int, object[]>();
@@ -71,11 +68,6 @@ public static class PhotonNetwork
     public static PhotonPlayer[] playerList
     {
         get { return new[] { localPlayer }; }
-    }
-
-    public static PhotonPlayer[] otherPlayers
-    {
-        get { return new PhotonPlayer[0]; }
     }
 
     public static bool offlineMode
@@ -128,21 +120,6 @@ public static class PhotonNetwork
         }
     }
 
-    public static bool connecting
-    {
-        get { return !offline && (state == ClientState.ConnectingToNameServer || state == ClientState.ConnectingToMasterserver); }
-    }
-
-    public static bool connectedAndReady
-    {
-        get
-        {
-            if (offline)
-                return true;
-            return state == ClientState.ConnectedToMaster || state == ClientState.JoinedLobby || state == ClientState.Joined;
-        }
-    }
-
     public static ClientState connectionStateDetailed
     {
         get
@@ -168,24 +145,9 @@ public static class PhotonNetwork
         get { return offline || (currentRoom != null && localPlayer.ID == 1); }
     }
 
-    public static bool isNonMasterClientInRoom
-    {
-        get { return !isMasterClient && currentRoom != null; }
-    }
-
     public static int countOfPlayers
     {
         get { return connected ? 1 : 0; }
-    }
-
-    public static int countOfPlayersInRooms
-    {
-        get { return currentRoom != null ? 1 : 0; }
-    }
-
-    public static int countOfRooms
-    {
-        get { return currentRoom != null ? 1 : 0; }
     }
 
     /// <summary>The room's clock in seconds: game time offline (as PUN), else the clock of this machine, which serves the room.</summary>
@@ -224,11 +186,6 @@ public static class PhotonNetwork
             PhotonHandler.BestRegionCodeInPreferences = best;
         }
         return Connect(gameVersion, best);
-    }
-
-    public static bool ConnectToBestCloudServer(string gameVersion)
-    {
-        return ConnectUsingSettings(gameVersion);
     }
 
     public static bool ConnectToRegion(CloudRegionCode region, string gameVersion)
@@ -592,12 +549,6 @@ public static class PhotonNetwork
     {
         object[] data;
         return instantiationId != 0 && instantiationData.TryGetValue(instantiationId, out data) ? data : null;
-    }
-
-    public static PhotonView GetPhotonView(int viewID)
-    {
-        PhotonView view;
-        return views.TryGetValue(viewID, out view) && view != null ? view : null;
     }
     #endregion
 

@@ -46,21 +46,7 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
         get { return PhotonNetwork.masterClient == this; }
     }
 
-    public bool IsInactive { get; internal set; }
-
     public Hashtable CustomProperties { get; internal set; }
-
-    public Hashtable AllProperties
-    {
-        get
-        {
-            Hashtable all = new Hashtable();
-            foreach (KeyValuePair<object, object> pair in CustomProperties)
-                all[pair.Key] = pair.Value;
-            all[(byte)255] = nickName;
-            return all;
-        }
-    }
 
     internal void ChangeLocalID(int newID)
     {
@@ -96,16 +82,6 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
             if (p.ID == ID)
                 return p;
         return null;
-    }
-
-    public PhotonPlayer Get(int id)
-    {
-        return Find(id);
-    }
-
-    public PhotonPlayer GetNext()
-    {
-        return this;
     }
 
     public int CompareTo(PhotonPlayer other)

@@ -9,7 +9,6 @@ public class PhotonTransformViewPositionModel
     public bool TeleportEnabled = true;
     public float TeleportIfDistanceGreaterThan = 3f;
     public float InterpolateMoveTowardsSpeed = 1f;
-    public bool ExtrapolateIncludingRoundTripTime = true;
     public bool DrawErrorGizmo = true;
 }
 
@@ -18,13 +17,6 @@ public class PhotonTransformViewRotationModel
 {
     public bool SynchronizeEnabled;
     public float InterpolateRotateTowardsSpeed = 180f;
-}
-
-[Serializable]
-public class PhotonTransformViewScaleModel
-{
-    public bool SynchronizeEnabled;
-    public float InterpolateMoveTowardsSpeed = 1f;
 }
 
 public class PhotonTransformViewPositionControl

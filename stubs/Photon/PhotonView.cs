@@ -11,7 +11,6 @@ public class PhotonView : Photon.MonoBehaviour
     public int instantiationId;
     public bool isRuntimeInstantiated;
     public ViewSynchronization synchronization;
-    public OwnershipOption ownershipTransfer = OwnershipOption.Fixed;
     public List<Component> ObservedComponents = new List<Component>();
     [SerializeField] private int viewIdField;
     private object[] instantiationDataField;
@@ -60,11 +59,6 @@ public class PhotonView : Photon.MonoBehaviour
         get { return PhotonPlayer.Find(ownerId); }
     }
 
-    public int OwnerActorNr
-    {
-        get { return ownerId; }
-    }
-
     public bool isOwnerActive
     {
         get { return ownerId != 0 && owner != null; }
@@ -96,22 +90,6 @@ public class PhotonView : Photon.MonoBehaviour
         PhotonNetwork.ViewDestroyed(this);
     }
 
-    public void TransferOwnership(PhotonPlayer newOwner)
-    {
-        TransferOwnership(newOwner == null ? 0 : newOwner.ID);
-    }
-
-    public void TransferOwnership(int newOwnerId)
-    {
-        ownerId = newOwnerId;
-    }
-
-    public void RequestOwnership()
-    {
-        if (ownershipTransfer != OwnershipOption.Fixed)
-            ownerId = PhotonNetwork.player.ID;
-    }
-
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
         PhotonNetwork.RPC(this, methodName, target, null, parameters);
@@ -125,16 +103,6 @@ public class PhotonView : Photon.MonoBehaviour
     public static PhotonView Get(Component component)
     {
         return component.GetComponentInParent<PhotonView>();
-    }
-
-    public static PhotonView Get(GameObject gameObj)
-    {
-        return gameObj.GetComponentInParent<PhotonView>();
-    }
-
-    public static PhotonView Find(int viewID)
-    {
-        return PhotonNetwork.GetPhotonView(viewID);
     }
 
     public override string ToString()

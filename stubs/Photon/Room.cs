@@ -19,33 +19,9 @@ public class RoomInfo
                     CustomProperties[pair.Key] = pair.Value;
     }
 
-    public bool removedFromList { get; internal set; }
-
     public Hashtable CustomProperties { get; private set; }
 
-    public string Name
-    {
-        get { return nameField; }
-    }
-
-    public int PlayerCount { get; protected set; }
-
-    public bool IsLocalClientInside { get; set; }
-
-    public byte MaxPlayers
-    {
-        get { return maxPlayersField; }
-    }
-
-    public bool IsOpen
-    {
-        get { return openField; }
-    }
-
-    public bool IsVisible
-    {
-        get { return visibleField; }
-    }
+    public int PlayerCount { get; }
 
     public override string ToString()
     {
@@ -67,33 +43,15 @@ public class Room : RoomInfo
 
     public string[] PropertiesListedInLobby { get; private set; }
 
-    public new string Name
-    {
-        get { return nameField; }
-        internal set { nameField = value; }
-    }
-
     public new bool IsOpen
     {
         get { return openField; }
         set { openField = value; }
     }
 
-    public new bool IsVisible
-    {
-        get { return visibleField; }
-        set { visibleField = value; }
-    }
-
     public new byte MaxPlayers
     {
         get { return maxPlayersField; }
-        set { maxPlayersField = value; }
-    }
-
-    public new int PlayerCount
-    {
-        get { return PhotonNetwork.playerList.Length; }
     }
 
     /// <summary>Merges the string-keyed values (a null value removes its key) and tells every listener.</summary>
@@ -117,10 +75,5 @@ public class Room : RoomInfo
                 CustomProperties[pair.Key] = pair.Value;
         }
         PhotonNetwork.SendMonoMessage(PhotonNetworkingMessage.OnPhotonCustomRoomPropertiesChanged, changed);
-    }
-
-    public void SetPropertiesListedInLobby(string[] propsListedInLobby)
-    {
-        PropertiesListedInLobby = propsListedInLobby ?? new string[0];
     }
 }

@@ -128,17 +128,11 @@ public class AuthenticationValues
 {
     public CustomAuthenticationType AuthType = CustomAuthenticationType.None;
     public string AuthGetParameters = "";
-    public object AuthPostData;
     public string Token;
     public string UserId;
 
     public AuthenticationValues()
     {
-    }
-
-    public AuthenticationValues(string userId)
-    {
-        UserId = userId;
     }
 
     public void AddAuthParameter(string key, string value)
@@ -155,7 +149,6 @@ public class AuthenticationValues
 
 public class TypedLobby
 {
-    public static readonly TypedLobby Default = new TypedLobby();
     public string Name;
     public LobbyType Type;
 
@@ -171,11 +164,6 @@ public class TypedLobby
         Type = type;
     }
 
-    public bool IsDefault
-    {
-        get { return Type == LobbyType.Default && string.IsNullOrEmpty(Name); }
-    }
-
     public override string ToString()
     {
         return string.Format("lobby '{0}'[{1}]", Name, Type);
@@ -187,14 +175,8 @@ public class RoomOptions
     public bool IsVisible = true;
     public bool IsOpen = true;
     public byte MaxPlayers;
-    public int PlayerTtl;
-    public int EmptyRoomTtl;
-    public bool CleanupCacheOnLeave = true;
     public Hashtable CustomRoomProperties;
     public string[] CustomRoomPropertiesForLobby = new string[0];
-    public string[] Plugins;
-    public bool SuppressRoomEvents;
-    public bool PublishUserId;
 }
 
 public struct PhotonMessageInfo
@@ -244,11 +226,6 @@ public class PhotonStream
         get { return !write; }
     }
 
-    public int Count
-    {
-        get { return data.Count; }
-    }
-
     public object ReceiveNext()
     {
         if (write)
@@ -259,16 +236,6 @@ public class PhotonStream
         return data[readIndex++];
     }
 
-    public object PeekNext()
-    {
-        if (write)
-        {
-            UnityEngine.Debug.LogError("Error: you cannot read this stream that you are writing!");
-            return null;
-        }
-        return data[readIndex];
-    }
-
     public void SendNext(object obj)
     {
         if (!write)
@@ -277,18 +244,5 @@ public class PhotonStream
             return;
         }
         data.Add(obj);
-    }
-
-    public void Serialize<T>(ref T obj)
-    {
-        if (write)
-            data.Add(obj);
-        else if (data.Count > readIndex)
-            obj = (T)data[readIndex++];
-    }
-
-    public object[] ToArray()
-    {
-        return data.ToArray();
     }
 }

@@ -28,21 +28,6 @@ namespace PlayNANOO
         private int version;
         private readonly List<Action> pending = new List<Action>();
 
-        public string UUID
-        {
-            get { return uuid; }
-        }
-
-        public string Nickname
-        {
-            get { return nickname; }
-        }
-
-        public int Version
-        {
-            get { return version; }
-        }
-
         #region Answers
         private void Update()
         {

@@ -83,16 +83,5 @@ namespace QuickPool
             go.transform.SetParent(pool.Root.transform, false);
             pool.Free.Add(go);
         }
-
-        public static bool IsSpawned(GameObject go)
-        {
-            return go != null && spawned.ContainsKey(go);
-        }
-
-        public static void DespawnAll()
-        {
-            foreach (GameObject go in new List<GameObject>(spawned.Keys))
-                Despawn(go);
-        }
     }
 }

@@ -31,11 +31,6 @@ namespace SmartLocalization
             get { return instance ?? (instance = new LanguageManager()); }
         }
 
-        public static bool HasInstance
-        {
-            get { return instance != null; }
-        }
-
         public string LoadedLanguage { get; private set; }
 
         private static string FileOf(string languageCode)
@@ -51,22 +46,6 @@ namespace SmartLocalization
             return JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file));
         }
 
-        public bool IsLanguageSupported(string languageCode)
-        {
-            return File.Exists(FileOf(languageCode));
-        }
-
-        public List<string> GetSupportedLanguages()
-        {
-            List<string> codes = new List<string>();
-            string folder = Path.Combine(Engine.ContentPath, "Localization");
-            if (Directory.Exists(folder))
-                foreach (string file in Directory.GetFiles(folder, "*.json"))
-                    codes.Add(Path.GetFileNameWithoutExtension(file));
-            codes.Sort();
-            return codes;
-        }
-
         /// <summary>Loads the language; one without a file shows English text under its own code.</summary>
         public void ChangeLanguage(string languageCode)
         {
@@ -77,11 +56,6 @@ namespace SmartLocalization
             LoadedLanguage = languageCode;
             if (OnChangeLanguage != null)
                 OnChangeLanguage(this);
-        }
-
-        public bool HasKey(string key)
-        {
-            return key != null && (texts.ContainsKey(key) || fallback.ContainsKey(key));
         }
 
         public string GetTextValue(string key)

@@ -5,7 +5,6 @@ using UnityEngine;
 
 public class UltimateJoystick : MonoBehaviour
 {
-    public string joystickName = "Left";
     public float joystickSize = 2.5f;
     public float radiusModifier = 4.5f;
     public float customSpacing_X = 5f;
@@ -32,28 +31,8 @@ public class UltimateJoystick : MonoBehaviour
         return Input.GetAxis(VerticalAxisOf(joystickName));
     }
 
-    public static float GetDistance(string joystickName)
-    {
-        return Mathf.Clamp01(new Vector2(GetHorizontalAxis(joystickName), GetVerticalAxis(joystickName)).magnitude);
-    }
-
     public static bool GetJoystickState(string joystickName)
     {
         return GetHorizontalAxis(joystickName) != 0f || GetVerticalAxis(joystickName) != 0f;
-    }
-
-    public float GetHorizontalAxis()
-    {
-        return GetHorizontalAxis(joystickName);
-    }
-
-    public float GetVerticalAxis()
-    {
-        return GetVerticalAxis(joystickName);
-    }
-
-    public bool GetJoystickState()
-    {
-        return GetJoystickState(joystickName);
     }
 }

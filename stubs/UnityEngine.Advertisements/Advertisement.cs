@@ -9,14 +9,11 @@ namespace UnityEngine.Advertisements
     public class ShowOptions
     {
         public Action<ShowResult> resultCallback { get; set; }
-        public string gamerSid { get; set; }
     }
 
     public static class Advertisement
     {
         public static bool isInitialized { get; private set; }
-        public static bool isSupported { get { return true; } }
-        public static bool isShowing { get { return false; } }
         public static string gameId { get; private set; }
         public static bool testMode { get; private set; }
 
@@ -30,11 +27,6 @@ namespace UnityEngine.Advertisements
             Advertisement.gameId = gameId;
             Advertisement.testMode = testMode;
             isInitialized = true;
-        }
-
-        public static bool IsReady()
-        {
-            return isInitialized;
         }
 
         public static bool IsReady(string placementId)

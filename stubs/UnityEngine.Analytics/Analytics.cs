@@ -10,17 +10,6 @@ namespace UnityEngine.Analytics
     {
         private static readonly List<KeyValuePair<string, Dictionary<string, object>>> recorded = new List<KeyValuePair<string, Dictionary<string, object>>>();
 
-        /// <summary>The events sent so far, oldest first: name and a copy of the event's data.</summary>
-        public static IList<KeyValuePair<string, Dictionary<string, object>>> RecordedEvents
-        {
-            get { return recorded.AsReadOnly(); }
-        }
-
-        public static AnalyticsResult CustomEvent(string customEventName)
-        {
-            return CustomEvent(customEventName, null);
-        }
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Dictionary<string, object> copy = eventData == null ? new Dictionary<string, object>() : new Dictionary<string, object>(eventData);

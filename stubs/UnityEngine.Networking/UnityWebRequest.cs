@@ -26,11 +26,6 @@ namespace UnityEngine.Networking
     {
         public byte[] data { get; internal set; }
 
-        public string text
-        {
-            get { return data == null ? null : Encoding.UTF8.GetString(data); }
-        }
-
         internal virtual void Received(byte[] bytes)
         {
             data = bytes;
@@ -39,10 +34,6 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
         }
-    }
-
-    public class DownloadHandlerBuffer : DownloadHandler
-    {
     }
 
     public class DownloadHandlerTexture : DownloadHandler
@@ -124,13 +115,7 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError { get; private set; }
         public long responseCode { get; private set; }
-
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer());
-        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

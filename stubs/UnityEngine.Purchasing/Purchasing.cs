@@ -121,11 +121,9 @@ namespace UnityEngine.Purchasing
     /// <summary>The stand-in store has no price list: prices are empty and no currency is named.</summary>
     public class ProductMetadata
     {
-        public string localizedPriceString { get; internal set; } = "";
-        public decimal localizedPrice { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
-        public string localizedTitle { get; internal set; } = "";
-        public string localizedDescription { get; internal set; } = "";
+        public string localizedPriceString { get; } = "";
+        public decimal localizedPrice { get; }
+        public string isoCurrencyCode { get; }
     }
 
     public class Product
@@ -141,7 +139,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -200,18 +197,6 @@ namespace UnityEngine.Purchasing
         {
             this.listener = listener;
             collection = new ProductCollection(products);
-        }
-
-        /// <summary>Test only: this store's next InitiatePurchase pays and hands ProcessPurchase a product with this receipt.</summary>
-        public void PayNextPurchase(string receipt)
-        {
-            paidReceipts.Enqueue(receipt);
-        }
-
-        /// <summary>Transaction ids that the game has confirmed, oldest first.</summary>
-        public static IList<string> ConfirmedTransactions
-        {
-            get { return confirmed.AsReadOnly(); }
         }
 
         public ProductCollection products

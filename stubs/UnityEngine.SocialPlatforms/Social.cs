@@ -50,7 +50,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
         string id { get; }
     }
 
@@ -58,7 +57,6 @@ namespace UnityEngine.SocialPlatforms
     {
         bool authenticated { get; }
         void Authenticate(Action<bool> callback);
-        void Authenticate(Action<bool, string> callback);
     }
 
     public interface ISocialPlatform
@@ -89,11 +87,6 @@ namespace UnityEngine.SocialPlatforms
         public string id
         {
             get { return authenticated ? prefix + SystemInfo.deviceUniqueIdentifier : "0"; }
-        }
-
-        public string userName
-        {
-            get { return authenticated ? "Player " + SystemInfo.deviceUniqueIdentifier.Substring(0, Math.Min(6, SystemInfo.deviceUniqueIdentifier.Length)) : ""; }
         }
 
         public void Authenticate(Action<bool> callback)

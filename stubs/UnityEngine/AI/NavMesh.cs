@@ -18,32 +18,16 @@ namespace UnityEngine.AI
 
     public struct OffMeshLinkData
     {
-        public bool valid { get { return false; } }
-        public Vector3 startPos { get; set; }
-        public Vector3 endPos { get; set; }
+        public Vector3 endPos { get; }
     }
 
     public sealed class NavMeshPath
     {
-        private Vector3[] points = new Vector3[0];
-
-        public Vector3[] corners
-        {
-            get { return (Vector3[])points.Clone(); }
-        }
-
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
 
         internal void Set(Vector3 from, Vector3 to)
         {
-            points = new[] { from, to };
             status = NavMeshPathStatus.PathComplete;
-        }
-
-        public void ClearCorners()
-        {
-            points = new Vector3[0];
-            status = NavMeshPathStatus.PathInvalid;
         }
     }
 
@@ -54,12 +38,6 @@ namespace UnityEngine.AI
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = areaMask, hit = true };
-            return true;
-        }
-
-        public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
-        {
-            path.Set(sourcePosition, targetPosition);
             return true;
         }
     }
@@ -93,12 +71,6 @@ namespace UnityEngine.AI
             set { m_StoppingDistance = value; }
         }
 
-        public bool updatePosition
-        {
-            get { return m_UpdatePosition; }
-            set { m_UpdatePosition = value; }
-        }
-
         public bool updateRotation
         {
             get { return m_UpdateRotation; }
@@ -130,25 +102,10 @@ namespace UnityEngine.AI
             }
         }
 
-        public bool hasPath
-        {
-            get { return Sync() && pathSet; }
-        }
-
-        public bool pathPending
-        {
-            get { return false; }
-        }
-
         public Vector3 destination
         {
             get { return Sync() && pathSet ? target : transform.position; }
             set { SetDestination(value); }
-        }
-
-        public float remainingDistance
-        {
-            get { return Sync() && pathSet ? Vector3.Distance(transform.position, target) : 0f; }
         }
 
         public Vector3 velocity

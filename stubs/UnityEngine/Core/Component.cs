@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: the component model,
-// coroutines and Invoke. The engine loop (Engine.cs) calls the message methods.
+// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: the component model
+// and coroutines. The engine loop (Engine.cs) calls the message methods.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,35 +32,14 @@ namespace UnityEngine
             set { if (owner != null) owner.name = value; }
         }
 
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return owner.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return owner.GetComponents<T>();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            owner.GetComponents(results);
         }
 
         public T GetComponentInChildren<T>()
@@ -97,11 +76,6 @@ namespace UnityEngine
         {
             owner.SendMessage(methodName, value, options);
         }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.BroadcastMessage(methodName, parameter, options);
-        }
     }
 
     public class Behaviour : Component
@@ -132,13 +106,6 @@ namespace UnityEngine
         internal bool started;
         internal bool onEnableCalled;
 
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         #region Coroutines
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -156,11 +123,6 @@ namespace UnityEngine
             return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, c => c.Routine == routine);
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             Engine.StopCoroutines(this, c => c == routine);
@@ -174,38 +136,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             Engine.StopCoroutines(this, c => true);
-        }
-        #endregion
-
-        #region Invoke
-        public void Invoke(string methodName, float time)
-        {
-            Engine.ScheduleInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.ScheduleInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
         }
         #endregion
     }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player loop, for the start (player/) and the tests: it keeps the scene's
 // objects, calls the message methods (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate,
-// OnDisable, OnDestroy) by name, runs coroutines and Invoke, destroys at the end of the frame, loads
+// OnDisable, OnDestroy) by name, runs coroutines, destroys at the end of the frame, loads
 // scenes and prefabs from the builders that the start registers, and fills the serialized fields that
 // a scene or prefab leaves empty, as a loaded scene would: lists, strings and serializable classes with
 // empty values, references with the scene's object of that type or a new child carrying it.
@@ -28,7 +28,6 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<Invocation> invocations = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         private static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
@@ -38,14 +37,6 @@ namespace UnityEngine
         private static int buildingPrefab;
         private static string pendingScene;
         private static float fixedTime;
-
-        private class Invocation
-        {
-            public MonoBehaviour Target;
-            public string Method;
-            public float At;
-            public float Rate;
-        }
 
         internal static bool BuildingPrefab
         {
@@ -64,11 +55,6 @@ namespace UnityEngine
             prefabs.Remove(name);
         }
 
-        public static bool HasScene(string name)
-        {
-            return sceneBuilders.ContainsKey(name);
-        }
-
         /// <summary>Destroys every object, forgets the time and the input and seeds Random from the clock,
         /// as the player does at its start, so that a test starts as a fresh player.</summary>
         public static void Reset()
@@ -78,7 +64,6 @@ namespace UnityEngine
             objects.Clear();
             behaviours.Clear();
             coroutines.Clear();
-            invocations.Clear();
             pendingDestroy.Clear();
             prefabs.Clear();
             pendingScene = null;
@@ -112,7 +97,6 @@ namespace UnityEngine
                     FixedStepDone();
             }
             CallOnAll("Update");
-            RunInvocations();
             ResumeCoroutines(false);
             CallOnAll("LateUpdate");
             ResumeCoroutines(true);
@@ -306,7 +290,6 @@ namespace UnityEngine
                 if (b.awoken)
                     CallMessage(b, "OnDestroy", null);
                 StopCoroutines(b, c => true);
-                CancelInvoke(b, null);
                 behaviours.Remove(b);
             }
             Component component = obj as Component;
@@ -434,38 +417,6 @@ namespace UnityEngine
                 Advance(c);
                 if (c.done)
                     coroutines.Remove(c);
-            }
-        }
-        #endregion
-
-        #region Invoke
-        internal static void ScheduleInvoke(MonoBehaviour target, string method, float delay, float rate)
-        {
-            invocations.Add(new Invocation { Target = target, Method = method, At = Time.time + delay, Rate = rate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            invocations.RemoveAll(i => i.Target == target && (method == null || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invocations.Any(i => i.Target == target && (method == null || i.Method == method));
-        }
-
-        private static void RunInvocations()
-        {
-            foreach (Invocation i in invocations.ToArray())
-            {
-                if (i.At > Time.time + 1e-5f || !invocations.Contains(i))
-                    continue;
-                if (i.Rate > 0f)
-                    i.At += i.Rate;
-                else
-                    invocations.Remove(i);
-                if (!i.Target.destroyed)
-                    CallMessage(i.Target, i.Method, null);
             }
         }
         #endregion

@@ -53,13 +53,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public bool isStatic { get; set; }
-
-        public SceneManagement.Scene scene
-        {
-            get { return SceneManagement.SceneManager.GetActiveScene(); }
-        }
-
         public bool activeSelf
         {
             get { return activeSelfValue; }
@@ -143,12 +136,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return components.OfType<T>().ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(components.OfType<T>());
         }
 
         public T GetComponentInChildren<T>()
@@ -254,21 +241,6 @@ namespace UnityEngine
                 return null;
             }
             return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return Engine.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
         #endregion
     }

@@ -70,25 +70,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (Gate)
-            {
-                Ensure();
-                entries.Clear();
-                Write();
-            }
-        }
-
-        public static void Save()
-        {
-            lock (Gate)
-            {
-                Ensure();
-                Write();
-            }
-        }
-
         static void Set(string key, Entry e)
         {
             if (key == null) throw new ArgumentNullException("key");

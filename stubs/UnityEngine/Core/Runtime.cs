@@ -20,7 +20,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -56,25 +55,13 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
-    public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23, Unknown = 42 }
-
     public static class Application
     {
         public static string persistentDataPath { get { return Engine.DataPath; } }
-        public static string dataPath { get { return Engine.ContentPath; } }
-        public static string streamingAssetsPath { get { return Engine.ContentPath; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string version { get { return Engine.Version; } }
         public static string identifier { get { return "com.game.arena"; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static bool QuitRequested { get; private set; }
 
         public static void OpenURL(string url)
@@ -107,22 +94,10 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 
     #region Coroutines
@@ -189,10 +164,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -212,41 +183,9 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; protected internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
     #endregion
 
@@ -270,11 +209,6 @@ namespace UnityEngine
             return axes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
-        }
-
         /// <summary>The start's "key" command: the key reads as pressed during the next frame.</summary>
         public static void PressKey(KeyCode key)
         {
@@ -296,21 +230,9 @@ namespace UnityEngine
             return frame == Time.frameCount && downThisFrame.Contains(key);
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return GetKeyDown(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return false;
-        }
-
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
     }
 
     public static class SystemInfo
@@ -329,10 +251,6 @@ namespace UnityEngine
                 return File.ReadAllText(path).Trim();
             }
         }
-
-        public static string deviceModel { get { return "Stand-in Device"; } }
-        public static string operatingSystem { get { return "Android OS 10"; } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 
     public class TextAsset : Object
@@ -343,11 +261,6 @@ namespace UnityEngine
         }
 
         public string text { get; private set; }
-
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(text); }
-        }
     }
 
     public static class Resources
@@ -398,15 +311,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
             return Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            return new T[0];
-        }
-
-        public static void UnloadUnusedAssets()
-        {
         }
     }
 }

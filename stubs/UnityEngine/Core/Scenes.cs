@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return name != null; } }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
@@ -27,11 +25,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName)
-        {
-            Engine.RequestScene(sceneName);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             Engine.RequestScene(sceneName);
         }
@@ -61,5 +54,4 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 }

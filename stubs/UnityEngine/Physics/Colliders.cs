@@ -45,11 +45,6 @@ namespace UnityEngine
             get { return new Bounds(transform.position, Vector3.zero); }
         }
 
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
@@ -129,12 +124,6 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3 m_Center;
         [SerializeField] private float m_Radius = 0.5f;
-
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
 
         public float radius
         {

@@ -32,12 +32,6 @@ namespace UnityEngine
             numbers[name] = layer;
         }
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask.m_Mask;
@@ -54,23 +48,6 @@ namespace UnityEngine
         {
             int layer;
             return layerName != null && numbers.TryGetValue(layerName, out layer) ? layer : -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1)
-                    mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 }

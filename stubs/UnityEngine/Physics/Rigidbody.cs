@@ -33,12 +33,6 @@ namespace UnityEngine
             set { m_UseGravity = value; }
         }
 
-        public float mass
-        {
-            get { return m_Mass; }
-            set { m_Mass = Math.Max(value, 1e-7f); }
-        }
-
         public float drag
         {
             get { return m_Drag; }
@@ -48,13 +42,6 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return transform.position; }
-            set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
         }
 
         public void MovePosition(Vector3 position)

@@ -9,12 +9,9 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 
         public AnimatorCullingMode cullingMode { get; set; }
-        public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
         public int CurrentState { get; private set; }
 
         public static int StringToHash(string name)
@@ -36,23 +33,10 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer, float normalizedTime) { Play(stateNameHash); }
 
         public void SetTrigger(string name) { bools[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { bools[id] = true; }
         public void ResetTrigger(string name) { bools[StringToHash(name)] = false; }
-        public void ResetTrigger(int id) { bools[id] = false; }
 
         public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { bool v; return bools.TryGetValue(id, out v) && v; }
 
-        public void SetInteger(string name, int value) { ints[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; return ints.TryGetValue(id, out v) ? v : 0; }
-
-        public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { floats[id] = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
 
         public void SetFloat(string name, float value, float dampTime, float deltaTime)
@@ -75,23 +59,14 @@ namespace UnityEngine
         public void Update(float deltaTime)
         {
         }
-
-        public void Rebind()
-        {
-            floats.Clear();
-            ints.Clear();
-            bools.Clear();
-            CurrentState = 0;
-        }
     }
 
     public class Animation : Behaviour
     {
         private float playingUntil = -1f;
 
-        public float clipLength { get; set; }
+        public float clipLength { get; }
         public string CurrentClip { get; private set; }
-        public bool playAutomatically { get; set; } = true;
 
         public bool isPlaying
         {
@@ -108,16 +83,6 @@ namespace UnityEngine
             CurrentClip = animation;
             playingUntil = Time.time + clipLength;
             return true;
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return isPlaying && CurrentClip == name;
-        }
-
-        public void Stop()
-        {
-            playingUntil = -1f;
         }
     }
 }

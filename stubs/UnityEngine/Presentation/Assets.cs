@@ -16,27 +16,12 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
         public byte[] Data { get; set; }
 
         public bool LoadImage(byte[] data)
         {
             Data = data;
             return data != null;
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            return Data ?? new byte[0];
-        }
-
-        public void Apply()
-        {
         }
     }
 
@@ -60,10 +45,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Material : Object
@@ -72,11 +53,6 @@ namespace UnityEngine
 
         public Material()
         {
-        }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
         }
 
         public Material(Material source)
@@ -105,7 +81,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     public class Font : Object

@@ -12,8 +12,6 @@ namespace UnityEngine
         private Material[] owned;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public int sortingOrder { get; set; }
 
         public Material[] sharedMaterials
         {
@@ -44,7 +42,6 @@ namespace UnityEngine
                 }
                 return (Material[])owned.Clone();
             }
-            set { sharedMaterials = value; owned = null; }
         }
 
         public Material material
@@ -55,7 +52,6 @@ namespace UnityEngine
                     m_Materials = new[] { new Material { name = "Default-Material" } };
                 return materials[0];
             }
-            set { sharedMaterial = value; owned = null; }
         }
     }
 
@@ -66,13 +62,10 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public SkinQuality quality { get; set; }
-        public bool updateWhenOffscreen { get; set; }
     }
 
     public class TrailRenderer : Renderer
     {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
         public int positionCount { get; private set; }
 
         public void Clear()

@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector4 tangent;
         public Color32 color;
         public Vector2 uv0;
-        public Vector2 uv1;
 
         public static UIVertex simpleVert
         {
@@ -45,17 +44,11 @@ namespace UnityEngine.UI
         private readonly List<int> indices = new List<int>();
 
         public int currentVertCount { get { return vertices.Count; } }
-        public int currentIndexCount { get { return indices.Count; } }
 
         public void Clear()
         {
             vertices.Clear();
             indices.Clear();
-        }
-
-        public void AddVert(UIVertex v)
-        {
-            vertices.Add(v);
         }
 
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
@@ -83,14 +76,6 @@ namespace UnityEngine.UI
             AddTriangle(start + 2, start + 3, start);
         }
 
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> streamIndices)
-        {
-            int start = vertices.Count;
-            vertices.AddRange(verts);
-            foreach (int i in streamIndices)
-                indices.Add(start + i);
-        }
-
         public void AddUIVertexTriangleStream(List<UIVertex> verts)
         {
             int start = vertices.Count;
@@ -104,16 +89,6 @@ namespace UnityEngine.UI
             stream.Clear();
             foreach (int i in indices)
                 stream.Add(vertices[i]);
-        }
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i)
-        {
-            vertex = vertices[i];
-        }
-
-        public void SetUIVertex(UIVertex vertex, int i)
-        {
-            vertices[i] = vertex;
         }
     }
 
@@ -146,10 +121,6 @@ namespace UnityEngine.UI
             set { m_Material = value; }
         }
 
-        public virtual Material materialForRendering { get { return material; } }
-        public virtual Texture mainTexture { get { return null; } }
-        public bool raycastTarget { get; set; } = true;
-
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
@@ -165,28 +136,9 @@ namespace UnityEngine.UI
             get { return GetComponentInParent<Canvas>(); }
         }
 
-        /// <summary>The triangle stream of the last mesh rebuild (three vertices a triangle).</summary>
-        public IList<UIVertex> MeshVertices
-        {
-            get { return mesh.AsReadOnly(); }
-        }
-
-        public virtual void SetAllDirty()
-        {
-            SetVerticesDirty();
-        }
-
         public virtual void SetVerticesDirty()
         {
             verticesDirty = true;
-        }
-
-        public virtual void SetMaterialDirty()
-        {
-        }
-
-        public virtual void SetLayoutDirty()
-        {
         }
 
         public Vector2 PixelAdjustPoint(Vector2 point)
@@ -200,15 +152,6 @@ namespace UnityEngine.UI
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
             canvasRenderer.SetAlpha(alpha);
-        }
-
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            canvasRenderer.SetColor(targetColor);
-        }
-
-        public virtual void SetNativeSize()
-        {
         }
 
         /// <summary>Builds the mesh as the canvas would before drawing: OnPopulateMesh, then every mesh effect.</summary>
@@ -251,7 +194,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public abstract class BaseMeshEffect : EventSystems.UIBehaviour, IMeshModifier

@@ -23,12 +23,10 @@ namespace UnityEngine
         public bool resizeTextForBestFit;
         public int resizeTextMinSize;
         public int resizeTextMaxSize;
-        public bool updateBounds;
         public VerticalWrapMode verticalOverflow;
         public HorizontalWrapMode horizontalOverflow;
         public Vector2 generationExtents;
         public Vector2 pivot;
-        public bool generateOutOfBounds;
     }
 
     public sealed class TextGenerator
@@ -38,7 +36,6 @@ namespace UnityEngine
         private readonly List<UIVertex> vertices = new List<UIVertex>();
 
         public IList<UIVertex> verts { get { return vertices; } }
-        public int vertexCount { get { return vertices.Count; } }
         public int characterCount { get; private set; }
         public int lineCount { get; private set; }
 
@@ -99,19 +96,6 @@ namespace UnityEngine
                 vertices.Add(vertex);
             }
         }
-
-        public float GetPreferredWidth(string str, TextGenerationSettings settings)
-        {
-            int longest = 0;
-            foreach (string line in Visible(str, settings).Split('\n'))
-                longest = Mathf.Max(longest, line.Length);
-            return longest * settings.fontSize * GlyphWidth;
-        }
-
-        public float GetPreferredHeight(string str, TextGenerationSettings settings)
-        {
-            return Visible(str, settings).Split('\n').Length * settings.fontSize * (settings.lineSpacing <= 0f ? 1f : settings.lineSpacing);
-        }
     }
 }
 
@@ -121,7 +105,6 @@ namespace UnityEngine.UI
     {
         private static readonly Font DefaultFont = new Font { name = "Arial" };
         private TextGenerator generator;
-        private TextGenerator layoutGenerator;
 
         [SerializeField] protected string m_Text = "";
         [SerializeField] private Font m_Font = DefaultFont;
@@ -143,29 +126,22 @@ namespace UnityEngine.UI
         public Font font
         {
             get { return m_Font; }
-            set { m_Font = value; SetVerticesDirty(); }
         }
 
-        public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool alignByGeometry { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
-        public float lineSpacing { get; set; } = 1f;
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
+        public int fontSize { get; } = 14;
+        public FontStyle fontStyle { get; }
+        public TextAnchor alignment { get; }
+        public bool supportRichText { get; } = true;
+        public bool resizeTextForBestFit { get; }
+        public int resizeTextMinSize { get; } = 10;
+        public int resizeTextMaxSize { get; } = 40;
+        public float lineSpacing { get; } = 1f;
+        public HorizontalWrapMode horizontalOverflow { get; }
+        public VerticalWrapMode verticalOverflow { get; }
 
         public TextGenerator cachedTextGenerator
         {
             get { return generator ?? (generator = new TextGenerator()); }
-        }
-
-        public TextGenerator cachedTextGeneratorForLayout
-        {
-            get { return layoutGenerator ?? (layoutGenerator = new TextGenerator()); }
         }
 
         public float pixelsPerUnit
@@ -175,16 +151,6 @@ namespace UnityEngine.UI
                 Canvas c = canvas;
                 return c == null || c.scaleFactor <= 0f ? 1f : c.scaleFactor;
             }
-        }
-
-        public float preferredWidth
-        {
-            get { return cachedTextGeneratorForLayout.GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)) / pixelsPerUnit; }
-        }
-
-        public float preferredHeight
-        {
-            get { return cachedTextGeneratorForLayout.GetPreferredHeight(m_Text, GetGenerationSettings(Vector2.zero)) / pixelsPerUnit; }
         }
 
         public TextGenerationSettings GetGenerationSettings(Vector2 extents)
