@@ -60,7 +60,7 @@ namespace UnityStandardAssets.CrossPlatformInput
             {
             }
 
-            public VirtualAxis(string name, bool matchToInputSettings)
+            private VirtualAxis(string name, bool matchToInputSettings)
             {
                 this.name = name;
                 matchWithInputManager = matchToInputSettings;
@@ -68,7 +68,7 @@ namespace UnityStandardAssets.CrossPlatformInput
 
             public string name { get; private set; }
             public bool matchWithInputManager { get; private set; }
-            public float GetValue { get { return value; } }
+            internal float GetValue { get { return value; } }
 
             public void Update(float value)
             {
@@ -86,7 +86,7 @@ namespace UnityStandardAssets.CrossPlatformInput
             {
             }
 
-            public VirtualButton(string name, bool matchToInputSettings)
+            private VirtualButton(string name, bool matchToInputSettings)
             {
                 this.name = name;
                 matchWithInputManager = matchToInputSettings;
@@ -110,7 +110,7 @@ namespace UnityStandardAssets.CrossPlatformInput
                 pressed = false;
             }
 
-            public bool GetButtonDown { get { return lastPressedFrame - Time.frameCount == -1; } }
+            internal bool GetButtonDown { get { return lastPressedFrame - Time.frameCount == -1; } }
         }
     }
 }

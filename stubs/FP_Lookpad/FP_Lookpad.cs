@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class FP_Lookpad : MonoBehaviour
 {
-    public const string HorizontalAxis = "Lookpad.Horizontal";
-    public const string VerticalAxis = "Lookpad.Vertical";
+    private const string HorizontalAxis = "Lookpad.Horizontal";
+    private const string VerticalAxis = "Lookpad.Vertical";
 
     public Vector2 LookInput()
     {

@@ -46,9 +46,9 @@ namespace Facebook.Unity
     {
         private sealed class LoginResult : ILoginResult
         {
-            public AccessToken AccessToken { get; set; }
-            public string Error { get; set; }
-            public string RawResult { get; set; }
+            internal AccessToken AccessToken { get; set; }
+            internal string Error { get; set; }
+            internal string RawResult { get; set; }
         }
 
         public static bool IsInitialized { get; private set; }

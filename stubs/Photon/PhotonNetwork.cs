@@ -22,10 +22,10 @@ public class NetworkingPeer
 
 public static class PhotonNetwork
 {
-    public const CloudRegionCode DefaultRegion = CloudRegionCode.eu;
+    private const CloudRegionCode DefaultRegion = CloudRegionCode.eu;
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
-    public static string gameVersion;
-    public static int sendRateOnSerialize = 10;
+    private static string gameVersion;
+    private static int sendRateOnSerialize = 10;
     public static float BackgroundTimeout = 60.0f;
     public static int MaxResendsBeforeDisconnect = 5;
     public static Type SendMonoMessageTargetType = typeof(UnityEngine.MonoBehaviour);
@@ -60,12 +60,12 @@ public static class PhotonNetwork
         get { return localPlayer; }
     }
 
-    public static PhotonPlayer masterClient
+    internal static PhotonPlayer masterClient
     {
         get { return offline || currentRoom != null ? localPlayer : null; }
     }
 
-    public static PhotonPlayer[] playerList
+    internal static PhotonPlayer[] playerList
     {
         get { return new[] { localPlayer }; }
     }
@@ -472,7 +472,7 @@ public static class PhotonNetwork
         Destroy(view);
     }
 
-    public static void Destroy(PhotonView targetView)
+    private static void Destroy(PhotonView targetView)
     {
         if (targetView == null)
             return;

@@ -10,7 +10,7 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
     public readonly bool IsLocal;
     public object TagObject;
 
-    public PhotonPlayer(bool isLocal, int actorID, string name)
+    internal PhotonPlayer(bool isLocal, int actorID, string name)
     {
         CustomProperties = new Hashtable();
         IsLocal = isLocal;
@@ -41,7 +41,7 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
 
     public string UserId { get; internal set; }
 
-    public bool IsMasterClient
+    private bool IsMasterClient
     {
         get { return PhotonNetwork.masterClient == this; }
     }
@@ -76,7 +76,7 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
         PhotonNetwork.SendMonoMessage(PhotonNetworkingMessage.OnPhotonPlayerPropertiesChanged, new object[] { this, changed });
     }
 
-    public static PhotonPlayer Find(int ID)
+    internal static PhotonPlayer Find(int ID)
     {
         foreach (PhotonPlayer p in PhotonNetwork.playerList)
             if (p.ID == ID)

@@ -41,7 +41,7 @@ public class PhotonTransformViewPositionControl
         return networkPosition;
     }
 
-    public Vector3 GetExtrapolatedPositionOffset()
+    private Vector3 GetExtrapolatedPositionOffset()
     {
         return synchronizedSpeed * (float)(PhotonNetwork.time - receivedAt);
     }
@@ -78,22 +78,22 @@ public class PhotonTransformViewRotationControl
     private readonly PhotonTransformViewRotationModel model;
     private Quaternion networkRotation = Quaternion.identity;
 
-    public PhotonTransformViewRotationControl(PhotonTransformViewRotationModel model)
+    internal PhotonTransformViewRotationControl(PhotonTransformViewRotationModel model)
     {
         this.model = model;
     }
 
-    public Quaternion GetNetworkRotation()
+    internal Quaternion GetNetworkRotation()
     {
         return networkRotation;
     }
 
-    public Quaternion GetRotation(Quaternion currentRotation)
+    internal Quaternion GetRotation(Quaternion currentRotation)
     {
         return Quaternion.RotateTowards(currentRotation, networkRotation, model.InterpolateRotateTowardsSpeed * Time.deltaTime);
     }
 
-    public void OnPhotonSerializeView(Quaternion currentRotation, PhotonStream stream, PhotonMessageInfo info)
+    internal void OnPhotonSerializeView(Quaternion currentRotation, PhotonStream stream, PhotonMessageInfo info)
     {
         if (!model.SynchronizeEnabled)
             return;

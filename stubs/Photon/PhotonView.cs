@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class PhotonView : Photon.MonoBehaviour
 {
-    public const int MaxViewIds = 1000;
+    internal const int MaxViewIds = 1000;
 
     public int ownerId;
     public byte group;
@@ -44,12 +44,12 @@ public class PhotonView : Photon.MonoBehaviour
         set { instantiationDataField = value; }
     }
 
-    public bool isSceneView
+    private bool isSceneView
     {
         get { return CreatorActorNr == 0; }
     }
 
-    public int CreatorActorNr
+    private int CreatorActorNr
     {
         get { return viewIdField / MaxViewIds; }
     }
@@ -59,7 +59,7 @@ public class PhotonView : Photon.MonoBehaviour
         get { return PhotonPlayer.Find(ownerId); }
     }
 
-    public bool isOwnerActive
+    private bool isOwnerActive
     {
         get { return ownerId != 0 && owner != null; }
     }
@@ -100,7 +100,7 @@ public class PhotonView : Photon.MonoBehaviour
         PhotonNetwork.RPC(this, methodName, PhotonTargets.Others, targetPlayer, parameters);
     }
 
-    public static PhotonView Get(Component component)
+    internal static PhotonView Get(Component component)
     {
         return component.GetComponentInParent<PhotonView>();
     }

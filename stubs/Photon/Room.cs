@@ -9,7 +9,7 @@ public class RoomInfo
     protected bool visibleField = true;
     protected byte maxPlayersField;
 
-    public RoomInfo(string roomName, Hashtable properties)
+    internal RoomInfo(string roomName, Hashtable properties)
     {
         nameField = roomName;
         CustomProperties = new Hashtable();
@@ -21,7 +21,7 @@ public class RoomInfo
 
     public Hashtable CustomProperties { get; private set; }
 
-    public int PlayerCount { get; }
+    private int PlayerCount { get; }
 
     public override string ToString()
     {

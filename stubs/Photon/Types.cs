@@ -185,14 +185,14 @@ public struct PhotonMessageInfo
     public readonly PhotonPlayer sender;
     public readonly PhotonView photonView;
 
-    public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
+    internal PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
     {
         sender = player;
         timeInt = timestamp;
         photonView = view;
     }
 
-    public double timestamp
+    internal double timestamp
     {
         get { return (uint)timeInt / 1000.0; }
     }
@@ -210,7 +210,7 @@ public class PhotonStream
     private readonly List<object> data;
     private int readIndex;
 
-    public PhotonStream(bool write, object[] incomingData)
+    internal PhotonStream(bool write, object[] incomingData)
     {
         this.write = write;
         data = incomingData == null ? new List<object>() : new List<object>(incomingData);

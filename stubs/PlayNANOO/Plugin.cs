@@ -20,7 +20,7 @@ namespace PlayNANOO
     public class Plugin : MonoBehaviour
     {
         /// <summary>The message of a storage answer for a key that was never saved.</summary>
-        public const string MissingKeyMessage = "10006";
+        private const string MissingKeyMessage = "10006";
         private const long Day = 86400;
 
         private string uuid = "";
@@ -35,7 +35,7 @@ namespace PlayNANOO
         }
 
         /// <summary>Runs the callbacks waiting now; calls made by them are answered on the next frame.</summary>
-        public void Flush()
+        private void Flush()
         {
             Action[] due = pending.ToArray();
             pending.Clear();

@@ -12,7 +12,7 @@ namespace SmartLocalization
 
     public class LanguageManager
     {
-        public const string DefaultLanguage = "en";
+        private const string DefaultLanguage = "en";
         private static LanguageManager instance;
         private readonly Dictionary<string, string> fallback;
         private Dictionary<string, string> texts;

@@ -12,7 +12,7 @@ namespace TapjoyUnity
         public delegate void OnCurrencyResponseFailureHandler(string error);
         public delegate void OnEarnedCurrencyHandler(string currencyName, int amount);
 
-        public const string CurrencyName = "Points";
+        private const string CurrencyName = "Points";
         private static int balance;
 
         public static event OnConnectSuccessHandler OnConnectSuccess;

@@ -11,12 +11,12 @@ public class UltimateJoystick : MonoBehaviour
     public float customSpacing_Y = 20f;
     public bool dynamicPositioning;
 
-    public static string HorizontalAxisOf(string joystickName)
+    private static string HorizontalAxisOf(string joystickName)
     {
         return joystickName + ".Horizontal";
     }
 
-    public static string VerticalAxisOf(string joystickName)
+    private static string VerticalAxisOf(string joystickName)
     {
         return joystickName + ".Vertical";
     }

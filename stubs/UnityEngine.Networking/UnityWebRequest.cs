@@ -95,22 +95,22 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
+        internal const string kHttpVerbGET = "GET";
 
-        public UnityWebRequest(string url, string method)
+        private UnityWebRequest(string url, string method)
         {
             this.url = url;
             this.method = method;
         }
 
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler)
+        internal UnityWebRequest(string url, string method, DownloadHandler downloadHandler)
             : this(url, method)
         {
             this.downloadHandler = downloadHandler;
         }
 
-        public string url { get; set; }
-        public string method { get; set; }
+        private string url { get; set; }
+        private string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public string error { get; private set; }
         public bool isDone { get; private set; }

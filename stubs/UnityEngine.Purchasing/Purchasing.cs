@@ -106,7 +106,7 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;

@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         private static ISocialPlatform active;
 
-        public static ISocialPlatform Active
+        internal static ISocialPlatform Active
         {
             get { return active ?? (active = new Local()); }
             set { active = value; }
@@ -74,7 +74,7 @@ namespace UnityEngine.SocialPlatforms
         private readonly string prefix;
         private string signedInFor;
 
-        public LocalUser(string prefix)
+        internal LocalUser(string prefix)
         {
             this.prefix = prefix;
         }
@@ -98,7 +98,7 @@ namespace UnityEngine.SocialPlatforms
             });
         }
 
-        public void Authenticate(Action<bool, string> callback)
+        private void Authenticate(Action<bool, string> callback)
         {
             signedInFor = Engine.DataPath;
             Debug.Log("Social: signed in " + id);
@@ -106,7 +106,7 @@ namespace UnityEngine.SocialPlatforms
                 callback(true, null);
         }
 
-        public void SignOut()
+        internal void SignOut()
         {
             signedInFor = null;
         }

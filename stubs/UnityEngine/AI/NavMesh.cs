@@ -10,10 +10,10 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public int mask { get; set; }
-        public bool hit { get; set; }
+        internal Vector3 normal { get; set; }
+        internal float distance { get; set; }
+        internal int mask { get; set; }
+        internal bool hit { get; set; }
     }
 
     public struct OffMeshLinkData
@@ -113,7 +113,7 @@ namespace UnityEngine.AI
             get { return Sync() ? currentVelocity : Vector3.zero; }
         }
 
-        public bool SetDestination(Vector3 target)
+        private bool SetDestination(Vector3 target)
         {
             if (!Sync())
             {

@@ -37,7 +37,7 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             return owner.GetComponents<T>();
         }
@@ -94,7 +94,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
+        internal bool isActiveAndEnabled
         {
             get { return enabledValue && gameObject != null && gameObject.activeInHierarchy; }
         }

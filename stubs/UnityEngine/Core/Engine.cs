@@ -16,10 +16,10 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float FrameStep = 0.02f;
+        private const float FrameStep = 0.02f;
         public static string DataPath = Path.Combine(Path.GetTempPath(), "game-data");
-        public static string ContentPath = Path.Combine(AppContext.BaseDirectory, "data");
-        public static string Version = "1.0.0";
+        internal static string ContentPath = Path.Combine(AppContext.BaseDirectory, "data");
+        internal static string Version = "1.0.0";
         public static event Action FixedStepDone;
         /// <summary>Called for each blank object the fill makes, with the field's type, so that the start
         /// can give it the parts such an object has when made in the editor (a button's label).</summary>
@@ -139,7 +139,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the named message method if the behaviour has one; answers whether it had.</summary>
-        public static bool CallMessage(MonoBehaviour target, string name, object[] args)
+        internal static bool CallMessage(MonoBehaviour target, string name, object[] args)
         {
             MethodInfo method = FindMethod(target.GetType(), name, args == null ? 0 : args.Length);
             if (method == null)
@@ -457,7 +457,7 @@ namespace UnityEngine
             SceneManager.RaiseLoaded(scene);
         }
 
-        public static GameObject LoadPrefab(string name)
+        internal static GameObject LoadPrefab(string name)
         {
             GameObject prefab;
             if (prefabs.TryGetValue(name, out prefab) && prefab != null)

@@ -85,7 +85,7 @@ namespace UnityEngine
                 Engine.ActiveChanged(this, isActive);
         }
 
-        public bool CompareTag(string tag)
+        internal bool CompareTag(string tag)
         {
             return this.tag == tag;
         }
@@ -143,7 +143,7 @@ namespace UnityEngine
             return GetComponentInChildren<T>(false);
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
+        internal T GetComponentInChildren<T>(bool includeInactive)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
@@ -171,7 +171,7 @@ namespace UnityEngine
                 CollectInChildren(child.gameObject, includeInactive, found);
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
@@ -182,7 +182,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        internal T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
             for (Transform t = transform; t != null; t = t.parent)
@@ -216,7 +216,7 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        internal void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (GameObject go in transform.children.Select(c => c.gameObject).Prepend(this).ToArray())
                 if (go == this)

@@ -44,7 +44,7 @@ namespace UnityEngine
             return ToJson(obj, false);
         }
 
-        public static string ToJson(object obj, bool prettyPrint)
+        private static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null) return "";
             var m = GetMeta(obj.GetType());
@@ -61,7 +61,7 @@ namespace UnityEngine
             return (T)FromJson(json, typeof(T));
         }
 
-        public static object FromJson(string json, Type type)
+        private static object FromJson(string json, Type type)
         {
             if (type == null) throw new ArgumentNullException("type");
             if (json == null) throw new ArgumentException("JSON must not be null.", "json");

@@ -21,9 +21,9 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
+        internal HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID()
+        internal int GetInstanceID()
         {
             return instanceId;
         }
@@ -122,7 +122,7 @@ namespace UnityEngine
             Destroy(obj, 0f);
         }
 
-        public static void Destroy(Object obj, float t)
+        private static void Destroy(Object obj, float t)
         {
             if (IsNull(obj))
                 return;
@@ -150,7 +150,7 @@ namespace UnityEngine
             return (T)Engine.FindObjects(typeof(T), includeInactive).FirstOrDefault();
         }
 
-        public static Object FindObjectOfType(Type type)
+        private static Object FindObjectOfType(Type type)
         {
             return Engine.FindObjects(type).FirstOrDefault();
         }

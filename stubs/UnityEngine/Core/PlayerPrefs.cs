@@ -34,19 +34,19 @@ namespace UnityEngine
         public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static string GetString(string key) { return GetString(key, ""); }
 
-        public static int GetInt(string key, int defaultValue)
+        private static int GetInt(string key, int defaultValue)
         {
             Entry e;
             return TryGet(key, Kind.Int, out e) ? e.I : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue)
+        private static float GetFloat(string key, float defaultValue)
         {
             Entry e;
             return TryGet(key, Kind.Float, out e) ? e.F : defaultValue;
         }
 
-        public static string GetString(string key, string defaultValue)
+        internal static string GetString(string key, string defaultValue)
         {
             Entry e;
             return TryGet(key, Kind.String, out e) ? e.S : defaultValue;

@@ -96,7 +96,7 @@ namespace UnityEngine
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+        internal static void LogException(Exception exception) { Write(LogType.Exception, exception); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
@@ -144,7 +144,7 @@ namespace UnityEngine
             waitTime = time;
         }
 
-        public float waitTime { get; set; }
+        internal float waitTime { get; set; }
 
         public override bool keepWaiting
         {
@@ -203,7 +203,7 @@ namespace UnityEngine
             axes[axisName] = Mathf.Clamp(value, -1f, 1f);
         }
 
-        public static float GetAxis(string axisName)
+        internal static float GetAxis(string axisName)
         {
             float value;
             return axes.TryGetValue(axisName, out value) ? value : 0f;
@@ -255,7 +255,7 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset(string text)
+        internal TextAsset(string text)
         {
             this.text = text;
         }
@@ -277,7 +277,7 @@ namespace UnityEngine
             return (T)Load(path, typeof(T));
         }
 
-        public static Object Load(string path, Type type)
+        private static Object Load(string path, Type type)
         {
             GameObject prefab = Engine.LoadPrefab(path);
             if (prefab != null && (type == typeof(Object) || type == typeof(GameObject)))

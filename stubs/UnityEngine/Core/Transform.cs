@@ -132,7 +132,7 @@ namespace UnityEngine
             set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
         }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); }
         }
@@ -157,7 +157,7 @@ namespace UnityEngine
             get { return rotation * Vector3.up; }
         }
 
-        public Vector3 TransformPoint(Vector3 point)
+        internal Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = localRotation * Vector3.Scale(localScale, point) + localPosition;
             return parentValue == null ? local : parentValue.TransformPoint(local);
@@ -207,7 +207,7 @@ namespace UnityEngine
                 rotation = Quaternion.LookRotation(direction, worldUp);
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        private void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             Quaternion delta = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self)

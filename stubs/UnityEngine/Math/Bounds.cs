@@ -9,55 +9,55 @@ namespace UnityEngine
         private Vector3 m_Center;
         private Vector3 m_Extents;
 
-        public Bounds(Vector3 center, Vector3 size)
+        internal Bounds(Vector3 center, Vector3 size)
         {
             m_Center = center;
             m_Extents = size * 0.5f;
         }
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 extents { get { return m_Extents; } }
-        public Vector3 min { get { return m_Center - m_Extents; } }
-        public Vector3 max { get { return m_Center + m_Extents; } }
+        internal Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        internal Vector3 extents { get { return m_Extents; } }
+        internal Vector3 min { get { return m_Center - m_Extents; } }
+        internal Vector3 max { get { return m_Center + m_Extents; } }
 
-        public void SetMinMax(Vector3 min, Vector3 max)
+        private void SetMinMax(Vector3 min, Vector3 max)
         {
             m_Extents = (max - min) * 0.5f;
             m_Center = min + m_Extents;
         }
 
-        public bool Contains(Vector3 point)
+        internal bool Contains(Vector3 point)
         {
             Vector3 lo = min, hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
+        private void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 
-        public void Encapsulate(Bounds bounds)
+        internal void Encapsulate(Bounds bounds)
         {
             Encapsulate(bounds.center - bounds.extents);
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public void Expand(float amount)
+        internal void Expand(float amount)
         {
             amount *= 0.5f;
             m_Extents += new Vector3(amount, amount, amount);
         }
 
-        public bool Intersects(Bounds bounds)
+        internal bool Intersects(Bounds bounds)
         {
             Vector3 lo = min, hi = max, blo = bounds.min, bhi = bounds.max;
             return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
         }
 
-        public Vector3 ClosestPoint(Vector3 point) { return Vector3.Min(Vector3.Max(point, min), max); }
+        private Vector3 ClosestPoint(Vector3 point) { return Vector3.Min(Vector3.Max(point, min), max); }
 
-        public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
+        internal float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
 
         // Slab test; distance is to the entry point (negative when the ray starts inside).
-        public bool IntersectRay(Ray ray, out float distance)
+        internal bool IntersectRay(Ray ray, out float distance)
         {
             Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;

@@ -7,14 +7,14 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 1e-6f;
+        private const float kEpsilon = 1e-6f;
 
         public float x;
         public float y;
         public float z;
         public float w;
 
-        public Quaternion(float x, float y, float z, float w)
+        private Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
@@ -32,7 +32,7 @@ namespace UnityEngine
             w = newW;
         }
 
-        public static Quaternion Normalize(Quaternion q)
+        private static Quaternion Normalize(Quaternion q)
         {
             float mag = (float)Math.Sqrt(Dot(q, q));
             if (mag < Mathf.Epsilon)
@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-        public static Quaternion Inverse(Quaternion q)
+        internal static Quaternion Inverse(Quaternion q)
         {
             float sqr = Dot(q, q);
             if (sqr < Mathf.Epsilon)
@@ -174,7 +174,7 @@ namespace UnityEngine
             return FromBasis(r, Vector3.Cross(f, r), f);
         }
 
-        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        private static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             Vector3 a = fromDirection.normalized;
             Vector3 b = toDirection.normalized;
@@ -200,7 +200,7 @@ namespace UnityEngine
 
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+        private static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             a = Normalize(a);
             b = Normalize(b);
@@ -228,7 +228,7 @@ namespace UnityEngine
                 (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w)));
         }
 
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+        internal static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
             float angle = Angle(from, to);
             if (angle == 0f)
@@ -265,7 +265,7 @@ namespace UnityEngine
 
         public override string ToString() { return ToString("F1"); }
 
-        public string ToString(string format)
+        private string ToString(string format)
         {
             CultureInfo c = CultureInfo.InvariantCulture;
             return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ", " + w.ToString(format, c) + ")";

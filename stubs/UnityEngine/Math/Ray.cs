@@ -9,14 +9,14 @@ namespace UnityEngine
         private Vector3 m_Origin;
         private Vector3 m_Direction;
 
-        public Ray(Vector3 origin, Vector3 direction)
+        internal Ray(Vector3 origin, Vector3 direction)
         {
             m_Origin = origin;
             m_Direction = direction.normalized;
         }
 
-        public Vector3 origin { get { return m_Origin; } }
-        public Vector3 direction { get { return m_Direction; } }
+        internal Vector3 origin { get { return m_Origin; } }
+        internal Vector3 direction { get { return m_Direction; } }
 
         public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
     }

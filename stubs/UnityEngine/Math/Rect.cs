@@ -25,8 +25,8 @@ namespace UnityEngine
         {
         }
 
-        public float x { get { return m_XMin; } }
-        public float y { get { return m_YMin; } }
+        private float x { get { return m_XMin; } }
+        private float y { get { return m_YMin; } }
         public float width { get { return m_Width; } }
         public float height { get { return m_Height; } }
 
@@ -35,27 +35,27 @@ namespace UnityEngine
             get { return new Vector2(m_Width, m_Height); }
         }
 
-        public float xMin
+        internal float xMin
         {
             get { return m_XMin; }
         }
 
-        public float yMin
+        internal float yMin
         {
             get { return m_YMin; }
         }
 
-        public float xMax
+        internal float xMax
         {
             get { return m_Width + m_XMin; }
         }
 
-        public float yMax
+        internal float yMax
         {
             get { return m_Height + m_YMin; }
         }
 
-        public Vector2 min
+        internal Vector2 min
         {
             get { return new Vector2(xMin, yMin); }
         }

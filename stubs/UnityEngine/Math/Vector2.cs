@@ -7,7 +7,7 @@ namespace UnityEngine
     [Serializable]
     public struct Vector2 : IEquatable<Vector2>
     {
-        public const float kEpsilon = 1e-5f;
+        private const float kEpsilon = 1e-5f;
 
         public float x;
         public float y;
@@ -19,10 +19,10 @@ namespace UnityEngine
         }
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-        public static Vector2 one { get { return new Vector2(1f, 1f); } }
+        internal static Vector2 one { get { return new Vector2(1f, 1f); } }
 
-        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-        public float sqrMagnitude { get { return x * x + y * y; } }
+        private float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+        private float sqrMagnitude { get { return x * x + y * y; } }
 
         public Vector2 normalized
         {
@@ -34,7 +34,7 @@ namespace UnityEngine
             }
         }
 
-        public void Normalize()
+        private void Normalize()
         {
             float mag = magnitude;
             this = mag > kEpsilon ? this / mag : zero;
@@ -47,10 +47,10 @@ namespace UnityEngine
         }
 
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-        public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+        internal static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
+        private static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -66,7 +66,7 @@ namespace UnityEngine
 
         public override string ToString() { return ToString("F1"); }
 
-        public string ToString(string format)
+        private string ToString(string format)
         {
             CultureInfo c = CultureInfo.InvariantCulture;
             return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ")";

@@ -20,9 +20,9 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
+        internal static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
-        public float sqrMagnitude { get { return Dot(this, this); } }
+        private float sqrMagnitude { get { return Dot(this, this); } }
 
         public void Set(float newX, float newY, float newZ, float newW)
         {
@@ -46,7 +46,7 @@ namespace UnityEngine
 
         public override string ToString() { return ToString("F1"); }
 
-        public string ToString(string format)
+        private string ToString(string format)
         {
             CultureInfo c = CultureInfo.InvariantCulture;
             return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ", " + w.ToString(format, c) + ")";

@@ -26,7 +26,7 @@ namespace UnityEngine
             set { m_IsTrigger = value; }
         }
 
-        public Rigidbody attachedRigidbody
+        internal Rigidbody attachedRigidbody
         {
             get
             {

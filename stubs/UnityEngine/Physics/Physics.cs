@@ -28,7 +28,7 @@ namespace UnityEngine
         public Vector3 normal { get { return m_Normal; } }
         public float distance { get { return m_Distance; } }
 
-        public Rigidbody rigidbody
+        private Rigidbody rigidbody
         {
             get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
         }
@@ -47,12 +47,12 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
+        private const int IgnoreRaycastLayer = 1 << 2;
+        private const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        private const int AllLayers = ~0;
 
         public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
-        public static bool queriesHitTriggers { get; } = true;
+        private static bool queriesHitTriggers { get; } = true;
 
         #region Rays
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

@@ -14,7 +14,7 @@ namespace UnityEngine
         public AnimatorCullingMode cullingMode { get; set; }
         public int CurrentState { get; private set; }
 
-        public static int StringToHash(string name)
+        private static int StringToHash(string name)
         {
             unchecked
             {
@@ -37,7 +37,7 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
 
-        public float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
+        private float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
 
         public void SetFloat(string name, float value, float dampTime, float deltaTime)
         {
@@ -45,7 +45,7 @@ namespace UnityEngine
         }
 
         /// <summary>Moves the parameter towards the value, reaching most of the way in dampTime.</summary>
-        public void SetFloat(int id, float value, float dampTime, float deltaTime)
+        private void SetFloat(int id, float value, float dampTime, float deltaTime)
         {
             if (dampTime <= 0f)
             {
@@ -65,7 +65,7 @@ namespace UnityEngine
     {
         private float playingUntil = -1f;
 
-        public float clipLength { get; }
+        private float clipLength { get; }
         public string CurrentClip { get; private set; }
 
         public bool isPlaying

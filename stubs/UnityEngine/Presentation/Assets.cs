@@ -16,9 +16,9 @@ namespace UnityEngine
         {
         }
 
-        public byte[] Data { get; set; }
+        private byte[] Data { get; set; }
 
-        public bool LoadImage(byte[] data)
+        internal bool LoadImage(byte[] data)
         {
             Data = data;
             return data != null;
@@ -55,7 +55,7 @@ namespace UnityEngine
         {
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             shader = source.shader;
             color = source.color;
@@ -65,7 +65,7 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
+        private Color color { get; set; } = Color.white;
 
         public Vector4 GetVector(string propertyName)
         {

@@ -17,15 +17,15 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
+        private int pixelWidth { get { return Screen.width; } }
+        private int pixelHeight { get { return Screen.height; } }
 
         private float HalfHeightAt(float distance)
         {
             return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
+        internal Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float half = HalfHeightAt(local.z);

@@ -4,8 +4,8 @@ namespace UnityEngine
 {
     public class Canvas : Behaviour
     {
-        public float scaleFactor { get; } = 1f;
-        public bool pixelPerfect { get; }
+        internal float scaleFactor { get; } = 1f;
+        internal bool pixelPerfect { get; }
     }
 
     public class CanvasGroup : Behaviour
@@ -19,6 +19,6 @@ namespace UnityEngine
         public int VertexCount { get; internal set; }
         private float alpha = 1f;
 
-        public void SetAlpha(float value) { alpha = value; }
+        internal void SetAlpha(float value) { alpha = value; }
     }
 }

@@ -4,9 +4,9 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public Vector2 anchorMin { get; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; } = new Vector2(0.5f, 0.5f);
+        private Vector2 anchorMin { get; } = new Vector2(0.5f, 0.5f);
+        private Vector2 anchorMax { get; } = new Vector2(0.5f, 0.5f);
+        internal Vector2 pivot { get; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
         private Rect ParentRect

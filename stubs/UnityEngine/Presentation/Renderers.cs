@@ -31,7 +31,7 @@ namespace UnityEngine
         }
 
         /// <summary>This renderer's own copies of its materials, made on first use, as in Unity.</summary>
-        public Material[] materials
+        private Material[] materials
         {
             get
             {

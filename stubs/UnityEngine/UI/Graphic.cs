@@ -13,7 +13,7 @@ namespace UnityEngine
         public Color32 color;
         public Vector2 uv0;
 
-        public static UIVertex simpleVert
+        internal static UIVertex simpleVert
         {
             get { return new UIVertex { normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f), color = new Color32(255, 255, 255, 255) }; }
         }
@@ -43,7 +43,7 @@ namespace UnityEngine.UI
         private readonly List<UIVertex> vertices = new List<UIVertex>();
         private readonly List<int> indices = new List<int>();
 
-        public int currentVertCount { get { return vertices.Count; } }
+        internal int currentVertCount { get { return vertices.Count; } }
 
         public void Clear()
         {
@@ -51,7 +51,7 @@ namespace UnityEngine.UI
             indices.Clear();
         }
 
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
+        internal void AddVert(Vector3 position, Color32 color, Vector2 uv0)
         {
             UIVertex v = UIVertex.simpleVert;
             v.position = position;
@@ -60,7 +60,7 @@ namespace UnityEngine.UI
             vertices.Add(v);
         }
 
-        public void AddTriangle(int idx0, int idx1, int idx2)
+        internal void AddTriangle(int idx0, int idx1, int idx2)
         {
             indices.Add(idx0);
             indices.Add(idx1);
@@ -126,12 +126,12 @@ namespace UnityEngine.UI
             get { return transform as RectTransform; }
         }
 
-        public CanvasRenderer canvasRenderer
+        private CanvasRenderer canvasRenderer
         {
             get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
         }
 
-        public Canvas canvas
+        internal Canvas canvas
         {
             get { return GetComponentInParent<Canvas>(); }
         }
@@ -198,7 +198,7 @@ namespace UnityEngine.UI
 
     public abstract class BaseMeshEffect : EventSystems.UIBehaviour, IMeshModifier
     {
-        public Graphic graphic
+        private Graphic graphic
         {
             get { return GetComponent<Graphic>(); }
         }

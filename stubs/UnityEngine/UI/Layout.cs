@@ -17,7 +17,7 @@ namespace UnityEngine.UI
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
 
-        public Vector2 normalizedPosition
+        private Vector2 normalizedPosition
         {
             get { return m_NormalizedPosition; }
             set

@@ -44,7 +44,7 @@ namespace UnityEngine
             return Populate(str, settings);
         }
 
-        public bool Populate(string str, TextGenerationSettings settings)
+        private bool Populate(string str, TextGenerationSettings settings)
         {
             vertices.Clear();
             string[] lines = Visible(str, settings).Split('\n');
@@ -128,16 +128,16 @@ namespace UnityEngine.UI
             get { return m_Font; }
         }
 
-        public int fontSize { get; } = 14;
-        public FontStyle fontStyle { get; }
-        public TextAnchor alignment { get; }
-        public bool supportRichText { get; } = true;
-        public bool resizeTextForBestFit { get; }
-        public int resizeTextMinSize { get; } = 10;
-        public int resizeTextMaxSize { get; } = 40;
-        public float lineSpacing { get; } = 1f;
-        public HorizontalWrapMode horizontalOverflow { get; }
-        public VerticalWrapMode verticalOverflow { get; }
+        private int fontSize { get; } = 14;
+        private FontStyle fontStyle { get; }
+        private TextAnchor alignment { get; }
+        private bool supportRichText { get; } = true;
+        private bool resizeTextForBestFit { get; }
+        private int resizeTextMinSize { get; } = 10;
+        private int resizeTextMaxSize { get; } = 40;
+        private float lineSpacing { get; } = 1f;
+        private HorizontalWrapMode horizontalOverflow { get; }
+        private VerticalWrapMode verticalOverflow { get; }
 
         public TextGenerator cachedTextGenerator
         {
