@@ -9,10 +9,6 @@ namespace ExitGames.Client.Photon
         {
         }
 
-        private Hashtable(int capacity) : base(capacity)
-        {
-        }
-
         public new object this[object key]
         {
             get
@@ -21,14 +17,6 @@ namespace ExitGames.Client.Photon
                 return TryGetValue(key, out value) ? value : null;
             }
             set { base[key] = value; }
-        }
-
-        public object Clone()
-        {
-            Hashtable copy = new Hashtable(Count);
-            foreach (KeyValuePair<object, object> pair in this)
-                copy.Add(pair.Key, pair.Value);
-            return copy;
         }
 
         public override string ToString()

@@ -264,11 +264,6 @@ public static class PhotonNetwork
     #endregion
 
     #region Rooms
-    public static bool CreateRoom(string roomName)
-    {
-        return CreateRoom(roomName, null, null);
-    }
-
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         if (offline)
@@ -293,16 +288,6 @@ public static class PhotonNetwork
                 EnterRoom(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions, true);
         }, false);
         return true;
-    }
-
-    public static bool JoinRandomRoom()
-    {
-        return JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, null, null);
-    }
-
-    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
-    {
-        return JoinRandomRoom(expectedCustomRoomProperties, expectedMaxPlayers, MatchmakingMode.FillRoom, null, null);
     }
 
     /// <summary>No room is open on this machine but the one the local player is in, so online a random join always fails.</summary>
@@ -334,32 +319,6 @@ public static class PhotonNetwork
         return true;
     }
 
-    public static bool LeaveRoom(bool becomeInactive = true)
-    {
-        if (offline)
-        {
-            if (currentRoom == null)
-                return false;
-            LeaveRoomNow();
-            SendMonoMessage(PhotonNetworkingMessage.OnLeftRoom);
-            return true;
-        }
-        if (currentRoom == null)
-        {
-            Debug.LogWarning("PhotonNetwork.LeaveRoom() called while not in a room.");
-            return false;
-        }
-        state = ClientState.Leaving;
-        Enqueue(() =>
-        {
-            LeaveRoomNow();
-            state = ClientState.ConnectedToMaster;
-            SendMonoMessage(PhotonNetworkingMessage.OnLeftRoom);
-            SendMonoMessage(PhotonNetworkingMessage.OnConnectedToMaster);
-        }, false);
-        return true;
-    }
-
     private static void EnterRoom(string roomName, RoomOptions options, bool created)
     {
         currentRoom = new Room(roomName, options);
@@ -382,11 +341,6 @@ public static class PhotonNetwork
     #endregion
 
     #region Instantiate and Destroy
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
-    {
-        return Instantiate(prefabName, position, rotation, group, null);
-    }
-
     /// <summary>Builds the prefab of that name in Resources, gives its views fresh ids owned by the local player, then calls OnPhotonInstantiate.</summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
@@ -489,11 +443,6 @@ public static class PhotonNetwork
         foreach (PhotonView view in targetView.gameObject.GetComponentsInChildren<PhotonView>(true))
             UnregisterView(view);
         UnityEngine.Object.Destroy(targetView.gameObject);
-    }
-
-    public static int AllocateViewID()
-    {
-        return AllocateViewID(localPlayer.ID);
     }
 
     private static int AllocateViewID(int ownerId)

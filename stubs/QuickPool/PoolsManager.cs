@@ -59,11 +59,6 @@ namespace QuickPool
             return go;
         }
 
-        public static T Spawn<T>(T prefab, Vector3 position, Quaternion rotation) where T : Component
-        {
-            return Spawn(prefab.gameObject, position, rotation).GetComponent<T>();
-        }
-
         /// <summary>Returns a spawned object to its pool; an object that no pool spawned is destroyed.</summary>
         public static void Despawn(GameObject go)
         {

@@ -34,21 +34,6 @@ namespace UnityEngine.Advertisements
             return isInitialized;
         }
 
-        public static void Show()
-        {
-            Show(null, null);
-        }
-
-        public static void Show(string placementId)
-        {
-            Show(placementId, null);
-        }
-
-        public static void Show(ShowOptions showOptions)
-        {
-            Show(null, showOptions);
-        }
-
         public static void Show(string placementId, ShowOptions showOptions)
         {
             ShowResult result = isInitialized ? ShowResult.Finished : ShowResult.Failed;

@@ -71,11 +71,6 @@ namespace UnityEngine
         {
             return owner.GetComponentsInParent<T>(includeInactive);
         }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component

@@ -57,9 +57,6 @@ namespace UnityEngine
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         internal static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Exp(float power) { return (float)Math.Exp(power); }
-        public static float Log(float f) { return (float)Math.Log(f); }
-        public static float Log(float f, float p) { return (float)Math.Log(f, p); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -70,8 +67,6 @@ namespace UnityEngine
         {
             return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
         }
-
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
         public static bool Approximately(float a, float b)
         {

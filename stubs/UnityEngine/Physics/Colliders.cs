@@ -45,12 +45,6 @@ namespace UnityEngine
             get { return new Bounds(transform.position, Vector3.zero); }
         }
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = new RaycastHit();
-            return Physics.Sweep(this, ray.origin, ray.direction, 0f, maxDistance, ref hitInfo);
-        }
-
         internal bool Live
         {
             get { return m_Enabled && !destroyed && gameObject != null && gameObject.activeInHierarchy; }

@@ -55,20 +55,9 @@ namespace UnityEngine
         private static bool queriesHitTriggers { get; } = true;
 
         #region Rays
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Nearest(Cast(new[] { origin }, 0f, direction, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -78,7 +67,6 @@ namespace UnityEngine
         #endregion
 
         #region Sweeps
-
         /// <summary>point1 and point2 are the centres of the capsule's end spheres.</summary>
         public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -118,13 +106,6 @@ namespace UnityEngine
             for (int i = 0; i < count; i++)
                 points[i] = Vector3.Lerp(a, b, i / (float)(count - 1));
             return points;
-        }
-
-        internal static bool Sweep(Collider c, Vector3 origin, Vector3 direction, float radius, float maxDistance, ref RaycastHit hit)
-        {
-            List<RaycastHit> hits = new List<RaycastHit>();
-            Test(c, new[] { origin }, radius, direction.normalized, maxDistance, hits);
-            return Nearest(hits, out hit);
         }
 
         private static List<RaycastHit> Cast(Vector3[] origins, float radius, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction query)

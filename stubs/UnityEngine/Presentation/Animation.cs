@@ -25,12 +25,7 @@ namespace UnityEngine
             }
         }
 
-        public void Play(string stateName) { CurrentState = StringToHash(stateName); }
-        public void Play(string stateName, int layer) { Play(stateName); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(stateName); }
         public void Play(int stateNameHash) { CurrentState = stateNameHash; }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash); }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { Play(stateNameHash); }
 
         public void SetTrigger(string name) { bools[StringToHash(name)] = true; }
         public void ResetTrigger(string name) { bools[StringToHash(name)] = false; }
@@ -71,11 +66,6 @@ namespace UnityEngine
         public bool isPlaying
         {
             get { return CurrentClip != null && Time.time < playingUntil; }
-        }
-
-        public bool Play()
-        {
-            return Play(CurrentClip ?? "");
         }
 
         public bool Play(string animation)
