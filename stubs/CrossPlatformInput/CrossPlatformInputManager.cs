@@ -56,18 +56,12 @@ namespace UnityStandardAssets.CrossPlatformInput
         {
             private float value;
 
-            public VirtualAxis(string name) : this(name, true)
-            {
-            }
-
-            private VirtualAxis(string name, bool matchToInputSettings)
+            public VirtualAxis(string name)
             {
                 this.name = name;
-                matchWithInputManager = matchToInputSettings;
             }
 
             public string name { get; private set; }
-            public bool matchWithInputManager { get; private set; }
             internal float GetValue { get { return value; } }
 
             public void Update(float value)
@@ -82,18 +76,12 @@ namespace UnityStandardAssets.CrossPlatformInput
             private int lastPressedFrame = -5;
             private bool pressed;
 
-            public VirtualButton(string name) : this(name, true)
-            {
-            }
-
-            private VirtualButton(string name, bool matchToInputSettings)
+            public VirtualButton(string name)
             {
                 this.name = name;
-                matchWithInputManager = matchToInputSettings;
             }
 
             public string name { get; private set; }
-            public bool matchWithInputManager { get; private set; }
 
             public void Pressed()
             {

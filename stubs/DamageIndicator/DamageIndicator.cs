@@ -14,14 +14,11 @@ public static class bl_IndicatorUtils
 {
     public static event Action<bl_IndicatorInfo> OnNewIndicator;
 
-    public static bl_IndicatorInfo LastIndicator { get; private set; }
-
     public static void SetIndicator(GameObject sender)
     {
         if (sender == null)
             return;
         bl_IndicatorInfo info = new bl_IndicatorInfo(sender.transform.position) { Sender = sender };
-        LastIndicator = info;
         if (OnNewIndicator != null)
             OnNewIndicator(info);
     }

@@ -224,7 +224,6 @@ public static class PhotonNetwork
             if (state != ClientState.ConnectingToNameServer)
                 return;
             networkingPeer.CloudRegion = region;
-            localPlayer.UserId = AuthValues != null && !string.IsNullOrEmpty(AuthValues.UserId) ? AuthValues.UserId : Guid.NewGuid().ToString();
             state = ClientState.ConnectedToMaster;
             SendMonoMessage(PhotonNetworkingMessage.OnConnectedToPhoton);
             SendMonoMessage(PhotonNetworkingMessage.OnConnectedToMaster);

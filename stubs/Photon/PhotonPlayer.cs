@@ -39,8 +39,6 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
         }
     }
 
-    public string UserId { get; internal set; }
-
     private bool IsMasterClient
     {
         get { return PhotonNetwork.masterClient == this; }

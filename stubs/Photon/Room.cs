@@ -38,10 +38,7 @@ public class Room : RoomInfo
         visibleField = options.IsVisible;
         openField = options.IsOpen;
         maxPlayersField = options.MaxPlayers;
-        PropertiesListedInLobby = options.CustomRoomPropertiesForLobby ?? new string[0];
     }
-
-    public string[] PropertiesListedInLobby { get; private set; }
 
     public new bool IsOpen
     {

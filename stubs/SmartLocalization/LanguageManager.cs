@@ -23,15 +23,12 @@ namespace SmartLocalization
         {
             fallback = Read(DefaultLanguage) ?? new Dictionary<string, string>();
             texts = fallback;
-            LoadedLanguage = DefaultLanguage;
         }
 
         public static LanguageManager Instance
         {
             get { return instance ?? (instance = new LanguageManager()); }
         }
-
-        public string LoadedLanguage { get; private set; }
 
         private static string FileOf(string languageCode)
         {
@@ -53,7 +50,6 @@ namespace SmartLocalization
             if (loaded == null)
                 Debug.LogWarning("LanguageManager: no language file for " + languageCode + ", English is shown");
             texts = loaded ?? fallback;
-            LoadedLanguage = languageCode;
             if (OnChangeLanguage != null)
                 OnChangeLanguage(this);
         }

@@ -25,7 +25,6 @@ namespace TapjoyUnity
         public static event OnEarnedCurrencyHandler OnEarnedCurrency;
 
         public static bool IsConnected { get; private set; }
-        public static bool IsPushNotificationDisabled { get; private set; }
 
         public static void Connect()
         {
@@ -37,7 +36,6 @@ namespace TapjoyUnity
 
         public static void SetPushNotificationDisabled(bool disabled)
         {
-            IsPushNotificationDisabled = disabled;
         }
 
         public static void GetCurrencyBalance()

@@ -14,18 +14,14 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         public static bool isInitialized { get; private set; }
-        public static string gameId { get; private set; }
-        public static bool testMode { get; private set; }
 
         public static void Initialize(string gameId)
         {
             Initialize(gameId, false);
         }
 
-        public static void Initialize(string gameId, bool testMode)
+        private static void Initialize(string gameId, bool testMode)
         {
-            Advertisement.gameId = gameId;
-            Advertisement.testMode = testMode;
             isInitialized = true;
         }
 

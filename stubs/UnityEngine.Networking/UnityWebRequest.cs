@@ -10,11 +10,8 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequestAsyncOperation(UnityWebRequest webRequest)
         {
-            this.webRequest = webRequest;
             isDone = false;
         }
-
-        public UnityWebRequest webRequest { get; private set; }
 
         internal void Complete()
         {
@@ -113,9 +110,6 @@ namespace UnityEngine.Networking
         private string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
-        public bool isNetworkError { get; private set; }
-        public long responseCode { get; private set; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -125,22 +119,18 @@ namespace UnityEngine.Networking
                 string path = "/" + Uri.UnescapeDataString(url.Substring(5)).TrimStart('/');
                 if (File.Exists(path))
                 {
-                    responseCode = 200;
                     if (downloadHandler != null)
                         downloadHandler.Received(File.ReadAllBytes(path));
                 }
                 else
                 {
                     error = "Cannot connect to destination host";
-                    isNetworkError = true;
                 }
             }
             else
             {
                 error = "Cannot resolve destination host";
-                isNetworkError = true;
             }
-            isDone = true;
             operation.Complete();
             return operation;
         }

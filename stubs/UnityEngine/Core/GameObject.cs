@@ -192,7 +192,7 @@ namespace UnityEngine
         #endregion
 
         #region Messages
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        private void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
             foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToArray())

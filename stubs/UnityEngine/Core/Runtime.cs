@@ -15,7 +15,6 @@ namespace UnityEngine
         private static float timeScaleValue = 1f;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
@@ -31,7 +30,6 @@ namespace UnityEngine
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
             deltaTime = step * timeScaleValue;
             time += deltaTime;
             timeSinceLevelLoad += deltaTime;
@@ -46,7 +44,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            time = deltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
             frameCount = 0;
             timeScaleValue = 1f;
             fixedDeltaTime = 0.02f;

@@ -9,13 +9,11 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
         private static Scene active;
-        private static int loads;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -31,7 +29,7 @@ namespace UnityEngine.SceneManagement
 
         internal static Scene SetActive(string name)
         {
-            active = new Scene { name = name, buildIndex = loads++ };
+            active = new Scene { name = name };
             return active;
         }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
         private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 
         public AnimatorCullingMode cullingMode { get; set; }
-        public int CurrentState { get; private set; }
 
         private static int StringToHash(string name)
         {
@@ -25,7 +24,7 @@ namespace UnityEngine
             }
         }
 
-        public void Play(int stateNameHash) { CurrentState = stateNameHash; }
+        public void Play(int stateNameHash) { }
 
         public void SetTrigger(string name) { bools[StringToHash(name)] = true; }
         public void ResetTrigger(string name) { bools[StringToHash(name)] = false; }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's AudioSource and UnityEngine.Audio.AudioMixer: they hold volumes and
-// what was played; nothing is heard.
+// clips; nothing is heard.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,11 +8,8 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public int PlayCount { get; private set; }
-
         public void Play()
         {
-            PlayCount++;
         }
     }
 }

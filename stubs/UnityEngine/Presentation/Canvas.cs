@@ -16,7 +16,6 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-        public int VertexCount { get; internal set; }
         private float alpha = 1f;
 
         internal void SetAlpha(float value) { alpha = value; }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Screen, Cursor and Handheld: a 1920x1080 phone screen whose
-// resolution the game may change, a cursor that holds its settings, and a vibration that is counted.
+// resolution the game may change, a cursor that holds its settings, and a vibration that nothing feels.
 namespace UnityEngine
 {
     public enum CursorLockMode { None, Locked, Confined }
@@ -27,11 +27,8 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static int Vibrations { get; private set; }
-
         public static void Vibrate()
         {
-            Vibrations++;
         }
     }
 }

@@ -43,8 +43,6 @@ namespace UnityEngine.UI
         private readonly List<UIVertex> vertices = new List<UIVertex>();
         private readonly List<int> indices = new List<int>();
 
-        internal int currentVertCount { get { return vertices.Count; } }
-
         public void Clear()
         {
             vertices.Clear();
@@ -168,7 +166,6 @@ namespace UnityEngine.UI
                     modifier.ModifyMesh(helper);
             }
             helper.GetUIVertexStream(mesh);
-            canvasRenderer.VertexCount = helper.currentVertCount;
             helper.Clear();
         }
 

@@ -36,8 +36,6 @@ namespace UnityEngine
         private readonly List<UIVertex> vertices = new List<UIVertex>();
 
         public IList<UIVertex> verts { get { return vertices; } }
-        public int characterCount { get; private set; }
-        public int lineCount { get; private set; }
 
         public bool PopulateWithErrors(string str, TextGenerationSettings settings, GameObject context)
         {
@@ -58,8 +56,6 @@ namespace UnityEngine
             float blockHeight = lines.Length * lineHeight;
             float y = top - (anchor / 3) * (size.y - blockHeight) * 0.5f;
             Color32 color = settings.color;
-            characterCount = 0;
-            lineCount = lines.Length;
             foreach (string line in lines)
             {
                 float x = left + (anchor % 3) * (size.x - line.Length * glyph) * 0.5f;
@@ -68,7 +64,6 @@ namespace UnityEngine
                     float width = char.IsWhiteSpace(c) ? 0f : glyph;
                     AddQuad(x, y, width, lineHeight, color, c);
                     x += glyph;
-                    characterCount++;
                 }
                 y -= lineHeight;
             }
