@@ -187,16 +187,20 @@ namespace UnityEngine.Purchasing
     public sealed class StandInStore : IStoreController, IExtensionProvider
     {
         private readonly Queue<string> paidReceipts = new Queue<string>();
-        private static readonly List<string> confirmed = new List<string>();
         private readonly IStoreListener listener;
         private readonly ProductCollection collection;
         private readonly AppleExtensions apple = new AppleExtensions();
-        private readonly HashSet<string> pending = new HashSet<string>();
 
         internal StandInStore(IStoreListener listener, IEnumerable<Product> products)
         {
             this.listener = listener;
             collection = new ProductCollection(products);
+        }
+
+        /// <summary>Test only: this store's next InitiatePurchase pays and hands ProcessPurchase a product with this receipt.</summary>
+        public void PayNextPurchase(string receipt)
+        {
+            paidReceipts.Enqueue(receipt);
         }
 
         public ProductCollection products
@@ -220,16 +224,12 @@ namespace UnityEngine.Purchasing
             string receipt = paidReceipts.Dequeue();
             product.receipt = receipt;
             product.transactionID = TransactionIdOf(receipt);
-            pending.Add(product.transactionID);
             Debug.Log("StandInStore: purchase of " + product.definition.id + " paid, transaction " + product.transactionID);
-            if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete)
-                ConfirmPendingPurchase(product);
+            listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 
         public void ConfirmPendingPurchase(Product product)
         {
-            if (product != null && product.transactionID != null && pending.Remove(product.transactionID))
-                confirmed.Add(product.transactionID);
         }
 
         public T GetExtension<T>() where T : IStoreExtension
