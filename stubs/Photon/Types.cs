@@ -5,45 +5,20 @@ using ExitGames.Client.Photon;
 
 public enum ClientState
 {
-    Uninitialized,
     PeerCreated,
-    Queued,
-    Authenticated,
     JoinedLobby,
-    DisconnectingFromMasterserver,
-    ConnectingToGameserver,
-    ConnectedToGameserver,
     Joining,
     Joined,
     Leaving,
-    DisconnectingFromGameserver,
-    ConnectingToMasterserver,
-    QueuedComingFromGameserver,
     Disconnecting,
     Disconnected,
     ConnectedToMaster,
-    ConnectingToNameServer,
-    ConnectedToNameServer,
-    DisconnectingFromNameServer,
-    Authenticating
+    ConnectingToNameServer
 }
 
 public enum DisconnectCause
 {
-    DisconnectByServerUserLimit = 1042,
-    ExceptionOnConnect = 1023,
-    DisconnectByServerTimeout = 1041,
-    DisconnectByServerLogic = 1043,
-    DisconnectByServerReasonUnknown = 1044,
-    InvalidAuthentication = 32767,
-    CustomAuthenticationFailed = 32755,
-    AuthenticationTicketExpired = 32753,
-    MaxCcuReached = 32757,
-    InvalidRegion = 32756,
-    SecurityExceptionOnConnect = 1022,
-    DisconnectByClientTimeout = 1040,
-    InternalReceiveException = 1039,
-    Exception = 1026
+    DisconnectByServerUserLimit = 1042
 }
 
 public enum CloudRegionCode
@@ -66,11 +41,6 @@ public enum CloudRegionCode
 public enum CustomAuthenticationType : byte
 {
     Custom = 0,
-    Steam = 1,
-    Facebook = 2,
-    Oculus = 3,
-    PlayStation = 4,
-    Xbox = 5,
     None = byte.MaxValue
 }
 
@@ -79,44 +49,23 @@ public enum PhotonTargets
     All,
     Others,
     MasterClient,
-    AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
+    OthersBuffered
 }
 
 public enum PhotonNetworkingMessage
 {
     OnConnectedToPhoton,
     OnLeftRoom,
-    OnMasterClientSwitched,
     OnPhotonCreateRoomFailed,
-    OnPhotonJoinRoomFailed,
     OnCreatedRoom,
-    OnJoinedLobby,
-    OnLeftLobby,
     OnDisconnectedFromPhoton,
-    OnConnectionFail,
-    OnFailedToConnectToPhoton,
-    OnReceivedRoomListUpdate,
     OnJoinedRoom,
-    OnPhotonPlayerConnected,
-    OnPhotonPlayerDisconnected,
     OnPhotonRandomJoinFailed,
     OnConnectedToMaster,
     OnPhotonSerializeView,
     OnPhotonInstantiate,
-    OnPhotonMaxCccuReached,
     OnPhotonCustomRoomPropertiesChanged,
-    OnPhotonPlayerPropertiesChanged,
-    OnUpdatedFriendList,
-    OnCustomAuthenticationFailed,
-    OnCustomAuthenticationResponse,
-    OnWebRpcResponse,
-    OnOwnershipRequest,
-    OnLobbyStatisticsUpdate,
-    OnPhotonPlayerActivityChanged,
-    OnOwnershipTransfered
+    OnPhotonPlayerPropertiesChanged
 }
 
 [AttributeUsage(AttributeTargets.Method)]

@@ -3,7 +3,7 @@ using System;
 
 namespace Sirenix.OdinInspector
 {
-    public enum TitleAlignments { Left, Centered, Right, Split }
+    public enum TitleAlignments { Left }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public sealed class TitleAttribute : Attribute

@@ -9,11 +9,11 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
 
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+    public enum FakeStoreUIMode { Default, StandardUser }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { ProductUnavailable, UserCancelled }
 
     public enum PurchaseProcessingResult { Complete, Pending }
 

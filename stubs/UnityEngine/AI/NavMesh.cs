@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
+    public enum NavMeshPathStatus { PathComplete = 0, PathInvalid = 2 }
 
     public struct NavMeshHit
     {

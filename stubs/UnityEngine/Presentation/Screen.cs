@@ -2,7 +2,7 @@
 // resolution the game may change, a cursor that holds its settings, and a vibration that nothing feels.
 namespace UnityEngine
 {
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None }
 
     public static class Screen
     {

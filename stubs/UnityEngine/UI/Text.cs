@@ -5,10 +5,10 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
+    public enum FontStyle { Normal }
+    public enum TextAnchor { UpperLeft }
+    public enum HorizontalWrapMode { Wrap }
+    public enum VerticalWrapMode { Truncate }
 
     public struct TextGenerationSettings
     {
