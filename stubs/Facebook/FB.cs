@@ -46,9 +46,6 @@ namespace Facebook.Unity
     {
         private sealed class LoginResult : ILoginResult
         {
-            internal AccessToken AccessToken { get; set; }
-            internal string Error { get; set; }
-            internal string RawResult { get; set; }
         }
 
         public static bool IsInitialized { get; private set; }
@@ -73,17 +70,11 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             LoginResult result = new LoginResult();
-            if (!IsInitialized)
-            {
-                result.Error = "The Facebook SDK is not initialized";
-            }
-            else
+            if (IsInitialized)
             {
                 AccessToken token = new AccessToken(Guid.NewGuid().ToString("N"), "fb_" + SystemInfo.deviceUniqueIdentifier, permissions ?? new string[0]);
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllLines(SessionPath, new[] { token.TokenString, token.UserId }.Concat(token.Permissions));
-                result.AccessToken = token;
-                result.RawResult = "{\"user_id\":\"" + token.UserId + "\"}";
                 Debug.Log("FB: logged in " + token.UserId);
             }
             if (callback != null)

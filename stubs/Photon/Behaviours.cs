@@ -1,5 +1,4 @@
 // Stand-in for Photon PUN Classic's Photon.MonoBehaviour and Photon.PunBehaviour: MonoBehaviours with a photonView and the callbacks PUN sends by name.
-using System.Collections.Generic;
 using ExitGames.Client.Photon;
 
 namespace Photon

@@ -24,7 +24,6 @@ public static class PhotonNetwork
 {
     private const CloudRegionCode DefaultRegion = CloudRegionCode.eu;
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
-    private static string gameVersion;
     private static int sendRateOnSerialize = 10;
     public static float BackgroundTimeout = 60.0f;
     public static int MaxResendsBeforeDisconnect = 5;
@@ -217,7 +216,6 @@ public static class PhotonNetwork
             return false;
         }
         EnsureHandler();
-        gameVersion = version;
         state = ClientState.ConnectingToNameServer;
         Enqueue(() =>
         {
@@ -615,7 +613,6 @@ public static class PhotonNetwork
         if (handler != null)
             return;
         GameObject go = new GameObject("PhotonMono");
-        go.hideFlags = HideFlags.HideInHierarchy;
         UnityEngine.Object.DontDestroyOnLoad(go);
         handler = go.AddComponent<PhotonHandler>();
     }

@@ -25,7 +25,6 @@ namespace PlayNANOO
 
         private string uuid = "";
         private string nickname = "";
-        private int version;
         private readonly List<Action> pending = new List<Action>();
 
         #region Answers
@@ -137,7 +136,6 @@ namespace PlayNANOO
         {
             this.uuid = uuid ?? "";
             this.nickname = nickname ?? "";
-            this.version = version;
         }
 
         /// <summary>Signs the player in; withNotices adds the forum notifications to the answer.</summary>

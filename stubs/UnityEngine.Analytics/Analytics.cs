@@ -1,5 +1,5 @@
-// Stand-in for Unity Analytics: custom events are kept in memory on this device (and logged), and
-// every call answers AnalyticsResult.Ok; nothing is sent anywhere.
+// Stand-in for Unity Analytics: custom events are logged, and every call answers AnalyticsResult.Ok;
+// nothing is sent anywhere.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -8,12 +8,9 @@ namespace UnityEngine.Analytics
 
     public static class Analytics
     {
-        private static readonly List<KeyValuePair<string, Dictionary<string, object>>> recorded = new List<KeyValuePair<string, Dictionary<string, object>>>();
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Dictionary<string, object> copy = eventData == null ? new Dictionary<string, object>() : new Dictionary<string, object>(eventData);
-            recorded.Add(new KeyValuePair<string, Dictionary<string, object>>(customEventName, copy));
             List<string> parts = new List<string>();
             foreach (KeyValuePair<string, object> pair in copy)
                 parts.Add(pair.Key + "=" + pair.Value);

@@ -2,7 +2,6 @@
 // address reads the file; any other address fails with a network error, as it does offline.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine.Networking
 {

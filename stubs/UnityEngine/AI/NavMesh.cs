@@ -10,10 +10,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        internal Vector3 normal { get; set; }
-        internal float distance { get; set; }
-        internal int mask { get; set; }
-        internal bool hit { get; set; }
     }
 
     public struct OffMeshLinkData
@@ -37,7 +33,7 @@ namespace UnityEngine.AI
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = areaMask, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }

@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: the component model
 // and coroutines. The engine loop (Engine.cs) calls the message methods.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine

@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { HideInHierarchy = 1 }
-
     public class Object
     {
         private static int nextInstanceId = 1;
@@ -20,8 +18,6 @@ namespace UnityEngine
             get { return objectName; }
             set { objectName = value; }
         }
-
-        internal HideFlags hideFlags { get; set; }
 
         internal int GetInstanceID()
         {

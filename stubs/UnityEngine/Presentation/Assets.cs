@@ -16,11 +16,8 @@ namespace UnityEngine
         {
         }
 
-        private byte[] Data { get; set; }
-
         internal bool LoadImage(byte[] data)
         {
-            Data = data;
             return data != null;
         }
     }
