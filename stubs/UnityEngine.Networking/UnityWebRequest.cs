@@ -91,22 +91,13 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        internal const string kHttpVerbGET = "GET";
-
-        private UnityWebRequest(string url, string method)
+        internal UnityWebRequest(string url, DownloadHandler downloadHandler)
         {
             this.url = url;
-            this.method = method;
-        }
-
-        internal UnityWebRequest(string url, string method, DownloadHandler downloadHandler)
-            : this(url, method)
-        {
             this.downloadHandler = downloadHandler;
         }
 
         private string url { get; set; }
-        private string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public string error { get; private set; }
 
@@ -143,7 +134,7 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetTexture(string uri)
         {
-            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture());
+            return new UnityWebRequest(uri, new DownloadHandlerTexture());
         }
     }
 }

@@ -5,26 +5,16 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal }
     public enum TextAnchor { UpperLeft }
-    public enum HorizontalWrapMode { Wrap }
-    public enum VerticalWrapMode { Truncate }
 
     public struct TextGenerationSettings
     {
-        public Font font;
         public Color color;
         public int fontSize;
         public float lineSpacing;
         public bool richText;
         public float scaleFactor;
-        public FontStyle fontStyle;
         public TextAnchor textAnchor;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize;
-        public int resizeTextMaxSize;
-        public VerticalWrapMode verticalOverflow;
-        public HorizontalWrapMode horizontalOverflow;
         public Vector2 generationExtents;
         public Vector2 pivot;
     }
@@ -124,15 +114,9 @@ namespace UnityEngine.UI
         }
 
         private int fontSize { get; } = 14;
-        private FontStyle fontStyle { get; }
         private TextAnchor alignment { get; }
         private bool supportRichText { get; } = true;
-        private bool resizeTextForBestFit { get; }
-        private int resizeTextMinSize { get; } = 10;
-        private int resizeTextMaxSize { get; } = 40;
         private float lineSpacing { get; } = 1f;
-        private HorizontalWrapMode horizontalOverflow { get; }
-        private VerticalWrapMode verticalOverflow { get; }
 
         public TextGenerator cachedTextGenerator
         {
@@ -152,19 +136,12 @@ namespace UnityEngine.UI
         {
             return new TextGenerationSettings
             {
-                font = font,
                 color = color,
                 fontSize = fontSize,
                 lineSpacing = lineSpacing,
                 richText = supportRichText,
                 scaleFactor = pixelsPerUnit,
-                fontStyle = fontStyle,
                 textAnchor = alignment,
-                resizeTextForBestFit = resizeTextForBestFit,
-                resizeTextMinSize = resizeTextMinSize,
-                resizeTextMaxSize = resizeTextMaxSize,
-                verticalOverflow = verticalOverflow,
-                horizontalOverflow = horizontalOverflow,
                 generationExtents = extents,
                 pivot = rectTransform == null ? new Vector2(0.5f, 0.5f) : rectTransform.pivot,
             };
