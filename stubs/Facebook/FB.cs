@@ -17,14 +17,10 @@ namespace Facebook.Unity
 
     public interface IResult
     {
-        string Error { get; }
-        bool Cancelled { get; }
-        string RawResult { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public class AccessToken
@@ -50,10 +46,6 @@ namespace Facebook.Unity
     {
         private sealed class LoginResult : ILoginResult
         {
-            public AccessToken AccessToken { get; set; }
-            public string Error { get; set; }
-            public bool Cancelled { get; set; }
-            public string RawResult { get; set; }
         }
 
         public static bool IsInitialized { get; private set; }
@@ -78,27 +70,15 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             LoginResult result = new LoginResult();
-            if (!IsInitialized)
-            {
-                result.Error = "The Facebook SDK is not initialized";
-            }
-            else
+            if (IsInitialized)
             {
                 AccessToken token = new AccessToken(Guid.NewGuid().ToString("N"), "fb_" + SystemInfo.deviceUniqueIdentifier, permissions ?? new string[0]);
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllLines(SessionPath, new[] { token.TokenString, token.UserId }.Concat(token.Permissions));
-                result.AccessToken = token;
-                result.RawResult = "{\"user_id\":\"" + token.UserId + "\"}";
                 Debug.Log("FB: logged in " + token.UserId);
             }
             if (callback != null)
                 callback(result);
-        }
-
-        public static void LogOut()
-        {
-            if (File.Exists(SessionPath))
-                File.Delete(SessionPath);
         }
 
         private static string SessionPath

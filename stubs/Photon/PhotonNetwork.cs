@@ -9,13 +9,7 @@ using UnityEngine;
 public class Region
 {
     public CloudRegionCode Code;
-    public string HostAndPort;
     public int Ping;
-
-    public override string ToString()
-    {
-        return string.Format("'{0}' \t{1}ms \t{2}", Code, Ping, HostAndPort);
-    }
 }
 
 public class NetworkingPeer
@@ -28,20 +22,15 @@ public class NetworkingPeer
 
 public static class PhotonNetwork
 {
-    public const string versionPUN = "1.91";
-    public const int FixedPing = 30;
-    public const CloudRegionCode DefaultRegion = CloudRegionCode.eu;
+    private const CloudRegionCode DefaultRegion = CloudRegionCode.eu;
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
-    public static string gameVersion;
-    public static PhotonLogLevel logLevel = PhotonLogLevel.ErrorsOnly;
-    public static int sendRateOnSerialize = 10;
+    private static int sendRateOnSerialize = 10;
     public static float BackgroundTimeout = 60.0f;
     public static int MaxResendsBeforeDisconnect = 5;
     public static Type SendMonoMessageTargetType = typeof(UnityEngine.MonoBehaviour);
     public static AuthenticationValues AuthValues;
 
     private const short NoRandomMatchFound = 32760;
-    private const short GameDoesNotExist = 32758;
     private const short OperationNotAllowedInCurrentState = -3;
     private static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
     private static readonly Dictionary<int, object[]> instantiationData = new Dictionary<int, object[]>();
@@ -70,19 +59,14 @@ public static class PhotonNetwork
         get { return localPlayer; }
     }
 
-    public static PhotonPlayer masterClient
+    internal static PhotonPlayer masterClient
     {
         get { return offline || currentRoom != null ? localPlayer : null; }
     }
 
-    public static PhotonPlayer[] playerList
+    internal static PhotonPlayer[] playerList
     {
         get { return new[] { localPlayer }; }
-    }
-
-    public static PhotonPlayer[] otherPlayers
-    {
-        get { return new PhotonPlayer[0]; }
     }
 
     public static bool offlineMode
@@ -135,21 +119,6 @@ public static class PhotonNetwork
         }
     }
 
-    public static bool connecting
-    {
-        get { return !offline && (state == ClientState.ConnectingToNameServer || state == ClientState.ConnectingToMasterserver); }
-    }
-
-    public static bool connectedAndReady
-    {
-        get
-        {
-            if (offline)
-                return true;
-            return state == ClientState.ConnectedToMaster || state == ClientState.JoinedLobby || state == ClientState.Joined;
-        }
-    }
-
     public static ClientState connectionStateDetailed
     {
         get
@@ -175,24 +144,9 @@ public static class PhotonNetwork
         get { return offline || (currentRoom != null && localPlayer.ID == 1); }
     }
 
-    public static bool isNonMasterClientInRoom
-    {
-        get { return !isMasterClient && currentRoom != null; }
-    }
-
     public static int countOfPlayers
     {
         get { return connected ? 1 : 0; }
-    }
-
-    public static int countOfPlayersInRooms
-    {
-        get { return currentRoom != null ? 1 : 0; }
-    }
-
-    public static int countOfRooms
-    {
-        get { return currentRoom != null ? 1 : 0; }
     }
 
     /// <summary>The room's clock in seconds: game time offline (as PUN), else the clock of this machine, which serves the room.</summary>
@@ -214,9 +168,10 @@ public static class PhotonNetwork
         set { monoMessageTargets = value; }
     }
 
+    /// <summary>The room is in this process: a round trip to it takes no time.</summary>
     public static int GetPing()
     {
-        return FixedPing;
+        return 0;
     }
     #endregion
 
@@ -230,11 +185,6 @@ public static class PhotonNetwork
             PhotonHandler.BestRegionCodeInPreferences = best;
         }
         return Connect(gameVersion, best);
-    }
-
-    public static bool ConnectToBestCloudServer(string gameVersion)
-    {
-        return ConnectUsingSettings(gameVersion);
     }
 
     public static bool ConnectToRegion(CloudRegionCode region, string gameVersion)
@@ -266,17 +216,12 @@ public static class PhotonNetwork
             return false;
         }
         EnsureHandler();
-        gameVersion = version;
         state = ClientState.ConnectingToNameServer;
         Enqueue(() =>
         {
             if (state != ClientState.ConnectingToNameServer)
                 return;
             networkingPeer.CloudRegion = region;
-            networkingPeer.AvailableRegions = Enum.GetValues(typeof(CloudRegionCode)).Cast<CloudRegionCode>()
-                .Where(c => c != CloudRegionCode.none)
-                .Select(c => new Region { Code = c, HostAndPort = "127.0.0.1:5055", Ping = FixedPing }).ToList();
-            localPlayer.UserId = AuthValues != null && !string.IsNullOrEmpty(AuthValues.UserId) ? AuthValues.UserId : Guid.NewGuid().ToString();
             state = ClientState.ConnectedToMaster;
             SendMonoMessage(PhotonNetworkingMessage.OnConnectedToPhoton);
             SendMonoMessage(PhotonNetworkingMessage.OnConnectedToMaster);
@@ -316,11 +261,6 @@ public static class PhotonNetwork
     #endregion
 
     #region Rooms
-    public static bool CreateRoom(string roomName)
-    {
-        return CreateRoom(roomName, null, null);
-    }
-
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         if (offline)
@@ -345,16 +285,6 @@ public static class PhotonNetwork
                 EnterRoom(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions, true);
         }, false);
         return true;
-    }
-
-    public static bool JoinRandomRoom()
-    {
-        return JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, null, null);
-    }
-
-    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
-    {
-        return JoinRandomRoom(expectedCustomRoomProperties, expectedMaxPlayers, MatchmakingMode.FillRoom, null, null);
     }
 
     /// <summary>No room is open on this machine but the one the local player is in, so online a random join always fails.</summary>
@@ -386,32 +316,6 @@ public static class PhotonNetwork
         return true;
     }
 
-    public static bool LeaveRoom(bool becomeInactive = true)
-    {
-        if (offline)
-        {
-            if (currentRoom == null)
-                return false;
-            LeaveRoomNow();
-            SendMonoMessage(PhotonNetworkingMessage.OnLeftRoom);
-            return true;
-        }
-        if (currentRoom == null)
-        {
-            Debug.LogWarning("PhotonNetwork.LeaveRoom() called while not in a room.");
-            return false;
-        }
-        state = ClientState.Leaving;
-        Enqueue(() =>
-        {
-            LeaveRoomNow();
-            state = ClientState.ConnectedToMaster;
-            SendMonoMessage(PhotonNetworkingMessage.OnLeftRoom);
-            SendMonoMessage(PhotonNetworkingMessage.OnConnectedToMaster);
-        }, false);
-        return true;
-    }
-
     private static void EnterRoom(string roomName, RoomOptions options, bool created)
     {
         currentRoom = new Room(roomName, options);
@@ -434,11 +338,6 @@ public static class PhotonNetwork
     #endregion
 
     #region Instantiate and Destroy
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
-    {
-        return Instantiate(prefabName, position, rotation, group, null);
-    }
-
     /// <summary>Builds the prefab of that name in Resources, gives its views fresh ids owned by the local player, then calls OnPhotonInstantiate.</summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
@@ -524,7 +423,7 @@ public static class PhotonNetwork
         Destroy(view);
     }
 
-    public static void Destroy(PhotonView targetView)
+    private static void Destroy(PhotonView targetView)
     {
         if (targetView == null)
             return;
@@ -541,11 +440,6 @@ public static class PhotonNetwork
         foreach (PhotonView view in targetView.gameObject.GetComponentsInChildren<PhotonView>(true))
             UnregisterView(view);
         UnityEngine.Object.Destroy(targetView.gameObject);
-    }
-
-    public static int AllocateViewID()
-    {
-        return AllocateViewID(localPlayer.ID);
     }
 
     private static int AllocateViewID(int ownerId)
@@ -601,12 +495,6 @@ public static class PhotonNetwork
     {
         object[] data;
         return instantiationId != 0 && instantiationData.TryGetValue(instantiationId, out data) ? data : null;
-    }
-
-    public static PhotonView GetPhotonView(int viewID)
-    {
-        PhotonView view;
-        return views.TryGetValue(viewID, out view) && view != null ? view : null;
     }
     #endregion
 
@@ -725,7 +613,6 @@ public static class PhotonNetwork
         if (handler != null)
             return;
         GameObject go = new GameObject("PhotonMono");
-        go.hideFlags = HideFlags.HideInHierarchy;
         UnityEngine.Object.DontDestroyOnLoad(go);
         handler = go.AddComponent<PhotonHandler>();
     }

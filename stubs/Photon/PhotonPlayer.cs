@@ -10,7 +10,7 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
     public readonly bool IsLocal;
     public object TagObject;
 
-    public PhotonPlayer(bool isLocal, int actorID, string name)
+    internal PhotonPlayer(bool isLocal, int actorID, string name)
     {
         CustomProperties = new Hashtable();
         IsLocal = isLocal;
@@ -39,28 +39,12 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
         }
     }
 
-    public string UserId { get; internal set; }
-
-    public bool IsMasterClient
+    private bool IsMasterClient
     {
         get { return PhotonNetwork.masterClient == this; }
     }
 
-    public bool IsInactive { get; internal set; }
-
     public Hashtable CustomProperties { get; internal set; }
-
-    public Hashtable AllProperties
-    {
-        get
-        {
-            Hashtable all = new Hashtable();
-            foreach (KeyValuePair<object, object> pair in CustomProperties)
-                all[pair.Key] = pair.Value;
-            all[(byte)255] = nickName;
-            return all;
-        }
-    }
 
     internal void ChangeLocalID(int newID)
     {
@@ -90,22 +74,12 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IEquatable<PhotonPlayer>
         PhotonNetwork.SendMonoMessage(PhotonNetworkingMessage.OnPhotonPlayerPropertiesChanged, new object[] { this, changed });
     }
 
-    public static PhotonPlayer Find(int ID)
+    internal static PhotonPlayer Find(int ID)
     {
         foreach (PhotonPlayer p in PhotonNetwork.playerList)
             if (p.ID == ID)
                 return p;
         return null;
-    }
-
-    public PhotonPlayer Get(int id)
-    {
-        return Find(id);
-    }
-
-    public PhotonPlayer GetNext()
-    {
-        return this;
     }
 
     public int CompareTo(PhotonPlayer other)

@@ -9,7 +9,6 @@ public class PhotonTransformViewPositionModel
     public bool TeleportEnabled = true;
     public float TeleportIfDistanceGreaterThan = 3f;
     public float InterpolateMoveTowardsSpeed = 1f;
-    public bool ExtrapolateIncludingRoundTripTime = true;
     public bool DrawErrorGizmo = true;
 }
 
@@ -18,13 +17,6 @@ public class PhotonTransformViewRotationModel
 {
     public bool SynchronizeEnabled;
     public float InterpolateRotateTowardsSpeed = 180f;
-}
-
-[Serializable]
-public class PhotonTransformViewScaleModel
-{
-    public bool SynchronizeEnabled;
-    public float InterpolateMoveTowardsSpeed = 1f;
 }
 
 public class PhotonTransformViewPositionControl
@@ -49,7 +41,7 @@ public class PhotonTransformViewPositionControl
         return networkPosition;
     }
 
-    public Vector3 GetExtrapolatedPositionOffset()
+    private Vector3 GetExtrapolatedPositionOffset()
     {
         return synchronizedSpeed * (float)(PhotonNetwork.time - receivedAt);
     }
@@ -86,22 +78,22 @@ public class PhotonTransformViewRotationControl
     private readonly PhotonTransformViewRotationModel model;
     private Quaternion networkRotation = Quaternion.identity;
 
-    public PhotonTransformViewRotationControl(PhotonTransformViewRotationModel model)
+    internal PhotonTransformViewRotationControl(PhotonTransformViewRotationModel model)
     {
         this.model = model;
     }
 
-    public Quaternion GetNetworkRotation()
+    internal Quaternion GetNetworkRotation()
     {
         return networkRotation;
     }
 
-    public Quaternion GetRotation(Quaternion currentRotation)
+    internal Quaternion GetRotation(Quaternion currentRotation)
     {
         return Quaternion.RotateTowards(currentRotation, networkRotation, model.InterpolateRotateTowardsSpeed * Time.deltaTime);
     }
 
-    public void OnPhotonSerializeView(Quaternion currentRotation, PhotonStream stream, PhotonMessageInfo info)
+    internal void OnPhotonSerializeView(Quaternion currentRotation, PhotonStream stream, PhotonMessageInfo info)
     {
         if (!model.SynchronizeEnabled)
             return;

@@ -4,14 +4,13 @@ using UnityEngine;
 
 public class PhotonView : Photon.MonoBehaviour
 {
-    public const int MaxViewIds = 1000;
+    internal const int MaxViewIds = 1000;
 
     public int ownerId;
     public byte group;
     public int instantiationId;
     public bool isRuntimeInstantiated;
     public ViewSynchronization synchronization;
-    public OwnershipOption ownershipTransfer = OwnershipOption.Fixed;
     public List<Component> ObservedComponents = new List<Component>();
     [SerializeField] private int viewIdField;
     private object[] instantiationDataField;
@@ -45,12 +44,12 @@ public class PhotonView : Photon.MonoBehaviour
         set { instantiationDataField = value; }
     }
 
-    public bool isSceneView
+    private bool isSceneView
     {
         get { return CreatorActorNr == 0; }
     }
 
-    public int CreatorActorNr
+    private int CreatorActorNr
     {
         get { return viewIdField / MaxViewIds; }
     }
@@ -60,12 +59,7 @@ public class PhotonView : Photon.MonoBehaviour
         get { return PhotonPlayer.Find(ownerId); }
     }
 
-    public int OwnerActorNr
-    {
-        get { return ownerId; }
-    }
-
-    public bool isOwnerActive
+    private bool isOwnerActive
     {
         get { return ownerId != 0 && owner != null; }
     }
@@ -96,22 +90,6 @@ public class PhotonView : Photon.MonoBehaviour
         PhotonNetwork.ViewDestroyed(this);
     }
 
-    public void TransferOwnership(PhotonPlayer newOwner)
-    {
-        TransferOwnership(newOwner == null ? 0 : newOwner.ID);
-    }
-
-    public void TransferOwnership(int newOwnerId)
-    {
-        ownerId = newOwnerId;
-    }
-
-    public void RequestOwnership()
-    {
-        if (ownershipTransfer != OwnershipOption.Fixed)
-            ownerId = PhotonNetwork.player.ID;
-    }
-
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
         PhotonNetwork.RPC(this, methodName, target, null, parameters);
@@ -122,19 +100,9 @@ public class PhotonView : Photon.MonoBehaviour
         PhotonNetwork.RPC(this, methodName, PhotonTargets.Others, targetPlayer, parameters);
     }
 
-    public static PhotonView Get(Component component)
+    internal static PhotonView Get(Component component)
     {
         return component.GetComponentInParent<PhotonView>();
-    }
-
-    public static PhotonView Get(GameObject gameObj)
-    {
-        return gameObj.GetComponentInParent<PhotonView>();
-    }
-
-    public static PhotonView Find(int viewID)
-    {
-        return PhotonNetwork.GetPhotonView(viewID);
     }
 
     public override string ToString()

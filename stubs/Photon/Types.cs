@@ -5,45 +5,20 @@ using ExitGames.Client.Photon;
 
 public enum ClientState
 {
-    Uninitialized,
     PeerCreated,
-    Queued,
-    Authenticated,
     JoinedLobby,
-    DisconnectingFromMasterserver,
-    ConnectingToGameserver,
-    ConnectedToGameserver,
     Joining,
     Joined,
     Leaving,
-    DisconnectingFromGameserver,
-    ConnectingToMasterserver,
-    QueuedComingFromGameserver,
     Disconnecting,
     Disconnected,
     ConnectedToMaster,
-    ConnectingToNameServer,
-    ConnectedToNameServer,
-    DisconnectingFromNameServer,
-    Authenticating
+    ConnectingToNameServer
 }
 
 public enum DisconnectCause
 {
-    DisconnectByServerUserLimit = 1042,
-    ExceptionOnConnect = 1023,
-    DisconnectByServerTimeout = 1041,
-    DisconnectByServerLogic = 1043,
-    DisconnectByServerReasonUnknown = 1044,
-    InvalidAuthentication = 32767,
-    CustomAuthenticationFailed = 32755,
-    AuthenticationTicketExpired = 32753,
-    MaxCcuReached = 32757,
-    InvalidRegion = 32756,
-    SecurityExceptionOnConnect = 1022,
-    DisconnectByClientTimeout = 1040,
-    InternalReceiveException = 1039,
-    Exception = 1026
+    DisconnectByServerUserLimit = 1042
 }
 
 public enum CloudRegionCode
@@ -66,11 +41,6 @@ public enum CloudRegionCode
 public enum CustomAuthenticationType : byte
 {
     Custom = 0,
-    Steam = 1,
-    Facebook = 2,
-    Oculus = 3,
-    PlayStation = 4,
-    Xbox = 5,
     None = byte.MaxValue
 }
 
@@ -79,44 +49,23 @@ public enum PhotonTargets
     All,
     Others,
     MasterClient,
-    AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
+    OthersBuffered
 }
 
 public enum PhotonNetworkingMessage
 {
     OnConnectedToPhoton,
     OnLeftRoom,
-    OnMasterClientSwitched,
     OnPhotonCreateRoomFailed,
-    OnPhotonJoinRoomFailed,
     OnCreatedRoom,
-    OnJoinedLobby,
-    OnLeftLobby,
     OnDisconnectedFromPhoton,
-    OnConnectionFail,
-    OnFailedToConnectToPhoton,
-    OnReceivedRoomListUpdate,
     OnJoinedRoom,
-    OnPhotonPlayerConnected,
-    OnPhotonPlayerDisconnected,
     OnPhotonRandomJoinFailed,
     OnConnectedToMaster,
     OnPhotonSerializeView,
     OnPhotonInstantiate,
-    OnPhotonMaxCccuReached,
     OnPhotonCustomRoomPropertiesChanged,
-    OnPhotonPlayerPropertiesChanged,
-    OnUpdatedFriendList,
-    OnCustomAuthenticationFailed,
-    OnCustomAuthenticationResponse,
-    OnWebRpcResponse,
-    OnOwnershipRequest,
-    OnLobbyStatisticsUpdate,
-    OnPhotonPlayerActivityChanged,
-    OnOwnershipTransfered
+    OnPhotonPlayerPropertiesChanged
 }
 
 [AttributeUsage(AttributeTargets.Method)]
@@ -128,17 +77,11 @@ public class AuthenticationValues
 {
     public CustomAuthenticationType AuthType = CustomAuthenticationType.None;
     public string AuthGetParameters = "";
-    public object AuthPostData;
     public string Token;
     public string UserId;
 
     public AuthenticationValues()
     {
-    }
-
-    public AuthenticationValues(string userId)
-    {
-        UserId = userId;
     }
 
     public void AddAuthParameter(string key, string value)
@@ -155,7 +98,6 @@ public class AuthenticationValues
 
 public class TypedLobby
 {
-    public static readonly TypedLobby Default = new TypedLobby();
     public string Name;
     public LobbyType Type;
 
@@ -171,11 +113,6 @@ public class TypedLobby
         Type = type;
     }
 
-    public bool IsDefault
-    {
-        get { return Type == LobbyType.Default && string.IsNullOrEmpty(Name); }
-    }
-
     public override string ToString()
     {
         return string.Format("lobby '{0}'[{1}]", Name, Type);
@@ -187,14 +124,8 @@ public class RoomOptions
     public bool IsVisible = true;
     public bool IsOpen = true;
     public byte MaxPlayers;
-    public int PlayerTtl;
-    public int EmptyRoomTtl;
-    public bool CleanupCacheOnLeave = true;
     public Hashtable CustomRoomProperties;
     public string[] CustomRoomPropertiesForLobby = new string[0];
-    public string[] Plugins;
-    public bool SuppressRoomEvents;
-    public bool PublishUserId;
 }
 
 public struct PhotonMessageInfo
@@ -203,14 +134,14 @@ public struct PhotonMessageInfo
     public readonly PhotonPlayer sender;
     public readonly PhotonView photonView;
 
-    public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
+    internal PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
     {
         sender = player;
         timeInt = timestamp;
         photonView = view;
     }
 
-    public double timestamp
+    internal double timestamp
     {
         get { return (uint)timeInt / 1000.0; }
     }
@@ -228,7 +159,7 @@ public class PhotonStream
     private readonly List<object> data;
     private int readIndex;
 
-    public PhotonStream(bool write, object[] incomingData)
+    internal PhotonStream(bool write, object[] incomingData)
     {
         this.write = write;
         data = incomingData == null ? new List<object>() : new List<object>(incomingData);
@@ -244,11 +175,6 @@ public class PhotonStream
         get { return !write; }
     }
 
-    public int Count
-    {
-        get { return data.Count; }
-    }
-
     public object ReceiveNext()
     {
         if (write)
@@ -259,16 +185,6 @@ public class PhotonStream
         return data[readIndex++];
     }
 
-    public object PeekNext()
-    {
-        if (write)
-        {
-            UnityEngine.Debug.LogError("Error: you cannot read this stream that you are writing!");
-            return null;
-        }
-        return data[readIndex];
-    }
-
     public void SendNext(object obj)
     {
         if (!write)
@@ -277,18 +193,5 @@ public class PhotonStream
             return;
         }
         data.Add(obj);
-    }
-
-    public void Serialize<T>(ref T obj)
-    {
-        if (write)
-            data.Add(obj);
-        else if (data.Count > readIndex)
-            obj = (T)data[readIndex++];
-    }
-
-    public object[] ToArray()
-    {
-        return data.ToArray();
     }
 }

@@ -20,28 +20,12 @@ namespace PlayNANOO
     public class Plugin : MonoBehaviour
     {
         /// <summary>The message of a storage answer for a key that was never saved.</summary>
-        public const string MissingKeyMessage = "10006";
+        private const string MissingKeyMessage = "10006";
         private const long Day = 86400;
 
         private string uuid = "";
         private string nickname = "";
-        private int version;
         private readonly List<Action> pending = new List<Action>();
-
-        public string UUID
-        {
-            get { return uuid; }
-        }
-
-        public string Nickname
-        {
-            get { return nickname; }
-        }
-
-        public int Version
-        {
-            get { return version; }
-        }
 
         #region Answers
         private void Update()
@@ -50,7 +34,7 @@ namespace PlayNANOO
         }
 
         /// <summary>Runs the callbacks waiting now; calls made by them are answered on the next frame.</summary>
-        public void Flush()
+        private void Flush()
         {
             Action[] due = pending.ToArray();
             pending.Clear();
@@ -152,7 +136,6 @@ namespace PlayNANOO
         {
             this.uuid = uuid ?? "";
             this.nickname = nickname ?? "";
-            this.version = version;
         }
 
         /// <summary>Signs the player in; withNotices adds the forum notifications to the answer.</summary>

@@ -59,11 +59,6 @@ namespace QuickPool
             return go;
         }
 
-        public static T Spawn<T>(T prefab, Vector3 position, Quaternion rotation) where T : Component
-        {
-            return Spawn(prefab.gameObject, position, rotation).GetComponent<T>();
-        }
-
         /// <summary>Returns a spawned object to its pool; an object that no pool spawned is destroyed.</summary>
         public static void Despawn(GameObject go)
         {
@@ -82,17 +77,6 @@ namespace QuickPool
                 pool.Root = CreateRoot(go.name);
             go.transform.SetParent(pool.Root.transform, false);
             pool.Free.Add(go);
-        }
-
-        public static bool IsSpawned(GameObject go)
-        {
-            return go != null && spawned.ContainsKey(go);
-        }
-
-        public static void DespawnAll()
-        {
-            foreach (GameObject go in new List<GameObject>(spawned.Keys))
-                Despawn(go);
         }
     }
 }

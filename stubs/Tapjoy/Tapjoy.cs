@@ -12,7 +12,7 @@ namespace TapjoyUnity
         public delegate void OnCurrencyResponseFailureHandler(string error);
         public delegate void OnEarnedCurrencyHandler(string currencyName, int amount);
 
-        public const string CurrencyName = "Points";
+        private const string CurrencyName = "Points";
         private static int balance;
 
         public static event OnConnectSuccessHandler OnConnectSuccess;
@@ -25,7 +25,6 @@ namespace TapjoyUnity
         public static event OnEarnedCurrencyHandler OnEarnedCurrency;
 
         public static bool IsConnected { get; private set; }
-        public static bool IsPushNotificationDisabled { get; private set; }
 
         public static void Connect()
         {
@@ -37,7 +36,6 @@ namespace TapjoyUnity
 
         public static void SetPushNotificationDisabled(bool disabled)
         {
-            IsPushNotificationDisabled = disabled;
         }
 
         public static void GetCurrencyBalance()

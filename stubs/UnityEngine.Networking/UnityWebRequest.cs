@@ -2,7 +2,6 @@
 // address reads the file; any other address fails with a network error, as it does offline.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine.Networking
 {
@@ -10,11 +9,8 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequestAsyncOperation(UnityWebRequest webRequest)
         {
-            this.webRequest = webRequest;
             isDone = false;
         }
-
-        public UnityWebRequest webRequest { get; private set; }
 
         internal void Complete()
         {
@@ -26,11 +22,6 @@ namespace UnityEngine.Networking
     {
         public byte[] data { get; internal set; }
 
-        public string text
-        {
-            get { return data == null ? null : Encoding.UTF8.GetString(data); }
-        }
-
         internal virtual void Received(byte[] bytes)
         {
             data = bytes;
@@ -39,10 +30,6 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
         }
-    }
-
-    public class DownloadHandlerBuffer : DownloadHandler
-    {
     }
 
     public class DownloadHandlerTexture : DownloadHandler
@@ -104,33 +91,15 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
-
-        public UnityWebRequest(string url, string method)
+        internal UnityWebRequest(string url, DownloadHandler downloadHandler)
         {
             this.url = url;
-            this.method = method;
-        }
-
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler)
-            : this(url, method)
-        {
             this.downloadHandler = downloadHandler;
         }
 
-        public string url { get; set; }
-        public string method { get; set; }
+        private string url { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
-        public bool isNetworkError { get; private set; }
-        public bool isHttpError { get; private set; }
-        public long responseCode { get; private set; }
-
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer());
-        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -140,22 +109,18 @@ namespace UnityEngine.Networking
                 string path = "/" + Uri.UnescapeDataString(url.Substring(5)).TrimStart('/');
                 if (File.Exists(path))
                 {
-                    responseCode = 200;
                     if (downloadHandler != null)
                         downloadHandler.Received(File.ReadAllBytes(path));
                 }
                 else
                 {
                     error = "Cannot connect to destination host";
-                    isNetworkError = true;
                 }
             }
             else
             {
                 error = "Cannot resolve destination host";
-                isNetworkError = true;
             }
-            isDone = true;
             operation.Complete();
             return operation;
         }
@@ -169,7 +134,7 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetTexture(string uri)
         {
-            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture());
+            return new UnityWebRequest(uri, new DownloadHandlerTexture());
         }
     }
 }

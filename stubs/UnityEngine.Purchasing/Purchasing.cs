@@ -9,11 +9,11 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
 
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+    public enum FakeStoreUIMode { Default, StandardUser }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { ProductUnavailable, UserCancelled }
 
     public enum PurchaseProcessingResult { Complete, Pending }
 
@@ -106,7 +106,7 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
@@ -121,11 +121,9 @@ namespace UnityEngine.Purchasing
     /// <summary>The stand-in store has no price list: prices are empty and no currency is named.</summary>
     public class ProductMetadata
     {
-        public string localizedPriceString { get; internal set; } = "";
-        public decimal localizedPrice { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
-        public string localizedTitle { get; internal set; } = "";
-        public string localizedDescription { get; internal set; } = "";
+        public string localizedPriceString { get; } = "";
+        public decimal localizedPrice { get; }
+        public string isoCurrencyCode { get; }
     }
 
     public class Product
@@ -141,7 +139,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -189,12 +186,10 @@ namespace UnityEngine.Purchasing
     /// </summary>
     public sealed class StandInStore : IStoreController, IExtensionProvider
     {
-        private static readonly Queue<string> paidReceipts = new Queue<string>();
-        private static readonly List<string> confirmed = new List<string>();
+        private readonly Queue<string> paidReceipts = new Queue<string>();
         private readonly IStoreListener listener;
         private readonly ProductCollection collection;
         private readonly AppleExtensions apple = new AppleExtensions();
-        private readonly HashSet<string> pending = new HashSet<string>();
 
         internal StandInStore(IStoreListener listener, IEnumerable<Product> products)
         {
@@ -202,16 +197,10 @@ namespace UnityEngine.Purchasing
             collection = new ProductCollection(products);
         }
 
-        /// <summary>Test only: the next InitiatePurchase pays and hands ProcessPurchase a product with this receipt.</summary>
-        public static void PayNextPurchase(string receipt)
+        /// <summary>Test only: this store's next InitiatePurchase pays and hands ProcessPurchase a product with this receipt.</summary>
+        public void PayNextPurchase(string receipt)
         {
             paidReceipts.Enqueue(receipt);
-        }
-
-        /// <summary>Transaction ids that the game has confirmed, oldest first.</summary>
-        public static IList<string> ConfirmedTransactions
-        {
-            get { return confirmed.AsReadOnly(); }
         }
 
         public ProductCollection products
@@ -235,16 +224,12 @@ namespace UnityEngine.Purchasing
             string receipt = paidReceipts.Dequeue();
             product.receipt = receipt;
             product.transactionID = TransactionIdOf(receipt);
-            pending.Add(product.transactionID);
             Debug.Log("StandInStore: purchase of " + product.definition.id + " paid, transaction " + product.transactionID);
-            if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete)
-                ConfirmPendingPurchase(product);
+            listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 
         public void ConfirmPendingPurchase(Product product)
         {
-            if (product != null && product.transactionID != null && pending.Remove(product.transactionID))
-                confirmed.Add(product.transactionID);
         }
 
         public T GetExtension<T>() where T : IStoreExtension

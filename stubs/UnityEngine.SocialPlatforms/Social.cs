@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         private static ISocialPlatform active;
 
-        public static ISocialPlatform Active
+        internal static ISocialPlatform Active
         {
             get { return active ?? (active = new Local()); }
             set { active = value; }
@@ -50,7 +50,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
         string id { get; }
     }
 
@@ -58,7 +57,6 @@ namespace UnityEngine.SocialPlatforms
     {
         bool authenticated { get; }
         void Authenticate(Action<bool> callback);
-        void Authenticate(Action<bool, string> callback);
     }
 
     public interface ISocialPlatform
@@ -76,7 +74,7 @@ namespace UnityEngine.SocialPlatforms
         private readonly string prefix;
         private string signedInFor;
 
-        public LocalUser(string prefix)
+        internal LocalUser(string prefix)
         {
             this.prefix = prefix;
         }
@@ -91,11 +89,6 @@ namespace UnityEngine.SocialPlatforms
             get { return authenticated ? prefix + SystemInfo.deviceUniqueIdentifier : "0"; }
         }
 
-        public string userName
-        {
-            get { return authenticated ? "Player " + SystemInfo.deviceUniqueIdentifier.Substring(0, Math.Min(6, SystemInfo.deviceUniqueIdentifier.Length)) : ""; }
-        }
-
         public void Authenticate(Action<bool> callback)
         {
             Authenticate((success, error) =>
@@ -105,7 +98,7 @@ namespace UnityEngine.SocialPlatforms
             });
         }
 
-        public void Authenticate(Action<bool, string> callback)
+        private void Authenticate(Action<bool, string> callback)
         {
             signedInFor = Engine.DataPath;
             Debug.Log("Social: signed in " + id);
@@ -113,7 +106,7 @@ namespace UnityEngine.SocialPlatforms
                 callback(true, null);
         }
 
-        public void SignOut()
+        internal void SignOut()
         {
             signedInFor = null;
         }

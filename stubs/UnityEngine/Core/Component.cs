@@ -1,8 +1,6 @@
-// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: the component model,
-// coroutines and Invoke. The engine loop (Engine.cs) calls the message methods.
-using System;
+// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: the component model
+// and coroutines. The engine loop (Engine.cs) calls the message methods.
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -32,35 +30,14 @@ namespace UnityEngine
             set { if (owner != null) owner.name = value; }
         }
 
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return owner.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             return owner.GetComponents<T>();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            owner.GetComponents(results);
         }
 
         public T GetComponentInChildren<T>()
@@ -92,16 +69,6 @@ namespace UnityEngine
         {
             return owner.GetComponentsInParent<T>(includeInactive);
         }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.BroadcastMessage(methodName, parameter, options);
-        }
     }
 
     public class Behaviour : Component
@@ -120,7 +87,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
+        internal bool isActiveAndEnabled
         {
             get { return enabledValue && gameObject != null && gameObject.activeInHierarchy; }
         }
@@ -131,13 +98,6 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
         internal bool onEnableCalled;
-
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
 
         #region Coroutines
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -156,11 +116,6 @@ namespace UnityEngine
             return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, c => c.Routine == routine);
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             Engine.StopCoroutines(this, c => c == routine);
@@ -174,38 +129,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             Engine.StopCoroutines(this, c => true);
-        }
-        #endregion
-
-        #region Invoke
-        public void Invoke(string methodName, float time)
-        {
-            Engine.ScheduleInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.ScheduleInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
         }
         #endregion
     }

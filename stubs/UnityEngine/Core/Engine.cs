@@ -1,6 +1,6 @@
 // Stand-in for the Unity player loop, for the start (player/) and the tests: it keeps the scene's
 // objects, calls the message methods (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate,
-// OnDisable, OnDestroy) by name, runs coroutines and Invoke, destroys at the end of the frame, loads
+// OnDisable, OnDestroy) by name, runs coroutines, destroys at the end of the frame, loads
 // scenes and prefabs from the builders that the start registers, and fills the serialized fields that
 // a scene or prefab leaves empty, as a loaded scene would: lists, strings and serializable classes with
 // empty values, references with the scene's object of that type or a new child carrying it.
@@ -16,10 +16,10 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float FrameStep = 0.02f;
+        private const float FrameStep = 0.02f;
         public static string DataPath = Path.Combine(Path.GetTempPath(), "game-data");
-        public static string ContentPath = Path.Combine(AppContext.BaseDirectory, "data");
-        public static string Version = "1.0.0";
+        internal static string ContentPath = Path.Combine(AppContext.BaseDirectory, "data");
+        internal static string Version = "1.0.0";
         public static event Action FixedStepDone;
         /// <summary>Called for each blank object the fill makes, with the field's type, so that the start
         /// can give it the parts such an object has when made in the editor (a button's label).</summary>
@@ -28,7 +28,6 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<Invocation> invocations = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         private static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
@@ -38,14 +37,6 @@ namespace UnityEngine
         private static int buildingPrefab;
         private static string pendingScene;
         private static float fixedTime;
-
-        private class Invocation
-        {
-            public MonoBehaviour Target;
-            public string Method;
-            public float At;
-            public float Rate;
-        }
 
         internal static bool BuildingPrefab
         {
@@ -64,13 +55,8 @@ namespace UnityEngine
             prefabs.Remove(name);
         }
 
-        public static bool HasScene(string name)
-        {
-            return sceneBuilders.ContainsKey(name);
-        }
-
-        /// <summary>Destroys every object, forgets the time and the input and seeds Random, so that a run
-        /// repeats and a test starts as a fresh player.</summary>
+        /// <summary>Destroys every object, forgets the time and the input and seeds Random from the clock,
+        /// as the player does at its start, so that a test starts as a fresh player.</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToArray())
@@ -78,14 +64,13 @@ namespace UnityEngine
             objects.Clear();
             behaviours.Clear();
             coroutines.Clear();
-            invocations.Clear();
             pendingDestroy.Clear();
             prefabs.Clear();
             pendingScene = null;
             deferred = null;
             fixedTime = 0f;
             Time.Reset();
-            Random.InitState(0);
+            Random.InitState(Environment.TickCount);
             Input.Reset();
             SceneManager.Reset();
         }
@@ -112,7 +97,6 @@ namespace UnityEngine
                     FixedStepDone();
             }
             CallOnAll("Update");
-            RunInvocations();
             ResumeCoroutines(false);
             CallOnAll("LateUpdate");
             ResumeCoroutines(true);
@@ -155,7 +139,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the named message method if the behaviour has one; answers whether it had.</summary>
-        public static bool CallMessage(MonoBehaviour target, string name, object[] args)
+        internal static bool CallMessage(MonoBehaviour target, string name, object[] args)
         {
             MethodInfo method = FindMethod(target.GetType(), name, args == null ? 0 : args.Length);
             if (method == null)
@@ -306,7 +290,6 @@ namespace UnityEngine
                 if (b.awoken)
                     CallMessage(b, "OnDestroy", null);
                 StopCoroutines(b, c => true);
-                CancelInvoke(b, null);
                 behaviours.Remove(b);
             }
             Component component = obj as Component;
@@ -318,7 +301,7 @@ namespace UnityEngine
 
         #region Find
         /// <summary>The live scene objects (not prefabs), oldest first.</summary>
-        public static IEnumerable<GameObject> SceneObjects()
+        internal static IEnumerable<GameObject> SceneObjects()
         {
             return objects.Where(g => !g.destroyed).ToArray();
         }
@@ -438,38 +421,6 @@ namespace UnityEngine
         }
         #endregion
 
-        #region Invoke
-        internal static void ScheduleInvoke(MonoBehaviour target, string method, float delay, float rate)
-        {
-            invocations.Add(new Invocation { Target = target, Method = method, At = Time.time + delay, Rate = rate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            invocations.RemoveAll(i => i.Target == target && (method == null || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invocations.Any(i => i.Target == target && (method == null || i.Method == method));
-        }
-
-        private static void RunInvocations()
-        {
-            foreach (Invocation i in invocations.ToArray())
-            {
-                if (i.At > Time.time + 1e-5f || !invocations.Contains(i))
-                    continue;
-                if (i.Rate > 0f)
-                    i.At += i.Rate;
-                else
-                    invocations.Remove(i);
-                if (!i.Target.destroyed)
-                    CallMessage(i.Target, i.Method, null);
-            }
-        }
-        #endregion
-
         #region Scenes and prefabs
         internal static void RequestScene(string name)
         {
@@ -506,7 +457,7 @@ namespace UnityEngine
             SceneManager.RaiseLoaded(scene);
         }
 
-        public static GameObject LoadPrefab(string name)
+        internal static GameObject LoadPrefab(string name)
         {
             GameObject prefab;
             if (prefabs.TryGetValue(name, out prefab) && prefab != null)

@@ -53,13 +53,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public bool isStatic { get; set; }
-
-        public SceneManagement.Scene scene
-        {
-            get { return SceneManagement.SceneManager.GetActiveScene(); }
-        }
-
         public bool activeSelf
         {
             get { return activeSelfValue; }
@@ -92,7 +85,7 @@ namespace UnityEngine
                 Engine.ActiveChanged(this, isActive);
         }
 
-        public bool CompareTag(string tag)
+        internal bool CompareTag(string tag)
         {
             return this.tag == tag;
         }
@@ -145,18 +138,12 @@ namespace UnityEngine
             return components.OfType<T>().ToArray();
         }
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(components.OfType<T>());
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
+        internal T GetComponentInChildren<T>(bool includeInactive)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
@@ -184,7 +171,7 @@ namespace UnityEngine
                 CollectInChildren(child.gameObject, includeInactive, found);
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
@@ -195,7 +182,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        internal T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
             for (Transform t = transform; t != null; t = t.parent)
@@ -205,22 +192,7 @@ namespace UnityEngine
         #endregion
 
         #region Messages
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        private void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
             foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToArray())
@@ -229,7 +201,7 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        internal void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (GameObject go in transform.children.Select(c => c.gameObject).Prepend(this).ToArray())
                 if (go == this)
@@ -254,21 +226,6 @@ namespace UnityEngine
                 return null;
             }
             return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return Engine.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
         #endregion
     }

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -14,12 +15,10 @@ namespace UnityEngine
         private static float timeScaleValue = 1f;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -31,7 +30,6 @@ namespace UnityEngine
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
             deltaTime = step * timeScaleValue;
             time += deltaTime;
             timeSinceLevelLoad += deltaTime;
@@ -46,34 +44,22 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            time = deltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
             frameCount = 0;
             timeScaleValue = 1f;
             fixedDeltaTime = 0.02f;
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
-    public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23, Unknown = 42 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
         public static string persistentDataPath { get { return Engine.DataPath; } }
-        public static string dataPath { get { return Engine.ContentPath; } }
-        public static string streamingAssetsPath { get { return Engine.ContentPath; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string version { get { return Engine.Version; } }
         public static string identifier { get { return "com.game.arena"; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static bool QuitRequested { get; private set; }
 
         public static void OpenURL(string url)
@@ -105,23 +91,10 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        internal static void LogException(Exception exception) { Write(LogType.Exception, exception); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 
     #region Coroutines
@@ -168,7 +141,7 @@ namespace UnityEngine
             waitTime = time;
         }
 
-        public float waitTime { get; set; }
+        internal float waitTime { get; set; }
 
         public override bool keepWaiting
         {
@@ -185,10 +158,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -211,45 +180,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; protected internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
     #endregion
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha1 = 49, A = 97, D = 100, S = 115, W = 119, Mouse0 = 323 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -263,15 +200,10 @@ namespace UnityEngine
             axes[axisName] = Mathf.Clamp(value, -1f, 1f);
         }
 
-        public static float GetAxis(string axisName)
+        internal static float GetAxis(string axisName)
         {
             float value;
             return axes.TryGetValue(axisName, out value) ? value : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
         }
 
         /// <summary>The start's "key" command: the key reads as pressed during the next frame.</summary>
@@ -295,21 +227,9 @@ namespace UnityEngine
             return frame == Time.frameCount && downThisFrame.Contains(key);
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return GetKeyDown(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return false;
-        }
-
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
     }
 
     public static class SystemInfo
@@ -328,25 +248,16 @@ namespace UnityEngine
                 return File.ReadAllText(path).Trim();
             }
         }
-
-        public static string deviceModel { get { return "Stand-in Device"; } }
-        public static string operatingSystem { get { return "Android OS 10"; } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 
     public class TextAsset : Object
     {
-        public TextAsset(string text)
+        internal TextAsset(string text)
         {
             this.text = text;
         }
 
         public string text { get; private set; }
-
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(text); }
-        }
     }
 
     public static class Resources
@@ -363,7 +274,7 @@ namespace UnityEngine
             return (T)Load(path, typeof(T));
         }
 
-        public static Object Load(string path, Type type)
+        private static Object Load(string path, Type type)
         {
             GameObject prefab = Engine.LoadPrefab(path);
             if (prefab != null && (type == typeof(Object) || type == typeof(GameObject)))
@@ -393,13 +304,10 @@ namespace UnityEngine
             return placeholder;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
+        /// <summary>The objects of the loaded scenes of that type, inactive ones included.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
-            return new T[0];
-        }
-
-        public static void UnloadUnusedAssets()
-        {
+            return Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
         }
     }
 }

@@ -4,20 +4,16 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return name != null; } }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
     {
         private static Scene active;
-        private static int loads;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -31,14 +27,9 @@ namespace UnityEngine.SceneManagement
             Engine.RequestScene(sceneName);
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Engine.RequestScene(sceneName);
-        }
-
         internal static Scene SetActive(string name)
         {
-            active = new Scene { name = name, buildIndex = loads++ };
+            active = new Scene { name = name };
             return active;
         }
 
@@ -61,5 +52,4 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
             set { m_IsTrigger = value; }
         }
 
-        public Rigidbody attachedRigidbody
+        internal Rigidbody attachedRigidbody
         {
             get
             {
@@ -43,17 +43,6 @@ namespace UnityEngine
         public virtual Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
-        }
-
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = new RaycastHit();
-            return Physics.Sweep(this, ray.origin, ray.direction, 0f, maxDistance, ref hitInfo);
         }
 
         internal bool Live
@@ -129,12 +118,6 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3 m_Center;
         [SerializeField] private float m_Radius = 0.5f;
-
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
 
         public float radius
         {

@@ -16,27 +16,9 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D(int width, int height)
+        internal bool LoadImage(byte[] data)
         {
-            this.width = width;
-            this.height = height;
-        }
-
-        public byte[] Data { get; set; }
-
-        public bool LoadImage(byte[] data)
-        {
-            Data = data;
             return data != null;
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            return Data ?? new byte[0];
-        }
-
-        public void Apply()
-        {
         }
     }
 
@@ -47,11 +29,6 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return Create(texture, rect, pivot, 100f);
-        }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
@@ -60,10 +37,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Material : Object
@@ -74,12 +47,7 @@ namespace UnityEngine
         {
         }
 
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
-        public Material(Material source)
+        internal Material(Material source)
         {
             shader = source.shader;
             color = source.color;
@@ -89,7 +57,7 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
+        private Color color { get; set; } = Color.white;
 
         public Vector4 GetVector(string propertyName)
         {
@@ -105,7 +73,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     public class Font : Object

@@ -5,30 +5,18 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
+    public enum TextAnchor { UpperLeft }
 
     public struct TextGenerationSettings
     {
-        public Font font;
         public Color color;
         public int fontSize;
         public float lineSpacing;
         public bool richText;
         public float scaleFactor;
-        public FontStyle fontStyle;
         public TextAnchor textAnchor;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize;
-        public int resizeTextMaxSize;
-        public bool updateBounds;
-        public VerticalWrapMode verticalOverflow;
-        public HorizontalWrapMode horizontalOverflow;
         public Vector2 generationExtents;
         public Vector2 pivot;
-        public bool generateOutOfBounds;
     }
 
     public sealed class TextGenerator
@@ -38,16 +26,13 @@ namespace UnityEngine
         private readonly List<UIVertex> vertices = new List<UIVertex>();
 
         public IList<UIVertex> verts { get { return vertices; } }
-        public int vertexCount { get { return vertices.Count; } }
-        public int characterCount { get; private set; }
-        public int lineCount { get; private set; }
 
         public bool PopulateWithErrors(string str, TextGenerationSettings settings, GameObject context)
         {
             return Populate(str, settings);
         }
 
-        public bool Populate(string str, TextGenerationSettings settings)
+        private bool Populate(string str, TextGenerationSettings settings)
         {
             vertices.Clear();
             string[] lines = Visible(str, settings).Split('\n');
@@ -61,8 +46,6 @@ namespace UnityEngine
             float blockHeight = lines.Length * lineHeight;
             float y = top - (anchor / 3) * (size.y - blockHeight) * 0.5f;
             Color32 color = settings.color;
-            characterCount = 0;
-            lineCount = lines.Length;
             foreach (string line in lines)
             {
                 float x = left + (anchor % 3) * (size.x - line.Length * glyph) * 0.5f;
@@ -71,7 +54,6 @@ namespace UnityEngine
                     float width = char.IsWhiteSpace(c) ? 0f : glyph;
                     AddQuad(x, y, width, lineHeight, color, c);
                     x += glyph;
-                    characterCount++;
                 }
                 y -= lineHeight;
             }
@@ -99,19 +81,6 @@ namespace UnityEngine
                 vertices.Add(vertex);
             }
         }
-
-        public float GetPreferredWidth(string str, TextGenerationSettings settings)
-        {
-            int longest = 0;
-            foreach (string line in Visible(str, settings).Split('\n'))
-                longest = Mathf.Max(longest, line.Length);
-            return longest * settings.fontSize * GlyphWidth;
-        }
-
-        public float GetPreferredHeight(string str, TextGenerationSettings settings)
-        {
-            return Visible(str, settings).Split('\n').Length * settings.fontSize * (settings.lineSpacing <= 0f ? 1f : settings.lineSpacing);
-        }
     }
 }
 
@@ -121,7 +90,6 @@ namespace UnityEngine.UI
     {
         private static readonly Font DefaultFont = new Font { name = "Arial" };
         private TextGenerator generator;
-        private TextGenerator layoutGenerator;
 
         [SerializeField] protected string m_Text = "";
         [SerializeField] private Font m_Font = DefaultFont;
@@ -143,29 +111,16 @@ namespace UnityEngine.UI
         public Font font
         {
             get { return m_Font; }
-            set { m_Font = value; SetVerticesDirty(); }
         }
 
-        public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool alignByGeometry { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
-        public float lineSpacing { get; set; } = 1f;
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
+        private int fontSize { get; } = 14;
+        private TextAnchor alignment { get; }
+        private bool supportRichText { get; } = true;
+        private float lineSpacing { get; } = 1f;
 
         public TextGenerator cachedTextGenerator
         {
             get { return generator ?? (generator = new TextGenerator()); }
-        }
-
-        public TextGenerator cachedTextGeneratorForLayout
-        {
-            get { return layoutGenerator ?? (layoutGenerator = new TextGenerator()); }
         }
 
         public float pixelsPerUnit
@@ -177,33 +132,16 @@ namespace UnityEngine.UI
             }
         }
 
-        public float preferredWidth
-        {
-            get { return cachedTextGeneratorForLayout.GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)) / pixelsPerUnit; }
-        }
-
-        public float preferredHeight
-        {
-            get { return cachedTextGeneratorForLayout.GetPreferredHeight(m_Text, GetGenerationSettings(Vector2.zero)) / pixelsPerUnit; }
-        }
-
         public TextGenerationSettings GetGenerationSettings(Vector2 extents)
         {
             return new TextGenerationSettings
             {
-                font = font,
                 color = color,
                 fontSize = fontSize,
                 lineSpacing = lineSpacing,
                 richText = supportRichText,
                 scaleFactor = pixelsPerUnit,
-                fontStyle = fontStyle,
                 textAnchor = alignment,
-                resizeTextForBestFit = resizeTextForBestFit,
-                resizeTextMinSize = resizeTextMinSize,
-                resizeTextMaxSize = resizeTextMaxSize,
-                verticalOverflow = verticalOverflow,
-                horizontalOverflow = horizontalOverflow,
                 generationExtents = extents,
                 pivot = rectTransform == null ? new Vector2(0.5f, 0.5f) : rectTransform.pivot,
             };
