@@ -235,5 +235,40 @@ namespace Game.Tests
                 Assert.Contains("~nickname: Tester", screen);
             }
         }
+
+        [Fact]
+        public void TheWorldRegionHallOfFameAndLastSeasonTablesListEveryStoredRow()
+        {
+            using (Device device = new Device())
+            {
+                // Five other players on the boards of seasons 1 and 2, three from the new player's region (ZZ, flag 50); season 1 ended a minute ago.
+                string backend = System.IO.Path.Combine(device.Folder, "backend");
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(backend, "rankings"));
+                long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                System.IO.File.WriteAllText(System.IO.Path.Combine(backend, "season.json"), "{ \"season\": 1, \"start\": " + (now - 2419200 - 60) + ", \"length\": 2419200 }");
+                string[] names = { "Anna", "Bert", "Cleo", "Dan", "Eve" };
+                List<string> rows = new List<string>();
+                for (int season = 1; season <= 2; season++)
+                    for (int i = 0; i < names.Length; i++)
+                        rows.Add("{\"uuid\":\"u" + i + "\",\"nickname\":\"" + names[i] + "\",\"country\":\"" + (i < 3 ? "ZZ" : "US") + "\",\"score\":" + (50 - i * 10)
+                            + ",\"player_data\":\"{\\\"BestScoreCharacterID\\\":\\\"character_002_knight\\\",\\\"FlagIndex\\\":" + (i < 3 ? 50 : 0) + "}\",\"season\":" + season + ",\"time\":" + now + "}");
+                System.IO.File.WriteAllText(System.IO.Path.Combine(backend, "rankings", "fps-RANK-74891A09-18E3882C.json"), "[" + string.Join(",", rows) + "]");
+                EnterLobby(device);
+
+                device.Run("tap UIViewOutgameMain.OnRankingButtonClick", "wait 1");
+                Assert.Equal(new[] { "Anna", "Anna", "Bert", "Cleo", "Dan", "Eve" }, Nicknames(device));
+                device.Run("tap UIPopupRanking.OnTabButton 1", "wait 1");
+                Assert.Equal(new[] { "Anna", "Anna", "Bert", "Cleo" }, Nicknames(device));
+                device.Run("tap UIPopupRanking.OnTabButton 2", "wait 1");
+                Assert.Equal(names, Nicknames(device));
+                device.Run("tap UIPopupRanking.OnTabButton 0", "wait 1", "tap UIPopupRanking.lastRankingButton", "wait 1");
+                Assert.Equal(new[] { "Anna", "Anna", "Bert", "Cleo", "Dan", "Eve" }.Concat(names), Nicknames(device));
+            }
+        }
+
+        private static IEnumerable<string> Nicknames(Device device)
+        {
+            return device.Screen().Where(n => n.StartsWith("~nickname: ")).Select(n => n.Substring(11)).ToList();
+        }
     }
 }
