@@ -111,6 +111,7 @@ namespace Player
             foreach (string[] page in respawnPages)
             {
                 GameObject pageObject = Ui("~" + page[0], respawn.transform);
+                pageObject.SetActive(false);
                 Wire(respawn, page[0], pageObject);
                 for (int i = 1; i < page.Length; i++)
                     Wire(respawn, page[i], Ui("~" + page[i], pageObject.transform, typeof(Text)).GetComponent<Text>());
@@ -118,7 +119,10 @@ namespace Player
 
             Transform waitingCanvas = Canvas("Respawn Waiting HUD Canvas", root, false).transform;
             UIViewRespawnWaitingHUD waiting = Ui("UIViewRespawnWaitingHUD", waitingCanvas, typeof(UIViewRespawnWaitingHUD)).GetComponent<UIViewRespawnWaitingHUD>();
-            Wire(waiting, "respawnButtonTextList", Items<Text>(waiting.transform, 1));
+            Button limitedBack = Ui("~respawnCountLimitedBack", waiting.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+            limitedBack.onClick.AddListener(waiting.OnRespawnButtonClicked);
+            Wire(waiting, "respawnCountLimitedBack", limitedBack.transform);
+            Wire(waiting, "respawnButtonTextList", Items<Text>(limitedBack.transform, 1));
 
             Transform teamCanvas = Canvas("Team Result HUD Canvas", root).transform;
             UIViewTeamResultHUD team = Ui("UIViewTeamResultHUD", teamCanvas, typeof(UIViewTeamResultHUD)).GetComponent<UIViewTeamResultHUD>();

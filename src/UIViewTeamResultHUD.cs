@@ -122,6 +122,7 @@ public class UIViewTeamResultHUD : MonoBehaviour
 		Cursor.lockState = CursorLockMode.None;
 
 		UIManager.Instance.ShowCanvas("Team Result HUD Canvas");
+		StartCoroutine(UpdateLobbyCountCoroutine());
 
 		if (isWin)
 		{

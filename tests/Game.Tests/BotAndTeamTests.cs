@@ -80,7 +80,8 @@ namespace Game.Tests
         {
             using (Device device = new Device())
             {
-                Random.InitState(3);
+                // This seed draws "Win 2 games" as the new player's daily quest.
+                Random.InitState(13);
                 // Team mode opens at the balance's unlock level, 1: a new player may start it.
                 EnterMatch(device, "OnTeamModeButtonClicked");
                 Assert.Equal(GameplayModeType.TEAM_DEATHMATCH, RealtimeNetworkManager.Instance.GameplayMode);
@@ -111,19 +112,24 @@ namespace Game.Tests
                 }
                 device.Run("wait 3");
                 Assert.True(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));
+                Assert.False(UIManager.Instance.IsCanvasShowing("Fixed HUD Canvas"));
                 Assert.Contains("~respawnTimeInfoText: Respawn in 10", device.Screen());
-                Assert.Contains("~enemyScoreText: 1", device.Screen());
+                Assert.Equal(1, ally == CharacterTeamType.TEAM_1 ? TeamController.Instance.Team2Score : TeamController.Instance.Team1Score);
                 device.Run("wait 11");
                 Assert.False(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));
                 Assert.True(UIManager.Instance.IsCanvasShowing("Respawn HUD Canvas"));
+                Assert.DoesNotContain(device.Screen(), n => n.Contains("RespawnDescText") || n.Contains("respawnTicketDescText"));
                 device.Run("tap UIViewRespawnHUD.OnRespawnButtonClicked", "wait 5");
                 Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
                 Assert.Contains("~hpInfoText: 300/300", device.Screen());
 
-                // The test brings the hero's team to the goal through the score call that kills make.
-                while ((ally == CharacterTeamType.TEAM_1 ? TeamController.Instance.Team1Score : TeamController.Instance.Team2Score) < ServerNetworkManager.Instance.BalanceInfo.TeamModeGoalValue)
-                    TeamController.Instance.IncrementScoreForMyTeam((int)ally);
-                device.Run("wait 5");
+                // The hero's hits kill enemies as they come back, until its team reaches the goal.
+                for (int i = 0; i < 400 && !UIManager.Instance.IsCanvasShowing("Team Result HUD Canvas"); i++)
+                {
+                    foreach (CharacterState target in characters.Where(n => n.GetComponent<CharacterTeam>().Team != ally && n.CurrentState == CharacterStateType.ALIVE))
+                        target.GetComponent<CharacterHealth>().ReceiveAttack(PhotonNetwork.player, 0, 0, 100000, 0f, 0f, Vector3.forward, Vector3.zero);
+                    device.Run("wait 0.5");
+                }
                 Assert.True(UIManager.Instance.IsCanvasShowing("Team Result HUD Canvas"));
                 List<string> result = device.Screen();
                 Assert.Contains("~gameResultText: Victory", result);
@@ -132,11 +138,14 @@ namespace Game.Tests
                 Assert.True(trophies == 5 || trophies == 6, "a win gives 5 trophies, 6 for the MVP");
                 Assert.Contains("~trophyResultText: +" + trophies, result);
 
-                device.Run("tap UIViewTeamResultHUD.QuitIngame", "wait 5");
+                // The result screen goes back to the lobby by itself.
+                device.Run("wait 8");
                 Assert.Contains("~myTropyChangeCountText: " + trophies, device.Screen());
                 Assert.Contains("~myCurrentTropyCountText: " + trophies, device.Screen());
+                Assert.Equal(QuestType.WIN, ServerNetworkManager.Instance.UserInventory.CurrentQuest.Type);
                 device.Run("tap UIPopupTeamModeResult.Close", "wait 1");
                 Assert.Contains("~trophyCountText: " + trophies, device.Screen());
+                Assert.Contains("~questProgressText: 1/2", device.Screen());
                 Assert.Equal(trophies, ServerNetworkManager.Instance.UserInfo.trophyCount);
                 Assert.Contains("\"trophyCount\":" + trophies, string.Join("", Directory.GetFiles(Path.Combine(device.Folder, "backend"), "*", SearchOption.AllDirectories).Select(File.ReadAllText)).Replace(" ", ""));
             }
