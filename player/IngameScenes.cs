@@ -349,6 +349,7 @@ namespace Player
             {
                 GameObject go = Make("Turret", null, typeof(PhotonView), typeof(PhotonCharacterView), typeof(TurretHealth), typeof(TurretName),
                     typeof(TurretAttackMovement), typeof(CapsuleCollider), typeof(WeaponRay));
+                go.layer = LayerMask.NameToLayer("Character");
                 Make("Inside", go.transform, typeof(TurretInsideCheck));
                 Wire(go.GetComponent<TurretHealth>(), "dieEffectPrefab", Prefab("Effect Dying"));
                 Transform head = Make("Head", go.transform).transform;

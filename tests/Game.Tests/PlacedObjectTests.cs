@@ -34,6 +34,9 @@ namespace Game.Tests
                 device.Run("tap MoblieInputToCrossPlatformInput#4.OnButtonClick", "wait 0.5");
                 TurretHealth turret = Object.FindObjectsOfType<TurretHealth>().Single();
                 Assert.Equal(4, CharacterState.CharacterStateList.Count);
+                // The hero walks off; the turret keeps firing without it.
+                device.Run("axis Left.Vertical -1", "wait 1.5", "axis Left.Vertical 0");
+                Assert.True(Vector3.Distance(hero.transform.position, turret.transform.position) > 3f);
 
                 // One bot comes within the turret's sight, the others stay far off as the map spreads them.
                 CharacterState[] bots = Device.Bots();
