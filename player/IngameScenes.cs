@@ -76,6 +76,12 @@ namespace Player
                 expands.Add((RectTransform)go.transform);
             }
             Wire(fixedHud, "crosshairList", crosshairs);
+            foreach (string warning in new[] { "outOfRangeWarning", "outOfRangeWarningDistance", "reflectInfo" })
+            {
+                GameObject text = Ui("~" + warning, fixedHud.transform, typeof(Text));
+                text.SetActive(false);
+                Wire(fixedHud, warning, text.GetComponent<Text>());
+            }
             Wire(fixedHud, "crosshairToExpandList", expands);
             Wire(fixedHud, "teamInfotextColorList", new List<Color> { Color.blue, Color.red });
             Wire(fixedHud, "weaponIconList", WeaponIcons());
@@ -539,6 +545,7 @@ namespace Player
                 WeaponMelee sword = Weapon<WeaponMelee>(loadout.transform, "weapon_sword", "Sword", CrossHairType.WhiteDotDefault, "Projectile Melee");
                 // Reaches as far as the knight's auto fire swings (its 4 m sight).
                 Wire(sword, "range", 4f);
+                Wire(sword, "ammoUsePerAttack", 0);
                 loadout.weaponList = new List<Weapon> { sword };
                 SkillMotion dash = Add<SkillMotion>(loadout.transform, "active_dash_002_knight");
                 Wire(dash, "skillId", "active_dash_002_knight");

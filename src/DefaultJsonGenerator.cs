@@ -33,7 +33,7 @@ public class DefaultJsonGenerator : MonoBehaviour
         double now = (System.DateTime.Now.ToLocalTime() - new System.DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime()).TotalSeconds;
 
         InventoryModel inventoryModel = new InventoryModel();
-        inventoryModel.FreeRespawnTicket = catalog != null ? catalog.MaximumFreeTrialRespawnTicket : 0;
+        inventoryModel.FreeRespawnTicket = 0;
 
         // The first daily quest starts at once, as RenewDailyQuest starts the later ones.
         inventoryModel.CurrentQuest = new QuestModel();

@@ -105,7 +105,7 @@ public class UIViewFixedHUD : MonoBehaviour
     private Text ammoText;
 
     private int previousLoadedAmmo = -1;
-    private int previousMaxAmmo = -1;
+    private int previousMaxAmmo = int.MinValue;
 
     private int previousTargetDistance = -1;
 

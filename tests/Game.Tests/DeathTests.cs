@@ -171,13 +171,17 @@ namespace Game.Tests
         {
             using (Device device = InMatch())
             {
+                string killer = Bot().GetComponent<CharacterName>().Nickname;
                 KillHero(device, Hero());
+                Assert.Contains("~announceDefaultText: Killed by " + killer, device.Screen());
                 device.Run("tap UIViewRespawnHUD.OnQuitButtonClicked", "wait 5");
                 int gold = ServerNetworkManager.Instance.UserInventory.GoldCount;
                 StatModel soldier = ServerNetworkManager.Instance.UserInfo.CharacterStatList.Single(n => n.CharacterId == "character_001_soldier");
                 Assert.True(gold >= 10);
                 Assert.Equal(1, soldier.PlayCount);
                 Assert.Equal(1, soldier.DeathCount);
+                // A new player's first match gives a free respawn ticket.
+                Assert.Equal(1, ServerNetworkManager.Instance.UserInventory.RespawnTicket);
                 Assert.Contains("~titleText: Result", device.Screen());
                 Assert.Contains("~rewardDesc: x " + gold, device.Screen());
 

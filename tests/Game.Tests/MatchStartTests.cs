@@ -20,7 +20,11 @@ namespace Game.Tests
                 device.Run("wait 1", "tap UIPopupServer.OnStartButton", "wait 1");
                 Assert.Contains("~ioModeText: Free for all", device.Screen());
 
-                device.Run("tap UIPopupGameMode.OnIOModeButtonClicked", "wait 8");
+                device.Run("tap UIPopupGameMode.OnIOModeButtonClicked", "wait 5");
+                // The hit and range warnings wait for their events.
+                Assert.Contains("~hpInfoText: 300/300", device.Screen());
+                Assert.DoesNotContain(device.Screen(), n => n.StartsWith("~reflectInfo") || n.StartsWith("~outOfRangeWarning"));
+                device.Run("wait 3");
 
                 CharacterState[] characters = Object.FindObjectsOfType<CharacterState>();
                 CharacterState hero = characters.Single(n => n.characterIndex == 0);

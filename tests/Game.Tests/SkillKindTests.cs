@@ -60,6 +60,8 @@ namespace Game.Tests
                 CharacterInventory hero = EnterMatchAs(device, 3, "Knight");
                 CharacterHealth health = hero.GetComponent<CharacterHealth>();
                 Assert.Equal(new[] { typeof(SkillMotion), typeof(SkillOnOff), typeof(SkillCharge), typeof(SkillBuff) }, hero.activeSkillList.Select(n => n.GetType()));
+                // The sword uses no ammo.
+                Assert.Contains("~ammoText: ∞", device.Screen());
 
                 Vector3 from = hero.transform.position;
                 Use(device, hero, 0, 0.3f);
