@@ -345,8 +345,9 @@ namespace Player
             Engine.RegisterPrefab("Projectile Grenade", () =>
             {
                 GameObject go = Trigger("Projectile Grenade", 0.2f, typeof(ProjectilePhysics), typeof(Rigidbody), typeof(PhotonView));
-                // Comes to rest near where it lands, to burst there when its life ends.
+                // Comes to rest near where it lands, to burst there when its life ends: about 7.5 m ahead, a jumper bot's stopping distance.
                 go.GetComponent<Rigidbody>().drag = 2f;
+                Wire(go.GetComponent<ProjectilePhysics>(), "speed", 15f);
                 WireHitEffects(go.GetComponent<Projectile>());
                 return go;
             });
@@ -495,6 +496,13 @@ namespace Player
             return weapon;
         }
 
+        /// <summary>A grenade's blast: from where it comes to rest, it reaches 3 m, to the 10 m of the weapon's sight.</summary>
+        private static WeaponPhysics Blast(WeaponPhysics weapon)
+        {
+            Wire(weapon, "range", 3f);
+            return weapon;
+        }
+
         private static T Active<T>(Loadout loadout, string id, Action<T> set = null) where T : Skill
         {
             T skill = Add<T>(loadout.transform, id);
@@ -531,7 +539,7 @@ namespace Player
                 SkillIndirectAttack grenade = Add<SkillIndirectAttack>(loadout.transform, "active_grenade_001_soldier");
                 Wire(grenade, "skillId", "active_grenade_001_soldier");
                 grenade.aiConditionTarget = SkillAIConditionType.INVISIBLE_TARGET;
-                Wire(grenade, "carriedWeapon", Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"));
+                Wire(grenade, "carriedWeapon", Blast(Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade")));
                 loadout.activeSkillList = new List<Skill> { grenade };
                 OnOff(loadout, "active_turret_001_soldier", SkillOnOffType.TURRET);
                 OnOff(loadout, "active_trap_001_soldier", SkillOnOffType.TRAP);
@@ -560,7 +568,7 @@ namespace Player
             Engine.RegisterPrefab("loadout_005_jumper", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_005_jumper");
-                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"), 6) };
+                loadout.weaponList = new List<Weapon> { Blast(Magazine(Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"), 6)) };
                 SkillMotion jump = Add<SkillMotion>(loadout.transform, "active_jump_005_jumper");
                 Wire(jump, "skillId", "active_jump_005_jumper");
                 Wire(jump, "type", SkillMotionType.SOAR);

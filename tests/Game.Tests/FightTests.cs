@@ -11,7 +11,9 @@ namespace Game.Tests
             // The same bots and the same rolls each run.
             Random.InitState(5);
             device.EnterLobby();
-            device.StartBattle();
+            // The bots' grenades reach far: they are kept off while the match starts.
+            device.StartBattle("OnIOModeButtonClicked", 1);
+            device.WaitAway(7);
         }
 
         private static CharacterState Character(int index)
@@ -71,7 +73,7 @@ namespace Game.Tests
 
                 Assert.NotEqual(CharacterStateType.ALIVE, hero.CurrentState);
                 Assert.Equal(AttackMethod.FALL, hero.GetComponent<CharacterHealth>().LastDeathReason);
-                Assert.Contains("~announceDefaultText: Tester died", device.Screen());
+                Assert.Contains("~announceDefaultText: Killed by Tester", device.Screen());
             }
         }
 

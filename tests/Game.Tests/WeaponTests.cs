@@ -97,7 +97,8 @@ namespace Game.Tests
                 device.Run("tap UIPopupCoupon.Open", "wait 1", "type UIPopupCoupon.textField JUMPER", "tap UIPopupCoupon.OnAcceptButton", "wait 1",
                     "tap UIPopupAlert.OnAcceptButton", "wait 1");
                 EnterMatchAs(device, 4, "Jumper");
-                AssertHit<WeaponPhysics>(device, 8f, typeof(ProjectilePhysics));
+                // 7.5 m before the jumper (the camera is 3 m behind it): where a jumper bot stops before its target.
+                AssertHit<WeaponPhysics>(device, 10.5f, typeof(ProjectilePhysics));
             }
             using (Device device = new Device())
             {
