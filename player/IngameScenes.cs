@@ -513,9 +513,10 @@ namespace Player
             return skill;
         }
 
-        private static void OnOff(Loadout loadout, string id, SkillOnOffType type)
+        /// <summary>A placed or worn skill that bots use when the condition holds.</summary>
+        private static void OnOff(Loadout loadout, string id, SkillOnOffType type, SkillAIConditionType condition)
         {
-            Active<SkillOnOff>(loadout, id, s => Wire(s, "type", type));
+            Active<SkillOnOff>(loadout, id, s => Wire(s, "type", type)).aiConditionTarget = condition;
         }
 
         private static Loadout MakeLoadout(string name)
@@ -541,10 +542,10 @@ namespace Player
                 grenade.aiConditionTarget = SkillAIConditionType.INVISIBLE_TARGET;
                 Wire(grenade, "carriedWeapon", Blast(Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade")));
                 loadout.activeSkillList = new List<Skill> { grenade };
-                OnOff(loadout, "active_turret_001_soldier", SkillOnOffType.TURRET);
-                OnOff(loadout, "active_trap_001_soldier", SkillOnOffType.TRAP);
-                OnOff(loadout, "active_poison_001_soldier", SkillOnOffType.POISON_ZONE);
-                OnOff(loadout, "active_catbox_001_soldier", SkillOnOffType.CAT_BOX);
+                OnOff(loadout, "active_turret_001_soldier", SkillOnOffType.TURRET, SkillAIConditionType.VISIBLE_TARGET);
+                OnOff(loadout, "active_trap_001_soldier", SkillOnOffType.TRAP, SkillAIConditionType.NEAR_TARGET);
+                OnOff(loadout, "active_poison_001_soldier", SkillOnOffType.POISON_ZONE, SkillAIConditionType.LOWER_HP);
+                OnOff(loadout, "active_catbox_001_soldier", SkillOnOffType.CAT_BOX, SkillAIConditionType.LOWER_ADDITIONAL_HP);
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_002_knight", () =>
@@ -560,9 +561,9 @@ namespace Player
                 Wire(dash, "type", SkillMotionType.DASH);
                 dash.aiConditionTarget = SkillAIConditionType.NEAR_TARGET;
                 loadout.activeSkillList = new List<Skill> { dash };
-                OnOff(loadout, "active_barrier_002_knight", SkillOnOffType.BARRIER);
-                Active<SkillCharge>(loadout, "active_charge_002_knight", s => Wire(s, "type", SkillChargeType.HP));
-                Active<SkillBuff>(loadout, "active_buff_002_knight", s => s.type = SkillBuffType.BUFF_ATTACK_DAMAGE);
+                OnOff(loadout, "active_barrier_002_knight", SkillOnOffType.BARRIER, SkillAIConditionType.VISIBLE_TARGET);
+                Active<SkillCharge>(loadout, "active_charge_002_knight", s => Wire(s, "type", SkillChargeType.HP)).aiConditionTarget = SkillAIConditionType.LOWER_HP;
+                Active<SkillBuff>(loadout, "active_buff_002_knight", s => s.type = SkillBuffType.BUFF_ATTACK_DAMAGE).aiConditionTarget = SkillAIConditionType.NEAR_TARGET;
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_005_jumper", () =>

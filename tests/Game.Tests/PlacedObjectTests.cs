@@ -102,6 +102,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHurtSoldierBotPlacesItsPoisonZoneAndCatBoxAndTheHeroWalkingInGetsTheirCrowdControl()
+        {
+            using (Device device = new Device())
+            {
+                // With this seed the first bot is a soldier.
+                Random.InitState(1);
+                device.EnterLobby();
+                device.StartBattle("OnIOModeButtonClicked", 1);
+                CharacterState hero = CharacterState.CharacterStateList.Single(n => n.characterIndex == 0);
+                CharacterState soldier = Device.Bots()[0];
+                Assert.Equal("character_001_soldier", soldier.CharacterId);
+                // The soldier stays 20 m off the hero, out of its rifle's sight, the other bots far off; the hero's hit takes its armour and most of its health.
+                Vector3 at = hero.transform.position + new Vector3(20f, 0f, 0f);
+                for (int i = 0; i < 90 && !(Object.FindObjectsOfType<PoisonZone>().Any() && Object.FindObjectsOfType<CatBox>().Any()); i++)
+                {
+                    Device.KeepBotsAway();
+                    soldier.transform.position = at;
+                    if (i == 20)
+                        Health(soldier).ReceiveAttack(PhotonNetwork.player, 0, 0, 300, 0f, 0f, Vector3.forward, Vector3.zero);
+                    device.Run("wait 0.5");
+                }
+                PoisonZone zone = Object.FindObjectsOfType<PoisonZone>().Single();
+                CatBox box = Object.FindObjectsOfType<CatBox>().Single();
+                Assert.Equal(soldier, zone.OwnerState);
+                Assert.Equal(soldier, box.OwnerState);
+
+                // The hero walks into the box, then into the zone.
+                soldier.transform.position = new Vector3(-60f, 0f, -60f);
+                hero.transform.position = box.transform.position + new Vector3(0.8f, 0f, 0f);
+                device.Run("wait 0.3");
+                CharacterCC cc = hero.GetComponent<CharacterCC>();
+                Assert.True(cc.IsCCEnabled(CCType.CC_MOVEMENT_SLOW) && cc.IsCCEnabled(CCType.CC_DOT_BLEED));
+                hero.transform.position = zone.transform.position + new Vector3(2.5f, 0f, 0f);
+                device.Run("wait 0.3");
+                Assert.True(cc.IsCCEnabled(CCType.CC_DOT_POISON));
+            }
+        }
+
+        [Fact]
         public void PlacedObjectsAreKeptToTheirCountsTheOldestGoingFirst()
         {
             using (Device device = new Device())
