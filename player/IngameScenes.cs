@@ -367,6 +367,9 @@ namespace Player
                 Wire(weapon, "overrideDirectionByOwner", false);
                 Wire(weapon, "ProjectilePrefab", Prefab("Projectile Ray"));
                 Wire(weapon, "weaponMuzzleFlashPrefabs", new List<Transform> { Prefab("Effect Muzzle Flash") });
+                AudioSource firing = Add<AudioSource>(go.transform, "Firing Sound");
+                firing.clip = Resources.Load<AudioClip>("turret_fire");
+                Wire(weapon, "firingAudioSource", firing);
                 Wire(go.GetComponent<TurretAttackMovement>(), "weapon", weapon);
                 Wire(go.GetComponent<TurretAttackMovement>(), "turretHead", head);
                 Wire(go.GetComponent<TurretAttackMovement>(), "turretGun", gun);
