@@ -75,6 +75,12 @@ namespace Player
                 expands.Add((RectTransform)go.transform);
             }
             Wire(fixedHud, "crosshairList", crosshairs);
+            foreach (string warning in new[] { "outOfRangeWarning", "outOfRangeWarningDistance", "reflectInfo" })
+            {
+                GameObject text = Ui("~" + warning, fixedHud.transform, typeof(Text));
+                text.SetActive(false);
+                Wire(fixedHud, warning, text.GetComponent<Text>());
+            }
             Wire(fixedHud, "crosshairToExpandList", expands);
             Wire(fixedHud, "teamInfotextColorList", new List<Color> { Color.blue, Color.red });
             Wire(fixedHud, "weaponIconList", WeaponIcons());
@@ -117,6 +123,7 @@ namespace Player
             foreach (string[] page in respawnPages)
             {
                 GameObject pageObject = Ui("~" + page[0], respawn.transform);
+                pageObject.SetActive(false);
                 Wire(respawn, page[0], pageObject);
                 for (int i = 1; i < page.Length; i++)
                 {
@@ -349,8 +356,9 @@ namespace Player
             Engine.RegisterPrefab("Projectile Grenade", () =>
             {
                 GameObject go = Trigger("Projectile Grenade", 0.2f, typeof(ProjectilePhysics), typeof(Rigidbody), typeof(PhotonView));
-                // Comes to rest near where it lands, to burst there when its life ends.
+                // Comes to rest near where it lands, to burst there when its life ends: about 7.5 m ahead, a jumper bot's stopping distance.
                 go.GetComponent<Rigidbody>().drag = 2f;
+                Wire(go.GetComponent<ProjectilePhysics>(), "speed", 15f);
                 WireHitEffects(go.GetComponent<Projectile>());
                 return go;
             });
@@ -359,6 +367,7 @@ namespace Player
             {
                 GameObject go = Make("Turret", null, typeof(PhotonView), typeof(PhotonCharacterView), typeof(TurretHealth), typeof(TurretName),
                     typeof(TurretAttackMovement), typeof(CapsuleCollider), typeof(WeaponRay));
+                go.layer = LayerMask.NameToLayer("Character");
                 Make("Inside", go.transform, typeof(TurretInsideCheck));
                 Wire(go.GetComponent<TurretHealth>(), "dieEffectPrefab", Prefab("Effect Dying"));
                 Transform head = Make("Head", go.transform).transform;
@@ -369,6 +378,9 @@ namespace Player
                 Wire(weapon, "overrideDirectionByOwner", false);
                 Wire(weapon, "ProjectilePrefab", Prefab("Projectile Ray"));
                 Wire(weapon, "weaponMuzzleFlashPrefabs", new List<Transform> { Prefab("Effect Muzzle Flash") });
+                AudioSource firing = Add<AudioSource>(go.transform, "Firing Sound");
+                firing.clip = Resources.Load<AudioClip>("turret_fire");
+                Wire(weapon, "firingAudioSource", firing);
                 Wire(go.GetComponent<TurretAttackMovement>(), "weapon", weapon);
                 Wire(go.GetComponent<TurretAttackMovement>(), "turretHead", head);
                 Wire(go.GetComponent<TurretAttackMovement>(), "turretGun", gun);
@@ -498,6 +510,13 @@ namespace Player
             return weapon;
         }
 
+        /// <summary>A grenade's blast: from where it comes to rest, it reaches 3 m, to the 10 m of the weapon's sight.</summary>
+        private static WeaponPhysics Blast(WeaponPhysics weapon)
+        {
+            Wire(weapon, "range", 3f);
+            return weapon;
+        }
+
         private static T Active<T>(Loadout loadout, string id, Action<T> set = null) where T : Skill
         {
             T skill = Add<T>(loadout.transform, id);
@@ -508,9 +527,10 @@ namespace Player
             return skill;
         }
 
-        private static void OnOff(Loadout loadout, string id, SkillOnOffType type)
+        /// <summary>A placed or worn skill that bots use when the condition holds.</summary>
+        private static void OnOff(Loadout loadout, string id, SkillOnOffType type, SkillAIConditionType condition)
         {
-            Active<SkillOnOff>(loadout, id, s => Wire(s, "type", type));
+            Active<SkillOnOff>(loadout, id, s => Wire(s, "type", type)).aiConditionTarget = condition;
         }
 
         private static Loadout MakeLoadout(string name)
@@ -534,12 +554,12 @@ namespace Player
                 SkillIndirectAttack grenade = Add<SkillIndirectAttack>(loadout.transform, "active_grenade_001_soldier");
                 Wire(grenade, "skillId", "active_grenade_001_soldier");
                 grenade.aiConditionTarget = SkillAIConditionType.INVISIBLE_TARGET;
-                Wire(grenade, "carriedWeapon", Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"));
+                Wire(grenade, "carriedWeapon", Blast(Weapon<WeaponPhysics>(grenade.transform, "weapon_grenade", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade")));
                 loadout.activeSkillList = new List<Skill> { grenade };
-                OnOff(loadout, "active_turret_001_soldier", SkillOnOffType.TURRET);
-                OnOff(loadout, "active_trap_001_soldier", SkillOnOffType.TRAP);
-                OnOff(loadout, "active_poison_001_soldier", SkillOnOffType.POISON_ZONE);
-                OnOff(loadout, "active_catbox_001_soldier", SkillOnOffType.CAT_BOX);
+                OnOff(loadout, "active_turret_001_soldier", SkillOnOffType.TURRET, SkillAIConditionType.VISIBLE_TARGET);
+                OnOff(loadout, "active_trap_001_soldier", SkillOnOffType.TRAP, SkillAIConditionType.NEAR_TARGET);
+                OnOff(loadout, "active_poison_001_soldier", SkillOnOffType.POISON_ZONE, SkillAIConditionType.LOWER_HP);
+                OnOff(loadout, "active_catbox_001_soldier", SkillOnOffType.CAT_BOX, SkillAIConditionType.LOWER_ADDITIONAL_HP);
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_002_knight", () =>
@@ -548,21 +568,22 @@ namespace Player
                 WeaponMelee sword = Weapon<WeaponMelee>(loadout.transform, "weapon_sword", "Sword", CrossHairType.WhiteDotDefault, "Projectile Melee");
                 // Reaches as far as the knight's auto fire swings (its 4 m sight).
                 Wire(sword, "range", 4f);
+                Wire(sword, "ammoUsePerAttack", 0);
                 loadout.weaponList = new List<Weapon> { sword };
                 SkillMotion dash = Add<SkillMotion>(loadout.transform, "active_dash_002_knight");
                 Wire(dash, "skillId", "active_dash_002_knight");
                 Wire(dash, "type", SkillMotionType.DASH);
                 dash.aiConditionTarget = SkillAIConditionType.NEAR_TARGET;
                 loadout.activeSkillList = new List<Skill> { dash };
-                OnOff(loadout, "active_barrier_002_knight", SkillOnOffType.BARRIER);
-                Active<SkillCharge>(loadout, "active_charge_002_knight", s => Wire(s, "type", SkillChargeType.HP));
-                Active<SkillBuff>(loadout, "active_buff_002_knight", s => s.type = SkillBuffType.BUFF_ATTACK_DAMAGE);
+                OnOff(loadout, "active_barrier_002_knight", SkillOnOffType.BARRIER, SkillAIConditionType.VISIBLE_TARGET);
+                Active<SkillCharge>(loadout, "active_charge_002_knight", s => Wire(s, "type", SkillChargeType.HP)).aiConditionTarget = SkillAIConditionType.LOWER_HP;
+                Active<SkillBuff>(loadout, "active_buff_002_knight", s => s.type = SkillBuffType.BUFF_ATTACK_DAMAGE).aiConditionTarget = SkillAIConditionType.NEAR_TARGET;
                 return loadout.gameObject;
             });
             Engine.RegisterPrefab("loadout_005_jumper", () =>
             {
                 Loadout loadout = MakeLoadout("loadout_005_jumper");
-                loadout.weaponList = new List<Weapon> { Magazine(Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"), 6) };
+                loadout.weaponList = new List<Weapon> { Blast(Magazine(Weapon<WeaponPhysics>(loadout.transform, "weapon_launcher", "Rifle", CrossHairType.CircleBounceHalfInPanel, "Projectile Grenade"), 6)) };
                 SkillMotion jump = Add<SkillMotion>(loadout.transform, "active_jump_005_jumper");
                 Wire(jump, "skillId", "active_jump_005_jumper");
                 Wire(jump, "type", SkillMotionType.SOAR);

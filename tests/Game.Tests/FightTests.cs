@@ -10,7 +10,10 @@ namespace Game.Tests
         {
             // The same bots and the same rolls each run.
             Random.InitState(5);
-            device.EnterMatch();
+            device.EnterLobby();
+            // The bots' grenades reach far: they are kept off while the match starts.
+            device.StartBattle("OnIOModeButtonClicked", 1);
+            device.WaitAway(7);
         }
 
         /// <summary>Puts the bot on the ground where the camera looks, at that distance, as the map brings an enemy in sight.</summary>
@@ -65,7 +68,7 @@ namespace Game.Tests
 
                 Assert.NotEqual(CharacterStateType.ALIVE, hero.CurrentState);
                 Assert.Equal(AttackMethod.FALL, hero.GetComponent<CharacterHealth>().LastDeathReason);
-                Assert.Contains("~announceDefaultText: Tester died", device.Screen());
+                Assert.Contains("~announceDefaultText: Killed by Tester", device.Screen());
             }
         }
 

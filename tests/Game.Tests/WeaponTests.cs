@@ -72,7 +72,8 @@ namespace Game.Tests
             using (Device device = new Device())
             {
                 device.EnterMatchAs(4, "Jumper", coupon: "JUMPER");
-                AssertHit<WeaponPhysics>(device, 8f, typeof(ProjectilePhysics));
+                // 7.5 m before the jumper (the camera is 3 m behind it): where a jumper bot stops before its target.
+                AssertHit<WeaponPhysics>(device, 10.5f, typeof(ProjectilePhysics));
             }
             using (Device device = new Device())
             {
