@@ -114,6 +114,7 @@ namespace Game.Tests
                 Assert.True(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));
                 Assert.False(UIManager.Instance.IsCanvasShowing("Fixed HUD Canvas"));
                 Assert.Contains("~respawnTimeInfoText: Respawn in 10", device.Screen());
+                Assert.DoesNotContain("~vipBadgeText: VIP", device.Screen());
                 Assert.Equal(1, ally == CharacterTeamType.TEAM_1 ? TeamController.Instance.Team2Score : TeamController.Instance.Team1Score);
                 device.Run("wait 11");
                 Assert.False(UIManager.Instance.IsCanvasShowing("Respawn Waiting HUD Canvas"));

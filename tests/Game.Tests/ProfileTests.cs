@@ -67,7 +67,7 @@ namespace Game.Tests
                 device.SignIn();
                 device.Run("tap UIPopupGDPR.OnCheckBoxClicked", "tap UIPopupGDPR.OnOkButtonClicked", "wait 1");
 
-                device.Run("key Escape", "wait 1");
+                Assert.Equal("", device.Run("key Escape", "wait 1", "tap UIPopupNickname.Close", "wait 1"));
                 Assert.Contains("~titleText: Nickname", device.Screen());
 
                 foreach (string wrong in new[] { "a", "ab$" })
@@ -193,8 +193,9 @@ namespace Game.Tests
                 device.EnterLobby();
 
                 device.Run("tap UIViewOutgameMain.OnCharacterInfoButtonClick", "wait 1", "tap ListItemCharacterProfile#3.OnCharItemClicked", "wait 1");
-                Assert.Contains("~setMainButtonText: Select", device.Screen());
-                device.Run("tap UIPopupCharacterInfo.OnSetMainCharacterButtonClicked", "wait 1", "tap UIPopupCharacterInfo.Close", "wait 1");
+                Assert.Equal(new[] { "~setMainButtonText: Select" }, device.Screen().Where(n => n.StartsWith("~setMainButtonText")));
+                Assert.StartsWith("tap failed", device.Run("tap ListItemCharacterProfile#2.OnSetMainCharacterButtonClicked"));
+                device.Run("tap ListItemCharacterProfile.OnSetMainCharacterButtonClicked", "wait 1", "tap UIPopupCharacterInfo.Close", "wait 1");
                 Assert.Contains("~characterLastName: Knight", device.Screen());
 
                 device.Start();

@@ -127,7 +127,8 @@ namespace Game.Tests
                 Assert.Equal(inventory, Inventory.ToJson());
                 Assert.False(ServerNetworkManager.Instance.IsVIPPassOwned);
 
-                // The pass's restore button stays hidden on this platform.
+                // The pass's restore button stays hidden on this platform, with its label.
+                Assert.DoesNotContain("~respawnButtonText: Restore purchases", device.Screen());
                 Assert.Equal("tap failed: ListItemVIPPackage.OnRestoreButton is not active or not interactable\n", device.Run("tap ListItemVIPPackage.OnRestoreButton", "wait 1"));
                 Assert.Equal(inventory, Inventory.ToJson());
                 Assert.False(UIManager.Instance.IsCanvasShowing("Loading Canvas"));

@@ -66,6 +66,9 @@ namespace Game.Tests
             using (Device device = new Device())
             {
                 CharacterState hero = device.EnterMatch();
+                // Only the skills of the hero's two buttons are offered among the active ones.
+                Assert.Equal(new[] { "active_grenade_001_soldier", "active_turret_001_soldier" },
+                    hero.GetComponent<CharacterInventory>().skillsCanBeAddedWhenStarUp.Where(n => n.IsActiveSkill).Select(n => n.SkillId));
                 Touch(hero, LargeBead(hero, "Bead Large Exp"), device);
                 Assert.Contains("~starCountText: 1", device.Screen());
                 Assert.Equal(3, device.Screen().Count(n => n.StartsWith("Text ")) / 2);

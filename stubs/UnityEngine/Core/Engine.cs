@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -567,7 +568,7 @@ namespace UnityEngine
             }
             GameObject child = typeof(Transform).IsAssignableFrom(type) && type != typeof(Transform)
                 ? new GameObject("~" + field.Name, type) : new GameObject("~" + field.Name);
-            child.transform.SetParent(owner.transform, false);
+            child.transform.SetParent(Labelled(owner, field, list) ?? owner.transform, false);
             if (type == typeof(GameObject))
                 return child;
             if (typeof(Transform).IsAssignableFrom(type))
@@ -578,6 +579,24 @@ namespace UnityEngine
             if (made is MonoBehaviour && owner.gameObject.isPrefab)
                 list.Add((MonoBehaviour)made);
             return made;
+        }
+
+        /// <summary>What a text named after another field of its view labels (okButtonText, vipBadgeText for
+        /// vipBadgeInfo): the text lies under it, so it hides with it.</summary>
+        private static Transform Labelled(MonoBehaviour owner, FieldInfo field, List<MonoBehaviour> list)
+        {
+            string label = field.Name.EndsWith("Text", StringComparison.Ordinal) ? field.Name.Substring(0, field.Name.Length - 4) : "";
+            if (field.FieldType != typeof(UI.Text) || label.Length == 0)
+                return null;
+            FieldInfo labelled = SerializedFields(owner.GetType()).FirstOrDefault(f => (f.FieldType == typeof(GameObject) || f.FieldType == typeof(UI.Button)
+                || typeof(Transform).IsAssignableFrom(f.FieldType)) && (f.Name == label || Regex.IsMatch(f.Name, "^" + label + "[A-Z][a-z]+$")));
+            if (labelled == null)
+                return null;
+            if (labelled.GetValue(owner) as Object == null)
+                labelled.SetValue(owner, FindOrMake(owner, labelled, labelled.FieldType, list));
+            Object target = (Object)labelled.GetValue(owner);
+            Transform under = target is GameObject ? ((GameObject)target).transform : ((Component)target).transform;
+            return under.root == owner.transform.root ? under : null;
         }
 
         private static Component[] GetComponentsInChildren(this Transform root, Type type, bool includeInactive)
