@@ -76,11 +76,7 @@ namespace Player
             }
             Wire(fixedHud, "crosshairList", crosshairs);
             foreach (string warning in new[] { "outOfRangeWarning", "outOfRangeWarningDistance", "reflectInfo" })
-            {
-                GameObject text = Ui("~" + warning, fixedHud.transform, typeof(Text));
-                text.SetActive(false);
-                Wire(fixedHud, warning, text.GetComponent<Text>());
-            }
+                HiddenField(fixedHud, warning, fixedHud.transform, typeof(Text));
             Wire(fixedHud, "crosshairToExpandList", expands);
             Wire(fixedHud, "teamInfotextColorList", new List<Color> { Color.blue, Color.red });
             Wire(fixedHud, "weaponIconList", WeaponIcons());
@@ -122,9 +118,7 @@ namespace Player
             Clickable(respawn.transform, respawn, "OnQuitButtonClicked");
             foreach (string[] page in respawnPages)
             {
-                GameObject pageObject = Ui("~" + page[0], respawn.transform);
-                pageObject.SetActive(false);
-                Wire(respawn, page[0], pageObject);
+                GameObject pageObject = HiddenField(respawn, page[0], respawn.transform);
                 for (int i = 1; i < page.Length; i++)
                 {
                     string handler;
