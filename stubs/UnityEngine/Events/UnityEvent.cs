@@ -85,11 +85,6 @@ namespace UnityEngine.Events
                 listeners.RemoveAt(index);
         }
 
-        public int ListenerCount
-        {
-            get { return listeners.Count; }
-        }
-
         public void RemoveAllListeners()
         {
             listeners.Clear();
