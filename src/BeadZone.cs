@@ -131,8 +131,8 @@ public class BeadZone : MonoBehaviour
     }
 
     /// <summary>
-    /// Team mode skips small-bead refills and spawns only large beads, prefab 0 at point 0 and
-    /// prefab 1 elsewhere.
+    /// Team mode skips small-bead refills and spawns only large beads, prefab 0 at point 0 (prefab
+    /// 1 when no character qualifies) and prefab 1 elsewhere.
     /// </summary>
     IEnumerator AddBeadTeamModeCoroutine()
     {
@@ -144,7 +144,9 @@ public class BeadZone : MonoBehaviour
             {
                 int typeToUse = 0;
 
-                if (this.lastBeadZoneIndex != 0)
+                if (this.lastBeadZoneIndex != 0 || ServerNetworkManager.Instance.BalanceInfo.CharacterList.Where(n => n.IsReleased
+                        && n.RankType != CharacterType.ELITE
+                        && ServerNetworkManager.Instance.GetCharacterLevellWithId(n.Id) < ServerNetworkManager.Instance.BalanceInfo.MaxCharacterLevel).Count() == 0)
                 {
                     typeToUse = 1;
                 }
