@@ -11,8 +11,8 @@ public class Billboard : MonoBehaviour
 
 	private void Update()
 	{
-		// Passes a direction as the target, so the result is right only while this object sits
-		// near the world origin.
-		transform.LookAt((cameraToUse.transform.position - transform.position));
+		// Passes the camera's world position as the target, so this object faces the camera
+		// wherever it sits.
+		transform.LookAt(cameraToUse.transform.position);
 	}
 }
