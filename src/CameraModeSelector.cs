@@ -73,8 +73,11 @@ public class CameraModeSelector : MonoBehaviour
             {
                 this.targetState.GetComponent<CharacterSkin>().ShowRenderers();
                 // Clears the overrides so shots come from the third-person weapon again.
-                this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.MuzzlesOverrided = null;
-                this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.EjectPositionOverrided = null;
+                if (this.targetState.GetComponent<CharacterInventory>().CurrentWeapon != null)
+                {
+                    this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.MuzzlesOverrided = null;
+                    this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.EjectPositionOverrided = null;
+                }
             }
 
             if (this.currentFPSWeapon != null)
@@ -91,13 +94,18 @@ public class CameraModeSelector : MonoBehaviour
                 if (this.targetState != null)
                 {
                     this.targetState.GetComponent<CharacterSkin>().HideRenderers();
-                    this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.MuzzlesOverrided = this.currentFPSWeaponMuzzles;
-                    this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.EjectPositionOverrided = this.currentEject;
+                    if (this.targetState.GetComponent<CharacterInventory>().CurrentWeapon != null)
+                    {
+                        this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.MuzzlesOverrided = this.currentFPSWeaponMuzzles;
+                        this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.EjectPositionOverrided = this.currentEject;
+                    }
                 }
 
                 // Sniper weapons show no FPS model and narrow the field of view to 20 instead.
                 // Other weapons do not change the field of view.
-                if (!this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.IsSniperWeapon)
+                if (this.targetState == null
+                    || this.targetState.GetComponent<CharacterInventory>().CurrentWeapon == null
+                    || !this.targetState.GetComponent<CharacterInventory>().CurrentWeapon.IsSniperWeapon)
                 {
                     if (this.currentFPSWeapon != null)
                     {
