@@ -119,12 +119,16 @@ public class CharacterCC : Photon.PunBehaviour
         }
         for (int i = 0; i < 7; ++i)
         {
+            if (this.ccEnabledArray[i])
+            {
+                this.photonView.RPC(this.rpcCCVisual, PhotonTargets.All, new object[] { i, false });
+            }
             this.ccEnabledArray[i] = false;
             this.ccLeftTimeArray[i] = 0f;
             this.ccPowerArray[i] = 0f;
         }
-        // Runs ApplyCCs after the reset, but effects that were on are already marked off here, so
-        // no "off" visual RPC is sent for them.
+        // Effects that were on send their "off" visual RPC above, before the reset; ApplyCCs
+        // then runs on the cleared state.
         this.ApplyCCs();
     }
     public void ReceiveCC(CCType ccType, float duration, float criticalChance = 0f, float power = 0f, PhotonPlayer attackerPlayer = null, int attackerIndex = 0, int attackWeaponIndex = 0, AttackMethod attackMethod = AttackMethod.DEFAULT)
@@ -146,7 +150,7 @@ public class CharacterCC : Photon.PunBehaviour
         {
             // At 5 ticks per second, power/duration/5 is the damage per tick. For example, 100
             // power over 2 s gives 10 per tick.
-            this.ccPowerArray[intValue] = Mathf.Max(this.ccLeftTimeArray[intValue], power / duration / 5f);
+            this.ccPowerArray[intValue] = Mathf.Max(this.ccPowerArray[intValue], power / duration / 5f);
 
             this.recentAttackerPlayer = attackerPlayer;
             this.recentAttackerIndex = attackerIndex;
