@@ -121,9 +121,9 @@ public class CharacterExp : MonoBehaviour
             else
             {
                 List<Skill> canBeAdded = characterInventory.skillsCanBeAddedWhenStarUp.Where(n => n.Level <= 14).ToList();
-                // Throws when no skill at level 14 or below remains, because Random.Range(0, 0)
-                // returns 0 and the list is empty.
-                OnSkillSelection(canBeAdded[Random.Range(0, canBeAdded.Count)]);
+                // Nothing is added when no skill at level 14 or below remains.
+                if (canBeAdded.Count > 0)
+                    OnSkillSelection(canBeAdded[Random.Range(0, canBeAdded.Count)]);
             }
         }
 
