@@ -605,9 +605,13 @@ public class CharacterHealth : Photon.PunBehaviour {
         }
 
         var killerCharacter = CharacterState.GetCharacterWithPlayerAndCharacterIndex(killer, killerCharacterIndex);
+        var victimCharacter = CharacterState.GetCharacterWithPlayerAndCharacterIndex(victim, victimCharacterIndex);
+        if (killerCharacter == null)
+        {
+            killerCharacter = victimCharacter;
+        }
         var killerCharacterTeamType = killerCharacter.GetComponent<CharacterTeam>().Team;
 
-        var victimCharacter = CharacterState.GetCharacterWithPlayerAndCharacterIndex(victim, victimCharacterIndex);
         var victimCharacterTeamType = victimCharacter.GetComponent<CharacterTeam>().Team;
 
         var mineCharacter = CharacterState.GetCharacterWithPlayerAndCharacterIndex(PhotonNetwork.player, 0);
