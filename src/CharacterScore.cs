@@ -165,7 +165,7 @@ public class CharacterScore : MonoBehaviour
 				}
 				else
 				{
-					cachedSortedCharacterScoreList = CharacterScoreList.OrderByDescending(n => n.Score).OrderByDescending(n => n.KillCount).OrderBy(n => n.DieCount).OrderByDescending(n => n.AssistCount).ToList();
+					cachedSortedCharacterScoreList = CharacterScoreList.OrderByDescending(n => n.Score).ThenByDescending(n => n.KillCount).ThenBy(n => n.DieCount).ThenByDescending(n => n.AssistCount).ToList();
 				}
 			}
 			return cachedSortedCharacterScoreList;
