@@ -135,7 +135,7 @@ public class CharacterSkin : MonoBehaviour
     /// </summary>
     private void GhostMode(bool isGhost, bool isAlly)
     {
-        if (currentGhostMode == isGhost)
+        if (currentGhostMode == isGhost || currentSkin == null)
         {
             return;    
         }
