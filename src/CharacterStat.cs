@@ -106,7 +106,10 @@ public class CharacterStat : Photon.PunBehaviour
         }
         isInited = true;
         level = (int)photonView.instantiationData[3];
-        photonView.owner.SetLevel(characterState.characterIndex, level);
+        if (photonView.isMine)
+        {
+            photonView.owner.SetLevel(characterState.characterIndex, level);
+        }
 
         string characterId = (string)photonView.instantiationData[0];
         LoadStats(characterId);
