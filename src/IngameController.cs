@@ -64,6 +64,10 @@ public class IngameController : MonoBehaviour
 
     private bool isButtonSuicide;
 
+    //현재 스탯 모델에서 이미 전투 결과에 더해진 골드와 조각
+    private int savedGoldOfCurrentStat;
+    private Dictionary<string, int> savedDebrisOfCurrentStat = new Dictionary<string, int>();
+
     public CharacterModel RecentRevengeTargetCharacterModel { get { return recentRevengeTargetCharacterModel; } }
     public CharacterState RecentRevengeTarget { get { return recentRevengeTarget; } }
     public int RecentRevengeTargetLevel { get { return recentRevengeTargetLevel; } }
@@ -328,6 +332,8 @@ public class IngameController : MonoBehaviour
         if (!IsRespawningSuccession || isFirstRespawn)
         {
             currentStatModel = new StatModel();
+            savedGoldOfCurrentStat = 0;
+            savedDebrisOfCurrentStat.Clear();
         }
 
         IsRespawningSuccession = false;
@@ -445,7 +451,9 @@ public class IngameController : MonoBehaviour
             PlayerInfoManager.Instance.lastBattleResult = new BattleResult();
         }
 
-        PlayerInfoManager.Instance.lastBattleResult.CharacterStatList.Add(currentStatModel);
+        // A model kept across a succession respawn is listed once, so its stats are reported once.
+        if (!PlayerInfoManager.Instance.lastBattleResult.CharacterStatList.Contains(currentStatModel))
+            PlayerInfoManager.Instance.lastBattleResult.CharacterStatList.Add(currentStatModel);
         PlayerInfoManager.Instance.lastBattleResult.TotalKills += currentStatModel.KillCount;
         PlayerInfoManager.Instance.lastBattleResult.TotalDeaths += currentStatModel.DeathCount;
         PlayerInfoManager.Instance.lastBattleResult.TotalAssists += currentStatModel.AssistCount;
@@ -493,23 +501,26 @@ public class IngameController : MonoBehaviour
                     }
             }
             // All four sources are read after the rank gold is added, so the total includes it.
-            // Each saved life adds its own model once; a model kept across a succession respawn is
-            // added again with its earlier gold included.
-            PlayerInfoManager.Instance.lastBattleResult.TotalGold += currentStatModel.GoldAcquireFromBead;
-            PlayerInfoManager.Instance.lastBattleResult.TotalGold += currentStatModel.GoldAcquireFromKill;
-            PlayerInfoManager.Instance.lastBattleResult.TotalGold += currentStatModel.GoldAcquireFromMultikill;
-            PlayerInfoManager.Instance.lastBattleResult.TotalGold += currentStatModel.GoldAcquireFromRank;
+            // Each saved life adds only the part of its model not already added; a model kept
+            // across a succession respawn adds just what was gained since its last save.
+            int statGold = currentStatModel.GoldAcquireFromBead + currentStatModel.GoldAcquireFromKill + currentStatModel.GoldAcquireFromMultikill + currentStatModel.GoldAcquireFromRank;
+            PlayerInfoManager.Instance.lastBattleResult.TotalGold += statGold - savedGoldOfCurrentStat;
+            savedGoldOfCurrentStat = statGold;
 
             // Merges this life's pieces into the battle totals by id, copying into new entries so
             // later changes to the stat model do not touch the totals.
             foreach (DebrisModel debrisModel in currentStatModel.CollectedDebrisList)
             {
+                int savedCount;
+                savedDebrisOfCurrentStat.TryGetValue(debrisModel.Id, out savedCount);
+                int newCount = debrisModel.Count - savedCount;
+                savedDebrisOfCurrentStat[debrisModel.Id] = debrisModel.Count;
                 bool isIdDetected = false;
                 foreach (DebrisModel pddebrisModel in PlayerInfoManager.Instance.lastBattleResult.CollectedDebrisList)
                 {
                     if(pddebrisModel.Id == debrisModel.Id)
                     {
-                        pddebrisModel.Count += debrisModel.Count;
+                        pddebrisModel.Count += newCount;
                         isIdDetected = true;
                         break;
                     }
@@ -518,7 +529,7 @@ public class IngameController : MonoBehaviour
                 {
                     DebrisModel newDebrsisModel = new DebrisModel();
                     newDebrsisModel.Id = debrisModel.Id;
-                    newDebrsisModel.Count = debrisModel.Count;
+                    newDebrsisModel.Count = newCount;
                     PlayerInfoManager.Instance.lastBattleResult.CollectedDebrisList.Add(newDebrsisModel);
                 }
             }
@@ -529,6 +540,7 @@ public class IngameController : MonoBehaviour
             currentStatModel.GoldAcquireFromKill = 0;
             currentStatModel.GoldAcquireFromMultikill = 0;
             currentStatModel.GoldAcquireFromRank = 0;
+            savedGoldOfCurrentStat = 0;
         }
     }
 
