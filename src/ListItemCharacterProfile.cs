@@ -153,6 +153,8 @@ public class ListItemCharacterProfile : MonoBehaviour
                 else
                 {
                     levelInfo.gameObject.SetActive(true);
+                    setMainBackground.SetActive(false);
+                    setMainButton.gameObject.SetActive(false);
                 }
             }
             else if (FindObjectOfType<UIPopupCharacterInfo>().GetCurrentCharacterModelID() != null &&
@@ -173,6 +175,8 @@ public class ListItemCharacterProfile : MonoBehaviour
                 selectBackground.sprite = selectBackgroundColorList[0];
 
                 levelInfo.gameObject.SetActive(true);
+                setMainBackground.SetActive(false);
+                setMainButton.gameObject.SetActive(false);
             }
         }
         else
@@ -239,6 +243,8 @@ public class ListItemCharacterProfile : MonoBehaviour
             }
         }
 
+        lockObject.SetActive(isCharacterLocked);
+
         if (maxLevel < ServerNetworkManager.Instance.BalanceInfo.MaxCharacterLevel)
         {
             // Reaching the cost swaps in the ready sprites (index 2 for elite, 0 otherwise) and,
@@ -287,17 +293,21 @@ public class ListItemCharacterProfile : MonoBehaviour
                 {
                     lockObject.SetActive(true);
                 }
+                else
+                {
+                    animator.enabled = false;
+                }
             }
 
-            // With a cost of 0 the division gives Infinity or NaN; Clamp01 caps the gauge, which
-            // the text below does not do.
-            heroExpGauge.value = Mathf.Clamp01((float)ownedExpCountValue / currentWeaponLevel);
+            // A cost of 0 counts as full progress, so the gauge and locked text stay in range.
+            float progress = currentWeaponLevel > 0 ? (float)ownedExpCountValue / currentWeaponLevel : 1f;
+            heroExpGauge.value = Mathf.Clamp01(progress);
 
             if (isCharacterLocked)
             {
                 // Locked and elite progress show as a floored percent capped at 100: 450 of 1000
                 // gold shows "45%", 1500 shows "100%".
-                float value = ((float)ownedExpCountValue / currentWeaponLevel) * 100;
+                float value = progress * 100;
                 expText.text = Mathf.Min(Mathf.FloorToInt(value), 100) + "%";
             }
             else if (referencedCharacter.RankType == CharacterType.ELITE)
@@ -319,6 +329,7 @@ public class ListItemCharacterProfile : MonoBehaviour
 
             heroExpGauge.value = Mathf.Clamp01(1f);
             expText.text = "MAX";
+            animator.enabled = false;
         }
 
         // Portrait names are built from the hero id with its first 10 characters dropped; a
