@@ -140,7 +140,7 @@ public class ListItemPost : MonoBehaviour
             itemIcon.sprite = itemList[4];
             message = string.Format("{0} x{1}", SmartLocalization.LanguageManager.Instance.GetTextValue("UI.Shop.Goods.fps_reticket_x30_tier2"), postModel.ItemCount);
         }
-        else if (postModel.ItemCode.Substring(0, 6) == "debris")
+        else if (postModel.ItemCode.StartsWith("debris", System.StringComparison.Ordinal))
         {
             Debug.Log(postModel.ItemCode.Substring(7));
             itemIcon.sprite = Resources.Load<Sprite>("figure_" + postModel.ItemCode.Substring(17));
