@@ -98,6 +98,7 @@ public class PerformanceManager : MonoBehaviour
 
 	IEnumerator CheckFrameCap()
 	{
+		Application.targetFrameRate = 60;
 		int currentFrameCount = Time.frameCount;
 		yield return new WaitForSeconds( 30 );
 
