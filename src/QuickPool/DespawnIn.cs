@@ -39,6 +39,7 @@ namespace QuickPool
         public void DestroyImmediate()
         {
             StopCoroutine(this.destroyCoroutineText);
+            this.passed = 0;
             this.gameObject.Despawn();
         }
     }
