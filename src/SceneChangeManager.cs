@@ -66,8 +66,9 @@ public class SceneChangeManager : MonoBehaviour {
 	void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
 		// After a map scene loads, the preserved roots are grouped under a new "Ingame" object.
 		if (scene.name.Contains ("Map_")) {
+			GameObject preservedIngame = GameObject.Find ("Ingame");
 			GameObject go = new GameObject ("Ingame");
-            GameObject.Find("Ingame").transform.SetParent(go.transform, true);
+            preservedIngame.transform.SetParent(go.transform, true);
 			GameObject.Find ("Instances").transform.SetParent (go.transform, true);
 		}
 	}
