@@ -291,13 +291,13 @@ public class Skill : MonoBehaviour
 
                 // A non-negative onTime starts cooldown after the skill has run for onTime
                 // seconds; a negative onTime leaves the skill with no cooldown.
-                if (onTime >= 0)
+                if (tup.Item1 && onTime >= 0)
                 {
-                    // The cooldown starts whatever UseSkill returned, so a failed attempt still
-                    // spends the cooldown.
+                    // The cooldown starts only when UseSkill reported success, so a failed attempt
+                    // does not spend the cooldown.
                     StartCoroutine(CoolingCoroutine(onTime));
                 }
-                else
+                else if (tup.Item1)
                 {
                     coolPassed = -1f;
                 }
@@ -454,12 +454,12 @@ public class Skill : MonoBehaviour
     }
 
     /// <summary>
-    /// Clamps the value back to 1 once it drops to about 1 or below, not to 0.
+    /// Clamps the value back to 0 once it drops to about 0 or below.
     /// </summary>
     public void OffPerkKillingMachine(float power)
     {
         killingMachinePower -= power;
-        if (killingMachinePower <= 1.0001f) killingMachinePower = 1f;
+        if (killingMachinePower <= 0.0001f) killingMachinePower = 0f;
     }
 
     /// <summary>
