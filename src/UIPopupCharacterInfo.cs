@@ -505,6 +505,14 @@ public class UIPopupCharacterInfo : UIPopup
                 levelUpIcon.sprite = levelUpIconList[1];
                 levelUpGauge.sprite = levelUpGaugeList[1];
             }
+            levelUpGauge.material = null;
+            animator.enabled = false;
+            levelUpIcon.enabled = true;
+            levelUpGauge.enabled = true;
+            debrisSlider.gameObject.SetActive(true);
+            debrisText.gameObject.SetActive(true);
+            figureIcon.enabled = false;
+            figureText.gameObject.SetActive(false);
             levelUPRewardTooltip.SetActive(false);
             // The value is always 1, so the gauge is shown full.
             debrisSlider.value = Mathf.Clamp01(1);
