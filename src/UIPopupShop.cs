@@ -93,6 +93,8 @@ public class UIPopupShop : UIPopup
 
     private int currentTabId;
 
+    private Coroutine updateTimeCoroutine;
+
     /// <summary>
     /// Callers must open the shop through OpenWithValues so a starting tab is chosen; this override
     /// logs a warning and leaves the popup closed.
@@ -665,7 +667,7 @@ public class UIPopupShop : UIPopup
 
     /// <summary>
     /// Ticks once a second for as long as the popup's object is active. It does work only on the
-    /// figure tab. The loop never exits, and every RefreshFigureTap call starts another copy.
+    /// figure tab. The loop never exits, and every RefreshFigureTap call replaces the running copy.
     /// </summary>
     private IEnumerator UpdateTimeCoroutine()
     {
@@ -730,7 +732,7 @@ public class UIPopupShop : UIPopup
                         }
 
                         // RefreshFigureTap is passed as the callback, so the list is rebuilt after
-                        // the server refresh. That callback also starts another countdown
+                        // the server refresh. That callback also restarts the countdown
                         // coroutine.
                         FindObjectOfType<OutgameController>().RefreshMyFigureShop(true, RefreshFigureTap);
                     }
@@ -756,7 +758,12 @@ public class UIPopupShop : UIPopup
             item.SetParent(this.figureListParentTransform, false);
         }
 
-        StartCoroutine(UpdateTimeCoroutine());
+        if (this.updateTimeCoroutine != null)
+        {
+            StopCoroutine(this.updateTimeCoroutine);
+        }
+
+        this.updateTimeCoroutine = StartCoroutine(UpdateTimeCoroutine());
     }
 
     /// <summary>
