@@ -539,7 +539,11 @@ public class UIViewFixedHUD : MonoBehaviour
         // clamped to 1.
         float crosshairMagnitutde = Mathf.Max(targetAim.RecoilOffsetMagnitude * 50, 1);
         // Relies on targetInventory having been filled by the weapon methods earlier in Update;
-        // this method does not check it.
+        // nothing is resized until it and its current weapon exist.
+        if (targetInventory == null || targetInventory.CurrentWeapon == null)
+        {
+            return;
+        }
         var rt = crosshairToExpandList[(int)targetInventory.CurrentWeapon.crossHairType];
         if (rt != null)
         {
@@ -596,8 +600,13 @@ public class UIViewFixedHUD : MonoBehaviour
             targetInventory = ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterInventory>();
         }
 
-        // Reads activeSkillList[0] before the Count check below, so an empty skill list throws
-        // here. The icon and button color are refreshed only when the first skill's id changes.
+        if (targetInventory == null || targetInventory.activeSkillList.Count == 0)
+        {
+            return;
+        }
+
+        // Nothing is drawn without an inventory or an active skill. The icon and button color are
+        // refreshed only when the first skill's id changes.
         if (previousString != targetInventory.activeSkillList[0].SkillId)
         {
             previousString = targetInventory.activeSkillList[0].SkillId;
