@@ -1004,14 +1004,14 @@ public class UIViewRespawnHUD : MonoBehaviour
         }
         else
         {
-            // Cancelling outside team mode never clears isPause, so the countdown stays frozen.
+            // Cancelling outside team mode clears isPause, so the countdown resumes.
             isPause = true;
             UIManager.Instance.ShowAlertLocalized("UI.Message.ingame_quit", () =>
             {
                 QuitIngame();
             }, () =>
             {
-
+                isPause = false;
             });
         }
     }
