@@ -30,8 +30,7 @@ public class WeaponMelee : Weapon
         foreach (Transform eachMuzzle in muzzlesToUse)
         {
 
-            // The sphere is centred on the first muzzle for every muzzle, so with several muzzles
-            // one target is processed once per muzzle.
+            // The sphere is centred on the first muzzle and is tested only once per swing.
             Collider[] hitColliders = Physics.OverlapSphere(firingPosition, range, layerMaskForCharacterCollider);
             foreach (Collider eachCollider in hitColliders)
             {
@@ -131,6 +130,7 @@ public class WeaponMelee : Weapon
 
 
             }
+            break;
         }
 
 
