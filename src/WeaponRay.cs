@@ -29,9 +29,14 @@ public class WeaponRay : Weapon
             // before scanning for barriers.
             var orderedHits = new List<RaycastHit>(hitsBarrier).OrderBy(n => n.distance).ToList();
 
+            // Only barriers nearer than the first character along the ray can block the shot.
+            var targetDistance = Mathf.Infinity;
+            if (Physics.Raycast(sourcePosition, directionToUse, out RaycastHit nearestTargetHit, 100f, layerMaskForHitbox | layerMaskForCharacterCollider)) targetDistance = nearestTargetHit.distance;
+
             var isBarrierInWay = false;
             foreach (var hit in orderedHits)
             {
+                if (hit.distance > targetDistance) break;
                 var layer = hit.transform.gameObject.layer;
                 // A barrier owned by someone else blocks the shot. Hitting a barrier-layer object
                 // without a Barrier component ends the scan.
