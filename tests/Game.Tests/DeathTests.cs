@@ -135,8 +135,15 @@ namespace Game.Tests
                 device.Run("tap UIViewRespawnHUD.OnAdsSuccessionResapwnButtonClicked", "wait 4");
                 Assert.Equal(CharacterStateType.ALIVE, hero.CurrentState);
                 Assert.Equal(score, hero.GetComponent<CharacterScore>().Score);
+                // The kept death does not put the top score below the bots.
+                System.Collections.Generic.List<string> screen = device.Screen();
+                Assert.Equal("~nameText: Tester", screen[screen.IndexOf("~numberText: 1") + 1]);
 
                 KillHero(device, hero);
+                // Both lives share one stat model, which the battle result counts once.
+                BattleResult result = PlayerInfoManager.Instance.lastBattleResult;
+                StatModel lives = Assert.Single(result.CharacterStatList);
+                Assert.Equal(lives.GoldAcquireFromBead + lives.GoldAcquireFromKill + lives.GoldAcquireFromMultikill + lives.GoldAcquireFromRank, result.TotalGold);
                 Assert.DoesNotContain("~successionRespawnAdsButtonText: Respawn (watch ad)", device.Screen());
                 Assert.Contains("~adsRespawnDescText: Respawn for free?", device.Screen());
                 Assert.Contains("tap failed", device.Run("tap UIViewRespawnHUD.respawnButton", "wait 4"));
@@ -171,6 +178,11 @@ namespace Game.Tests
                 string killer = Bot().GetComponent<CharacterName>().Nickname;
                 KillHero(device, Device.Hero());
                 Assert.Contains("~announceDefaultText: Killed by " + killer, device.Screen());
+                // Backing out of the quit question lets the countdown to the lobby go on.
+                device.Run("key Escape", "wait 0.2", "tap UIPopupAlert.OnCancelButton");
+                string countdown = device.Screen().First(n => n.StartsWith("~titleText: Respawn in"));
+                device.Run("wait 2");
+                Assert.DoesNotContain(countdown, device.Screen());
                 device.Run("tap UIViewRespawnHUD.OnQuitButtonClicked", "wait 5");
                 int gold = ServerNetworkManager.Instance.UserInventory.GoldCount;
                 StatModel soldier = ServerNetworkManager.Instance.UserInfo.CharacterStatList.Single(n => n.CharacterId == "character_001_soldier");

@@ -102,6 +102,20 @@ namespace Game.Tests
                     Assert.DoesNotContain(life - Life(health), heroHits);
                 }
                 Assert.True(AutoFireController.Instance.IsTargeting);
+
+                // Another's barrier behind the bot does not shield it.
+                health.TurnOffBarrier();
+                CharacterState behind = Device.Bots()[1];
+                behind.GetComponent<CharacterHealth>().TurnOnBarrier();
+                dealt = 0;
+                for (int frame = 0; frame < 50 && dealt <= 0; frame++)
+                {
+                    int life = Life(health);
+                    PlaceInSight(behind, 12f);
+                    KeepInSight(device, bot, 0.02f);
+                    dealt = life - Life(health);
+                }
+                Assert.Contains(dealt, heroHits);
             }
         }
 
