@@ -79,21 +79,21 @@ public class CharacterAim : Photon.PunBehaviour
     {
         get
         {
-            float a = Quaternion.LookRotation(this.aimingPoint.position - this.offsetBone.position).eulerAngles.x;
-            if (a > 180f)
+            float pitch = Quaternion.LookRotation(this.aimingPoint.position - this.offsetBone.position).eulerAngles.x;
+            if (pitch > 180f)
             {
-                a -= 360f;
+                pitch -= 360f;
             }
             // The follower is moved onto offsetRoot before the yaw is measured, so the direction
             // is taken in the follower's own frame. Reading this property therefore moves
             // rootFollower.
             this.rootFollower.position = this.offsetRoot.position;
-            float b = Quaternion.LookRotation(this.rootFollower.InverseTransformDirection(this.aimingPoint.position - this.rootFollower.position)).eulerAngles.y;
-            if (b > 180f)
+            float yaw = Quaternion.LookRotation(this.rootFollower.InverseTransformDirection(this.aimingPoint.position - this.rootFollower.position)).eulerAngles.y;
+            if (yaw > 180f)
             {
-                b -= 360f;
+                yaw -= 360f;
             }
-            return new Vector2(a, b);
+            return new Vector2(pitch, yaw);
         }
     }
     public Transform AimingTarget

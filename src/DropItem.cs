@@ -60,15 +60,15 @@ public class DropItem : MonoBehaviour
 			// network.
 			if (other.gameObject.GetComponent<PhotonView>().isMine)
 			{
-				CharacterState component = other.GetComponent<CharacterState>();
-				if (component == null)
+				CharacterState otherState = other.GetComponent<CharacterState>();
+				if (otherState == null)
 				{
 					return;
 				}
 				for (int i = 0; i < this.itemsToGive.Count; i++)
 				{
 					// Rewards go only to the character with index 0 on that client.
-					if (component.characterIndex == 0)
+					if (otherState.characterIndex == 0)
 					{
 						if (this.itemsToGive[i] != "gold")
 						{

@@ -78,23 +78,23 @@ public class PoisonZone : Photon.PunBehaviour
 		{
 			return;
 		}
-		CharacterState component = other.transform.GetComponent<CharacterState>();
-		CharacterHealth component2 = other.transform.GetComponent<CharacterHealth>();
-		PhotonView component3 = other.transform.GetComponent<PhotonView>();
-		if (component3 == null)
+		CharacterState otherState = other.transform.GetComponent<CharacterState>();
+		CharacterHealth otherHealth = other.transform.GetComponent<CharacterHealth>();
+		PhotonView otherView = other.transform.GetComponent<PhotonView>();
+		if (otherView == null)
 		{
 			return;
 		}
-		if (component == null)
+		if (otherState == null)
 		{
 			return;
 		}
 		// Heals only the exact owner character, and only on the client that controls it.
-		if (component3.owner == this.ownerPlayer && component.characterIndex == this.ownerCharacterIndex && component3.isMine)
+		if (otherView.owner == this.ownerPlayer && otherState.characterIndex == this.ownerCharacterIndex && otherView.isMine)
 		{
 			// Each tick heals damageToGive / 15, truncated; damage 45 heals 3 per tick, damage 10
 			// heals 0.
-			component2.ReceiveHeal((int)((float)this.damageToGive / 15f), false);
+			otherHealth.ReceiveHeal((int)(this.damageToGive / 15f), false);
 			this.buffPassed = 0f;
 		}
 	}
@@ -109,29 +109,29 @@ public class PoisonZone : Photon.PunBehaviour
 		{
 			return;
 		}
-		CharacterState component = other.transform.GetComponent<CharacterState>();
-		CharacterTeam component2 = other.transform.GetComponent<CharacterTeam>();
-		CharacterHealth component3 = other.transform.GetComponent<CharacterHealth>();
-		PhotonView component4 = other.transform.GetComponent<PhotonView>();
-		if (component4 == null)
+		CharacterState otherState = other.transform.GetComponent<CharacterState>();
+		CharacterTeam otherTeam = other.transform.GetComponent<CharacterTeam>();
+		CharacterHealth otherHealth = other.transform.GetComponent<CharacterHealth>();
+		PhotonView otherView = other.transform.GetComponent<PhotonView>();
+		if (otherView == null)
 		{
 			return;
 		}
-		if (component == null)
+		if (otherState == null)
 		{
 			return;
 		}
 		// Team None means no teams, so everyone but the owner is hit.
-		if (this.ownerTeam.Team != CharacterTeamType.NONE && this.ownerTeam.Team == component2.Team)
+		if (this.ownerTeam.Team != CharacterTeamType.NONE && this.ownerTeam.Team == otherTeam.Team)
 		{
 			return;
 		}
-		if (component4.owner != this.ownerPlayer || component.characterIndex != this.ownerCharacterIndex)
+		if (otherView.owner != this.ownerPlayer || otherState.characterIndex != this.ownerCharacterIndex)
 		{
 			// Damage is applied only by the victim's own client, so each hit is sent once.
-			if (component4.isMine)
+			if (otherView.isMine)
 			{
-				component3.ReceiveAttack(this.ownerPlayer, this.ownerCharacterIndex, 0, this.damageToGive, 0f, 0f, Vector3.zero, Vector3.zero, CCType.CC_DOT_POISON, 3f, AttackMethod.SKILL_POISON_ZONE);
+				otherHealth.ReceiveAttack(this.ownerPlayer, this.ownerCharacterIndex, 0, this.damageToGive, 0f, 0f, Vector3.zero, Vector3.zero, CCType.CC_DOT_POISON, 3f, AttackMethod.SKILL_POISON_ZONE);
 			}
 		}
 	}
@@ -142,27 +142,27 @@ public class PoisonZone : Photon.PunBehaviour
 	/// </summary>
 	public void CheckCount(int characterIndex, int allowedCount)
 	{
-		List<PoisonZone> list = new List<PoisonZone>();
-		foreach (GameObject gameObject in PhotonNetwork.SendMonoMessageTargets)
+		List<PoisonZone> zones = new List<PoisonZone>();
+		foreach (GameObject target in PhotonNetwork.SendMonoMessageTargets)
 		{
-			if (!(gameObject.gameObject == null))
+			if (!(target.gameObject == null))
 			{
-				if (gameObject.GetComponent<PoisonZone>() != null)
+				if (target.GetComponent<PoisonZone>() != null)
 				{
-					list.Add(gameObject.GetComponent<PoisonZone>());
+					zones.Add(target.GetComponent<PoisonZone>());
 				}
 			}
 		}
-		int num = 0;
+		int ownZoneCount = 0;
 		// Higher view IDs are taken as newer, so the oldest zones are removed first.
-		foreach (PoisonZone poisonZone in list.OrderByDescending((PoisonZone n) => n.photonView.viewID))
+		foreach (PoisonZone poisonZone in zones.OrderByDescending((PoisonZone n) => n.photonView.viewID))
 		{
 			if (!(poisonZone == this))
 			{
 				if (poisonZone.OwnerPlayer == this.ownerPlayer && poisonZone.OwnerCharacterIndex == this.ownerCharacterIndex)
 				{
-					num++;
-					if (num >= allowedCount)
+					ownZoneCount++;
+					if (ownZoneCount >= allowedCount)
 					{
 						poisonZone.Die();
 					}

@@ -9,15 +9,15 @@ public class ProjectileRay : Projectile
 {
 	protected override void UpdateVisual()
 	{
-		Vector3 vector = base.transform.forward * this.speed * Time.deltaTime;
-		Vector3 vector2 = this.hitPosition - base.transform.position;
+		Vector3 step = base.transform.forward * this.speed * Time.deltaTime;
+		Vector3 toHit = this.hitPosition - base.transform.position;
 		// When this frame's step would pass the hit point, it lands exactly on the stop position.
-		if (vector.magnitude > vector2.magnitude)
+		if (step.magnitude > toHit.magnitude)
 		{
 			base.transform.position = this.intendedStopPosition;
 			return;
 		}
-		base.transform.position += vector;
+		base.transform.position += step;
 	}
 
 	protected override void Die()

@@ -30,17 +30,17 @@ public class UIPopupNickname : UIPopup {
     }
 
     public void OnChangeButton () {
-        bool flag = false;
+        bool isRejected = false;
         // Only letters, digits and whitespace are accepted. Any other character rejects the whole
         // name.
         foreach (char c in textField.text) {
             if (!char.IsLetterOrDigit(c) && !char.IsWhiteSpace(c))
-                flag = true;
+                isRejected = true;
         }
         // Names shorter than 2 characters are rejected, and so is an empty name.
-        if (textField.text.Length < 2) flag = true;
-        if (textField.text == "") flag = true;
-        if (flag) {            
+        if (textField.text.Length < 2) isRejected = true;
+        if (textField.text == "") isRejected = true;
+        if (isRejected) {            
             UIManager.Instance.ShowAlertLocalized("UI.Message.nickname_limit", null, null);
             return;
         }
