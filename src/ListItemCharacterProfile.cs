@@ -83,9 +83,8 @@ public class ListItemCharacterProfile : MonoBehaviour
         ExpModel referenceExpTable =
             ServerNetworkManager.Instance.BalanceInfo.GrowthTableList.First(n => n.GrowthType == referencedCharacter.GrowthType);
 
-        // Despite its name, this holds the cost of the next upgrade or of the unlock, and is the
-        // divisor for the gauge below.
-        int currentWeaponLevel = 0;
+        // The cost of the next upgrade or of the unlock, and the divisor for the gauge below.
+        int requiredCount = 0;
         // Starts at 1 for unowned heroes so the level-cap check below still reaches the progress
         // branch.
         int maxLevel = 1;
@@ -118,16 +117,16 @@ public class ListItemCharacterProfile : MonoBehaviour
                 if (referencedCharacter.RankType ==
                     CharacterType.ELITE)
                 {
-                    currentWeaponLevel = referenceExpTable.RequireGoldList[maxLevel];
+                    requiredCount = referenceExpTable.RequireGoldList[maxLevel];
                 }
                 else
                 {
-                    currentWeaponLevel = referenceExpTable.RequireDebrisList[maxLevel];
+                    requiredCount = referenceExpTable.RequireDebrisList[maxLevel];
                 }
             }
             else
             {
-                currentWeaponLevel = 0;
+                requiredCount = 0;
             }
 
             // The main hero gets the selected badge; if it is also the hero open in the info
@@ -210,7 +209,7 @@ public class ListItemCharacterProfile : MonoBehaviour
                 ServerNetworkManager.Instance.CatalogInfo.CharacterUnlockInfoList.FirstOrDefault(n => n.Id == characterModel.Id);
             if (lockModel != null)
             {
-                currentWeaponLevel = lockModel.NormalUnlockPrice;
+                requiredCount = lockModel.NormalUnlockPrice;
                 if (lockModel.PaymentMethod == PaymentMethodType.GOLD)
                 {
                     ownedExpCountValue = ServerNetworkManager.Instance.UserInventory.GoldCount;
@@ -250,7 +249,7 @@ public class ListItemCharacterProfile : MonoBehaviour
             // Reaching the cost swaps in the ready sprites (index 2 for elite, 0 otherwise) and,
             // for owned heroes, starts the animator; locked heroes keep the lock overlay either
             // way.
-            if (ownedExpCountValue >= currentWeaponLevel)
+            if (ownedExpCountValue >= requiredCount)
             {
                 // Only this branch sets the material, so a card reused after a ready state keeps
                 // it.
@@ -300,7 +299,7 @@ public class ListItemCharacterProfile : MonoBehaviour
             }
 
             // A cost of 0 counts as full progress, so the gauge and locked text stay in range.
-            float progress = currentWeaponLevel > 0 ? (float)ownedExpCountValue / currentWeaponLevel : 1f;
+            float progress = requiredCount > 0 ? (float)ownedExpCountValue / requiredCount : 1f;
             heroExpGauge.value = Mathf.Clamp01(progress);
 
             if (isCharacterLocked)
@@ -312,13 +311,13 @@ public class ListItemCharacterProfile : MonoBehaviour
             }
             else if (referencedCharacter.RankType == CharacterType.ELITE)
             {
-                float value = ((float)ownedExpCountValue / currentWeaponLevel) * 100;
+                float value = ((float)ownedExpCountValue / requiredCount) * 100;
                 expText.text = Mathf.Min(Mathf.FloorToInt(value), 100) + "%";
             }
             else
             {
                 // Debris progress shows raw counts, e.g. "12/20", and can read past the cost.
-                expText.text = ownedExpCountValue + "/" + currentWeaponLevel;
+                expText.text = ownedExpCountValue + "/" + requiredCount;
             }
         }
         else

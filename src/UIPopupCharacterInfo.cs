@@ -879,14 +879,14 @@ public class UIPopupCharacterInfo : UIPopup
         }
         else
         {
-            var targetSliderValue = expSlider.value;
-            // Despite the names, the bar runs from its current value to the new fraction. For
-            // example, 40 + 20 of 100 moves it from 0.4 to 0.6.
-            var originalSliderValue = Mathf.Clamp01((float)(previousPlayerExp + rewardExp) / requiredExp);
+            var originalSliderValue = expSlider.value;
+            // The bar runs from its current value to the new fraction. For example, 40 + 20 of 100
+            // moves it from 0.4 to 0.6.
+            var targetSliderValue = Mathf.Clamp01((float)(previousPlayerExp + rewardExp) / requiredExp);
             expText.text = string.Format("{0}/{1}", previousPlayerExp + rewardExp, requiredExp);
             while (passed < duration)
             {
-                expSlider.value = Mathf.Lerp(targetSliderValue, originalSliderValue, passed / duration);
+                expSlider.value = Mathf.Lerp(originalSliderValue, targetSliderValue, passed / duration);
                 passed += Time.deltaTime;
                 yield return null;
             }

@@ -876,13 +876,13 @@ public class UIViewOutgameMain : MonoBehaviour
     {
         // Assumes a 1920-wide by 1080-tall reference canvas, so that 1920 divided by the screen
         // ratio is the height the canvas actually gets when it is scaled to match width.
-        var inGameScreenHeight = 1920f;
-        var inGameScreenRatio = inGameScreenHeight / screenRatio;
+        var referenceWidth = 1920f;
+        var scaledCanvasHeight = referenceWidth / screenRatio;
         var canvasHeight = 1080;
 
         // Half of the surplus canvas height is pushed in from each edge. Example: ratio 1.6 gives
         // 1920/1.6 = 1200, and (1200 - 1080) / 2 = 60 units of inset at top and bottom.
-        var h_Difference = Mathf.Floor((inGameScreenRatio - canvasHeight) / 2);
+        var h_Difference = Mathf.Floor((scaledCanvasHeight - canvasHeight) / 2);
              
         foreach (var heightAdjustedUI in heightAdjustedUIList)
         {

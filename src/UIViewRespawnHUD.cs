@@ -314,44 +314,42 @@ public class UIViewRespawnHUD : MonoBehaviour
     }
 
     /// <summary>
-    /// The name "days" holds whole hours here. Above 24 hours it shows days (hours / 24). From 6 to
-    /// 23 hours it shows hours. At 5 hours or less it shows total minutes, and under one minute it
-    /// shows "ends soon". For example, 90000 s gives 25 hours, shown as 1 day. 7200 s gives 2
-    /// hours, shown as 120 minutes.
+    /// Above 24 hours it shows days (hours / 24). From 6 to 23 hours it shows hours. At 5 hours or
+    /// less it shows total minutes, and under one minute it shows "ends soon". For example, 90000 s
+    /// gives 25 hours, shown as 1 day. 7200 s gives 2 hours, shown as 120 minutes.
     /// </summary>
     private string ConvertToTimeFormat(float timeCal)
     {
-        int days = 0;
-        int hours = 0;
+        int totalHours = 0;
         int minutes = 0;
         int seconds = 0;
         float seconds2;
-        days = Mathf.FloorToInt((float)(timeCal / 3600));
-        if (days <= 5)
+        totalHours = Mathf.FloorToInt(timeCal / 3600);
+        if (totalHours <= 5)
         {
-            minutes = Mathf.FloorToInt((float)(timeCal / 60));
+            minutes = Mathf.FloorToInt(timeCal / 60);
             seconds2 = timeCal - minutes * 60;
-            seconds = Mathf.FloorToInt((float)(seconds2 / 1));
+            seconds = Mathf.FloorToInt(seconds2);
             timeCal = timeCal - seconds;
 
         }
         else
         {
-            timeCal = timeCal - days * 3600;
-            minutes = Mathf.FloorToInt((float)(timeCal / 60));
+            timeCal = timeCal - totalHours * 3600;
+            minutes = Mathf.FloorToInt(timeCal / 60);
             seconds2 = timeCal - minutes * 60;
-            seconds = Mathf.FloorToInt((float)(seconds2 / 1));
+            seconds = Mathf.FloorToInt(seconds2);
             timeCal = timeCal - seconds;
         }
 
 
-        if ((days / 24) > 0)
+        if ((totalHours / 24) > 0)
         {
-            return string.Format(LanguageManager.Instance.GetTextValue("UI.Time.days"), (days / 24).ToString());
+            return string.Format(LanguageManager.Instance.GetTextValue("UI.Time.days"), (totalHours / 24).ToString());
         }
-        else if (days > 5)
+        else if (totalHours > 5)
         {
-            return string.Format(LanguageManager.Instance.GetTextValue("UI.Time.hours"), days.ToString());
+            return string.Format(LanguageManager.Instance.GetTextValue("UI.Time.hours"), totalHours.ToString());
         }
         else if (minutes > 0)
         {
