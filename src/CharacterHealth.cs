@@ -937,7 +937,7 @@ public class CharacterHealth : Photon.PunBehaviour {
 
             if (attacker != null)
             {
-                attacker.GetComponent<CharacterHealth>().ReceiveAttackByReflection(photonView.owner, characterState.characterIndex, attackWeaponIndex, (int)Mathf.Max(((float)damage) * ResultReflectionRatio, 1));
+                attacker.GetComponent<CharacterHealth>().ReceiveAttackByReflection(photonView.owner, characterState.characterIndex, attackWeaponIndex, (int)Mathf.Max(damage * ResultReflectionRatio, 1));
             }
         }
 

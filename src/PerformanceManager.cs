@@ -61,8 +61,8 @@ public class PerformanceManager : MonoBehaviour
 		{
 			// For example, 1440x2960 at 560 dpi with target 240 gives 617x1268. That exceeds 1080,
 			// so it becomes about 525x1080 with the aspect ratio kept.
-			float afterWidth = (float)originalWidth * (float)targetDPI / originalDPI;
-			float afterHeight = (float)originalHeight * (float)targetDPI / originalDPI;
+			float afterWidth = originalWidth * targetDPI / originalDPI;
+			float afterHeight = originalHeight * targetDPI / originalDPI;
 
 			currentDPI = targetDPI;
 

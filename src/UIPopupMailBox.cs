@@ -57,7 +57,7 @@ public class UIPopupMailBox : UIPopup {
         FindObjectOfType<OutgameController>().UpdateMail (()=> {
             UIManager.Instance.HideCanvas("Loading Canvas");
             foreach (var mail in ServerNetworkManager.Instance.MailBox) {
-                Transform post = (Transform)Instantiate(listItemPostPrefab);
+                Transform post = Instantiate(listItemPostPrefab);
                 post.GetComponent<ListItemPost>().UpdateEntity(mail);
                 post.SetParent(listParentTransform, false);
             }

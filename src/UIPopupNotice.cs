@@ -59,12 +59,12 @@ public class UIPopupNotice : UIPopup {
             (newsList, bannerList) => {
                 UIManager.Instance.HideCanvas("Loading Canvas");
                 foreach (var news in newsList) {
-                    Transform post = (Transform)Instantiate(listItemNewsPrefab);
+                    Transform post = Instantiate(listItemNewsPrefab);
                     post.GetComponent<ListItemNews>().UpdateEntity(news.Title, news.NewsURL);
                     post.SetParent(newslistParentTransform, false);
                 }
                 foreach (var banner in bannerList) {
-                    Transform post = (Transform)Instantiate(listItemBannerPrefab);
+                    Transform post = Instantiate(listItemBannerPrefab);
                     post.GetComponent<ListItemBanner>().UpdateEntity(banner.BannerImage, banner.NanooForumURL);
                     post.SetParent(bannerlistParentTransform, false);
                 }

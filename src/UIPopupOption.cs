@@ -398,7 +398,7 @@ public class UIPopupOption : UIPopup
 
         // The stored frame rate maps to an option index: -1 (auto) is 0, 30 is 1, 60 is 2, and any
         // other value shows as auto.
-        switch ((int)OptionManager.Instance.TargetFrameRate)
+        switch (OptionManager.Instance.TargetFrameRate)
         {
             case -1:
                 frameRateDropDown.value = 0;

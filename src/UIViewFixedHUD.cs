@@ -281,8 +281,8 @@ public class UIViewFixedHUD : MonoBehaviour
     private static string ConverstSecToString(int time)
     {
         // Splits whole seconds into a zero-padded clock: 125 becomes "02:05".
-        int minute = (int)(time / 60);
-        int sec = (int)(time - minute * 60);
+        int minute = time / 60;
+        int sec = time - minute * 60;
 
         return string.Format("{0:D2}:{1:D2}", minute, sec);
     }
@@ -716,7 +716,7 @@ public class UIViewFixedHUD : MonoBehaviour
 
         // The bar is the share of the current star's span: with PreviousGoal 100, NextGoal 200 and
         // Exp 150, the bar reads 0.5 and the text reads "50%". Equal goals would divide by zero.
-        expSlider.value = (float)(targetScore.Exp - targetExp.PreviousGoal) / (float)(targetExp.NextGoal - targetExp.PreviousGoal);
+        expSlider.value = (targetScore.Exp - targetExp.PreviousGoal) / (targetExp.NextGoal - targetExp.PreviousGoal);
 
         // A star count of 15 shows "MAX" instead of a percentage, while the slider is still set
         // from the same ratio.
@@ -726,7 +726,7 @@ public class UIViewFixedHUD : MonoBehaviour
         }
         else
         {
-            float normalized = (float)(targetScore.Exp - targetExp.PreviousGoal) / (float)(targetExp.NextGoal - targetExp.PreviousGoal);
+            float normalized = (targetScore.Exp - targetExp.PreviousGoal) / (targetExp.NextGoal - targetExp.PreviousGoal);
             expCountText.text = Mathf.FloorToInt(normalized * 100) + "%";
         }
 

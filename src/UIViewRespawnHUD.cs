@@ -417,7 +417,7 @@ public class UIViewRespawnHUD : MonoBehaviour
             bool isMe = ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterScore>() == score;
             // Players with no team (TeamType.NONE) are never allies, so in free-for-all every
             // other player is shown as an enemy.
-            bool isAlly = (int)((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterTeam>().Team != (int)CharacterTeamType.NONE && ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterTeam>().Team == score.GetComponent<CharacterTeam>().Team;
+            bool isAlly = ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterTeam>().Team != CharacterTeamType.NONE && ((GameObject)PhotonNetwork.player.TagObject).GetComponent<CharacterTeam>().Team == score.GetComponent<CharacterTeam>().Team;
             bool isRevengeTarget = false;
             if (score.GetComponent<CharacterState>() == IngameController.Instance.RecentRevengeTarget)
             {

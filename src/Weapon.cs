@@ -550,8 +550,7 @@ public class Weapon : MonoBehaviour
             }
         }
 
-        var emptyTuple = (Vector3.zero, Vector3.zero);
-        return emptyTuple;
+        return (Vector3.zero, Vector3.zero);
     }
 
     public void GenerateProjectile(Vector3 position, Vector3 direction)
