@@ -16,7 +16,7 @@ public class OutgameController : MonoBehaviour
     private const string TutorialCompleteKey = "tutorial_complete";
     private const string ServerSelectionCompleteKey = "server_selection_complete";
     private const string LastMyRankingScoreKey = "last_my_ranking_score";
-    private const int RankingTableLimit = 199;
+    public const int RankingTableLimit = 199;
     private const int HallOfFameLimit = 5;
 
     [SerializeField]

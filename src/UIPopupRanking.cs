@@ -206,13 +206,13 @@ public class UIPopupRanking : UIPopup
 		UIManager.Instance.ShowCanvas("Loading Canvas");
 
 		//서버에 지난 시즌 월드 랭킹테이블을 요청
-		ServerNetworkManager.Instance.GetWorldRankingTable(ServerNetworkManager.Instance.RankingInfo.SeasonNumber - 1, 199, lastSeasonRankingData =>
+		ServerNetworkManager.Instance.GetWorldRankingTable(ServerNetworkManager.Instance.RankingInfo.SeasonNumber - 1, OutgameController.RankingTableLimit, lastSeasonRankingData =>
 		{
 			//서버에 현재 시즌 내 월드 랭킹을 요청
 			ServerNetworkManager.Instance.GetMySeasonWorldRankingScore(ServerNetworkManager.Instance.RankingInfo.SeasonNumber, (mySeasonWorldrankingScoreResult, totalPlayerCount) =>
 			{
 				//서버에 현재 시즌 월드 랭킹테이블을 요청
-				ServerNetworkManager.Instance.GetWorldRankingTable(ServerNetworkManager.Instance.RankingInfo.SeasonNumber, 199, rankingData =>
+				ServerNetworkManager.Instance.GetWorldRankingTable(ServerNetworkManager.Instance.RankingInfo.SeasonNumber, OutgameController.RankingTableLimit, rankingData =>
 				{
 					//로딩 캔버스를 끈다.
 					UIManager.Instance.HideCanvas("Loading Canvas");
