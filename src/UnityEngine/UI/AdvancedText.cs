@@ -45,7 +45,7 @@ namespace UnityEngine.UI {
 
     // We don't care if we the font Texture changes while we are doing our Update.
     // The end result of cachedTextGenerator will be valid for this instance.
-    // Otherwise we can get issues like Case 619238.
+    // Otherwise the rebuild callback could fire in the middle of this update.
     m_DisableFontTextureRebuiltCallback = true;
 
     Vector2 extents = rectTransform.rect.size;
