@@ -130,32 +130,32 @@ public class ListItemGacha : MonoBehaviour
             var restTime = (float) (currentGachaOpenPeriod - subtract);
             silderBar.value = Mathf.Clamp01((float) (subtract / currentGachaOpenPeriod));
 
-            var time2 = Mathf.FloorToInt(restTime / 3600);
-            var rest2 = restTime - time2 * 3600;
-            var time1 = Mathf.FloorToInt(rest2 / 60);
-            var time0 = Mathf.FloorToInt(rest2 - time1 * 60);
+            var hours = Mathf.FloorToInt(restTime / 3600);
+            var restOfHour = restTime - hours * 3600;
+            var minutes = Mathf.FloorToInt(restOfHour / 60);
+            var seconds = Mathf.FloorToInt(restOfHour - minutes * 60);
 
-            var time2Text = time2.ToString();
-            var time1Text = time1.ToString();
-            var time0Text = time0.ToString();
+            var hoursText = hours.ToString();
+            var minutesText = minutes.ToString();
+            var secondsText = seconds.ToString();
 
             // Pads each part to two digits; hours can pass 99 and grow wider.
-            if (time2 < 10)
+            if (hours < 10)
             {
-                time2Text = "0" + time2;
+                hoursText = "0" + hours;
             }
 
-            if (time1 < 10)
+            if (minutes < 10)
             {
-                time1Text = "0" + time1;
+                minutesText = "0" + minutes;
             }
 
-            if (time0 < 10)
+            if (seconds < 10)
             {
-                time0Text = "0" + time0;
+                secondsText = "0" + seconds;
             }
 
-            silderText.text = time2Text + ":" + time1Text + ":" + time0Text;
+            silderText.text = hoursText + ":" + minutesText + ":" + secondsText;
         }
     }
 

@@ -203,11 +203,11 @@ public class WeaponMissile : Weapon
                 var th = col.GetComponent<TurretHealth>();
                 if (th != null)
                 {
-                    var ot = th.OwnerTeam;
+                    var turretOwnerTeam = th.OwnerTeam;
                     // Turrets on the shooter's own team object are also hit. Hitting the shooter's
                     // own turret with a nonzero fixTurretPower passes that value instead of
                     // damage.
-                    if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
+                    if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != turretOwnerTeam.Team || ownerTeam == turretOwnerTeam)
                     {
                         if(th.OwnerState == ownerState && fixTurretPower != 0)
                         {

@@ -126,8 +126,8 @@ public class WeaponPhysics : Weapon
                 var th = col.GetComponent<TurretHealth>();
                 if (th != null)
                 {
-                    var ot = th.OwnerTeam;
-                    if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
+                    var turretOwnerTeam = th.OwnerTeam;
+                    if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != turretOwnerTeam.Team || ownerTeam == turretOwnerTeam)
                     {
                         if (th.OwnerState == ownerState && fixTurretPower != 0)
                         {

@@ -134,8 +134,8 @@ public class WeaponRay : Weapon
                         var th = target.GetComponent<TurretHealth>();
                         if (th != null)
                         {
-                            var ot = th.OwnerTeam;
-                            if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != ot.Team || ownerTeam == ot)
+                            var turretOwnerTeam = th.OwnerTeam;
+                            if (ownerTeam.Team == CharacterTeamType.NONE || ownerTeam.Team != turretOwnerTeam.Team || ownerTeam == turretOwnerTeam)
                             {
                                 if (th.OwnerState == ownerState && fixTurretPower != 0)
                                 {
